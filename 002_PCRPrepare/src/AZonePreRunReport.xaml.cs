@@ -1,5 +1,4 @@
 using PCRPrepare;
-using PCRPrepare.ViewModel;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -607,7 +607,7 @@ namespace PCRPrepare
             // Kit
             for (int kitID = 4; kitID < 9; kitID++)
             {
-                if (KitManager.Kits[kitID].KitUsage == KitUsage.None || KitManager.Kits[kitID].KitUsage == KitUsage.Garbage)
+                if (KitManager.Kits[kitID].KitUsage == KitUsage.NotDefine || KitManager.Kits[kitID].KitUsage == KitUsage.Garbage)
                     continue;
 
                 XmlElement kit = doc.CreateElement("Kit");

@@ -1,9 +1,8 @@
 namespace PCRPrepare
 {
     using PLCCommunicateTool;
-    using ScreenManager;
+    using static PCRPrepare.ScreenManager;
     using System;
-    using System.Application;
     using System.Collections.Generic;
     using System.Runtime.CompilerServices;
     using System.Windows;
@@ -588,7 +587,7 @@ namespace PCRPrepare
                     isSetFinished = false
                 });
             }
-            this.BzoneReport.SampleDiluteSubData = GetSubDataFromDiluteSetting(BzoneReport.SampleDiluteData);
+            BzoneReport.SampleDiluteSubData = GetSubDataFromDiluteSetting(BzoneReport.SampleDiluteData);
 
             dgv_SerialSample.ItemsSource = BzoneReport.SampleDiluteSubData;
             AdjustDiluteCanvasHeight();

@@ -8,7 +8,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Media.Media3D;
 using System.Windows.Shapes;
-using UTC40.Process;
 using TreeView = System.Windows.Controls.TreeView;
 
 namespace PCRPrepare

@@ -11,7 +11,6 @@ namespace PCRPrepare
     using System.Windows.Media;
     using System.Windows.Shapes;
     using System.Linq.Expressions;
-    using PCRPrepare.FREAStarWClass;
     using System.Windows.Input;
      
 

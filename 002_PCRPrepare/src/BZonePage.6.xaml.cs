@@ -1,9 +1,6 @@
-using CC_Library;
-using Controller;
 using Microsoft.Win32;
 using PLCCommunicateTool;
-using PublicInformation;
-using RecipeSetup;
+using BZone = PCRPrepare;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

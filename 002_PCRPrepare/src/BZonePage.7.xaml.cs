@@ -506,7 +506,7 @@ namespace PCRPrepare
             {
                 case ScreenManager.BPageType.Constant_Dilute:
                 case ScreenManager.BPageType.Serial_Dilute:
-                case ScreenManager.BPageType.PCR:
+                case ScreenManager.BPageType.Normal:
                 case ScreenManager.BPageType.ELER:
                     Pre_Sample_24.IsEnabled = true;
                     Pre_Sample_48.IsEnabled = true;
@@ -713,7 +713,7 @@ namespace PCRPrepare
                 {
                     case ScreenManager.BPageType.Constant_Dilute:
                     case ScreenManager.BPageType.Serial_Dilute:
-                    case ScreenManager.BPageType.PCR:
+                    case ScreenManager.BPageType.Normal:
                     case ScreenManager.BPageType.ELER:
                         if (!isSample24OK())
                         {

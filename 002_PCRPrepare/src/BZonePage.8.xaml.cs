@@ -1,7 +1,6 @@
 using PLCCommunicateTool;
 using System;
 using System.Collections.Generic;
-using PCRPrepare.model;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;

@@ -219,7 +219,7 @@ namespace PCRPrepare
                 case TubeUsage.Water:
                     // The page type decides which button shows the water tube; any other page type
                     // only stores the name and updates the kit.
-                    if(m_PageType == ScreenManager.BPageType.UnKnown || m_PageType==ScreenManager.BPageType.ELER || m_PageType==ScreenManager.BPageType.Constant_Dilute)
+                    if(m_PageType == ScreenManager.BPageType.Normal || m_PageType==ScreenManager.BPageType.ELER || m_PageType==ScreenManager.BPageType.Constant_Dilute)
                     {
                         btnNTCTubeTypeShow.Content = szTubeName;
                         imgWarning_NTCTubeType.Visibility = Visibility.Hidden;
@@ -248,7 +248,7 @@ namespace PCRPrepare
                     break;
 
                 case TubeUsage.Sample:
-                    if(m_PageType == ScreenManager.BPageType.UnKnown || m_PageType == ScreenManager.BPageType.ELER || m_PageType==ScreenManager.BPageType.Constant_Dilute)
+                    if(m_PageType == ScreenManager.BPageType.Normal || m_PageType == ScreenManager.BPageType.ELER || m_PageType==ScreenManager.BPageType.Constant_Dilute)
                     {
                         btnSampleTubeTypeShow.Content = szTubeName;
                         imgWarning_SampleTubeType.Visibility = Visibility.Hidden;

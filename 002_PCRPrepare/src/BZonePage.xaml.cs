@@ -16,13 +16,6 @@ namespace PCRPrepare
     /// </summary>
     public partial class BZonePage : Page
     {
-        enum DragType
-        {
-            DragType_None = 0,
-            DragType_Tube = 1,
-            DragType_Tip = 2
-        }
-
         private DragType m_dragType;
         private Canvas m_DropCanvas;
 

@@ -1,11 +1,9 @@
-using EppendorfApplication;
 using MODBUSTest;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
-using EppendorfApplication;
 using PLCCommunicateTool;
 namespace PCRPrepare
 {

@@ -50,7 +50,13 @@ namespace PCRPrepare
         MIX_HIGH = 105,
         MG_EL_MIX = 106,
         ELUTION_MIX = 107,
-        COOLER = 108
+        COOLER = 108,
+        // B zone user codes: the single-axis and X/C frames have the Move and MoveTwoAxis layouts,
+        // the premix check is BZoneBasicFunction.Check_Premix; 10 is an unused code for the Y/V frame.
+        USER_CODE_MOVE_SINGLE = Move,
+        USER_CODE_MOVE_XC = MoveTwoAxis,
+        USER_CODE_MOVE_YV = 10,
+        USER_CODE_PremixCheck = BZoneBasicFunction.Check_Premix
     }
 
     /// <summary>
@@ -83,7 +89,7 @@ namespace PCRPrepare
     enum Sub_API
     {
         /// <summary>
-        /// Internal and numbered 1 to 41 without gaps.
+        /// Internal and numbered 1 to 42 without gaps.
         /// </summary>
         NONE = 0,
         WASH_1_API = 1,
@@ -126,7 +132,20 @@ namespace PCRPrepare
         MG_WASH_API = 38,
         MIX_API = 39,
         MIX_HIGH_API = 40,
-        RINSE_API = 41
+        RINSE_API = 41,
+        WASH_7_API = 42
+    }
+
+    /// <summary>
+    /// Slots of a 10-word command frame
+    /// </summary>
+    enum FunctionComPos
+    {
+        CommandName = 0,
+        Data1 = 1,
+        Data2 = 2,
+        Data3 = 3,
+        Data4 = 4
     }
 
     /// <summary>

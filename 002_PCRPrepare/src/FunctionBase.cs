@@ -32,6 +32,25 @@ namespace PCRPrepare
             X_OFFSET_SPEED = 2416,
         }
 
+        /// <summary>
+        /// The X and C position blocks and the C velocity block follow the Y and V ones
+        /// (X 4000, Y 4200, V 4400, C 4600; velocities X 2400 ... C 2700).
+        /// </summary>
+        public enum BZoneXParam
+        {
+            X_ZERO_POSITION = 4004,//mm
+        }
+
+        public enum BZoneCParam
+        {
+            C_ZERO_POSITION = 4604,//degree
+        }
+
+        public enum BZoneCVelocityParam
+        {
+            C_OFFSET_SPEED = 2716,
+        }
+
         public enum VelocityY
         {
             VSLOW,

@@ -306,7 +306,7 @@ namespace PCRPrepare
         {
             List<int[]> ret = new List<int[]>();
             int[] temp = new int[10];
-            temp[0] = (int)BZoneBasicFunction.Spit;
+            temp[0] = (int)BZoneBasicFunction.Spit_Liquid;
             temp[1] = StartPostionCode[0];
             temp[2] = StartPostionCode[1];
             temp[3] = EndPostionCode[0];
@@ -408,7 +408,7 @@ namespace PCRPrepare
         {
             List<int[]> ret = new List<int[]>();
             int[] temp = new int[10];
-            temp[0] = (int)BZoneBasicFunction.Draw;
+            temp[0] = (int)BZoneBasicFunction.Draw_Liquid;
             // Codes are rebuilt on every call from the current fields, so changes made after
             // construction reach the frame.
             StartPostionCode = FunctionProcessor.ConvetIntTo2Words(StartPosition);
@@ -512,7 +512,7 @@ namespace PCRPrepare
         {
             List<int[]> ret = new List<int[]>();
             int[] temp = new int[10];
-            temp[0] = (int)BZoneBasicFunction.DropTip;
+            temp[0] = (int)BZoneBasicFunction.Drop_Tip;
             // Word 1 is 0 here; FunctionMoveXC puts 144 in the same slot.
             temp[1] = 0;
             temp[2] = XPositionCode[0];
@@ -589,7 +589,7 @@ namespace PCRPrepare
             List<int[]> ret = new List<int[]>();
             int[] temp = new int[10];
             // The layout matches FunctionDropTip; only the function code differs.
-            temp[0] = (int)BZoneBasicFunction.GetTip;
+            temp[0] = (int)BZoneBasicFunction.Get_Tip;
             temp[1] = 0;
             temp[2] = XPositionCode[0];
             temp[3] = XPositionCode[1];

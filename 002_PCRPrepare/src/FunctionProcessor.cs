@@ -216,7 +216,7 @@ namespace PCRPrepare
         }
         #endregion
         #region 將指令檔轉換成List<FunctionBase>並Return
-        public static List<FunctionBase> GetBaseFunctionFromFile(string szFileName, string[] param, string[] arg)
+        public static List<FunctionBase> GetBaseFunctionFromFile(string szFileName, string[] param = null, string[] arg = null)
         {
             System.IO.StreamReader sr = new System.IO.StreamReader(szFileName, System.Text.Encoding.GetEncoding("big5"));
             string szInputLine;

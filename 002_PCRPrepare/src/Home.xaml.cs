@@ -162,22 +162,22 @@ namespace PCRPrepare
             // Every command added here is polled by the channel's thread. The reply comes back
             // through ThreadingCMDResponseCallback tagged with the Message text given here, so
             // these strings must match the cases in Home_ThreadingCMDResponseCallback.
-            ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ThreadingCMDList.Add(new ReadCMD(CMDType.CT_D, 9, 1, "MonitorCurrentLine"));
-            ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ThreadingCMDList.Add(new ReadCMD(CMDType.CT_D, 10, 1, "MonitorCurrentBasicFunction"));
-            ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ThreadingCMDList.Add(new ReadCMD(CMDType.CT_D, 30, 1, "MonitorRestTime"));
-            ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ThreadingCMDList.Add(new ReadCMD(CMDType.CT_D, 474, 1, "MonitorAlarm"));
-            ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ThreadingCMDList.Add(new ReadCMD(CMDType.CT_D, 475, 1, "MonitorWarning"));
-            ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ThreadingCMDList.Add(new ReadCMD(CMDType.CT_D, 46, 4, "MonitorTemp"));
+            ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ThreadingCMDList.Add(new ReadCMD(CMDType.DValue, 9, 1, "MonitorCurrentLine"));
+            ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ThreadingCMDList.Add(new ReadCMD(CMDType.DValue, 10, 1, "MonitorCurrentBasicFunction"));
+            ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ThreadingCMDList.Add(new ReadCMD(CMDType.DValue, 30, 1, "MonitorRestTime"));
+            ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ThreadingCMDList.Add(new ReadCMD(CMDType.DValue, 474, 1, "MonitorAlarm"));
+            ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ThreadingCMDList.Add(new ReadCMD(CMDType.DValue, 475, 1, "MonitorWarning"));
+            ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ThreadingCMDList.Add(new ReadCMD(CMDType.DValue, 46, 4, "MonitorTemp"));
             // This reads 200 M bits starting at address 0, so array index i equals M address i.
             // MachineStatusUpdate relies on that when it uses indexes 6 and 142.
-            ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ThreadingCMDList.Add(new ReadCMD(CMDType.CT_M, 0, 200, "MonitorStatus"));
+            ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ThreadingCMDList.Add(new ReadCMD(CMDType.MValue, 0, 200, "MonitorStatus"));
             // The four door reads share one Message and are told apart only by their start
             // address, which DoorStatusUpdate casts back to M_Address.
-            ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ThreadingCMDList.Add(new ReadCMD(CMDType.CT_M, (int)DeviceChannel.M_Address.DoorSensor, 1, "MonitorDoorStatus"));
-            ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ThreadingCMDList.Add(new ReadCMD(CMDType.CT_M, (int)DeviceChannel.M_Address.AZoneDraw, 1, "MonitorDoorStatus"));
-            ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ThreadingCMDList.Add(new ReadCMD(CMDType.CT_M, (int)DeviceChannel.M_Address.BZoneDraw, 1, "MonitorDoorStatus"));
-            ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ThreadingCMDList.Add(new ReadCMD(CMDType.CT_M, (int)DeviceChannel.M_Address.ELERDraw, 1, "MonitorDoorStatus"));
-            ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ThreadingCMDList.Add(new ReadCMD(CMDType.CT_D, 70, 3, "MonitorIDStatus"));
+            ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ThreadingCMDList.Add(new ReadCMD(CMDType.MValue, (int)DeviceChannel.M_Address.DoorSensor, 1, "MonitorDoorStatus"));
+            ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ThreadingCMDList.Add(new ReadCMD(CMDType.MValue, (int)DeviceChannel.M_Address.AZoneDraw, 1, "MonitorDoorStatus"));
+            ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ThreadingCMDList.Add(new ReadCMD(CMDType.MValue, (int)DeviceChannel.M_Address.BZoneDraw, 1, "MonitorDoorStatus"));
+            ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ThreadingCMDList.Add(new ReadCMD(CMDType.MValue, (int)DeviceChannel.M_Address.ELERDraw, 1, "MonitorDoorStatus"));
+            ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ThreadingCMDList.Add(new ReadCMD(CMDType.DValue, 70, 3, "MonitorIDStatus"));
             // The callbacks are attached before Connect so the first poll results and the first
             // connect event are not missed.
             ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ThreadingCMDResponseCallback += Home_ThreadingCMDResponseCallback;
@@ -932,16 +932,16 @@ namespace PCRPrepare
         {
             // The button acts on the controller's current E-stop bit, not on how the button
             // currently looks.
-            if (!ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ReadMValue((int)DeviceChannel.M_Address.EmergencyStopOn, 1)[0]) //調整Estop狀態  
+            if (!ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ReadMValue((int)DeviceChannel.M_Address.E_STOP, 1)[0]) //調整Estop狀態  
             {
-                ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].WriteMValue((int)DeviceChannel.M_Address.EmergencyStopOn, true);
+                ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].WriteMValue((int)DeviceChannel.M_Address.E_STOP, true);
                 EstopImage.Source = FindResource("EstopOn") as ImageSource;
                 EstopText.Foreground = Brushes.White;
                 btnEStop.Background = (SolidColorBrush)new BrushConverter().ConvertFrom("#FF960000");
             }
             else
             {
-                ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].WriteMValue((int)DeviceChannel.M_Address.EmergencyStopOn, true);
+                ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].WriteMValue((int)DeviceChannel.M_Address.E_STOP, false);
                 EstopImage.Source = FindResource("EstopOff") as ImageSource;
                 EstopText.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#FF960000");
                 btnEStop.Background = (SolidColorBrush)new BrushConverter().ConvertFrom("#FFDDDDDD");
@@ -957,7 +957,7 @@ namespace PCRPrepare
                 return;
             }
 
-            ShowBZoneErrorWindow(ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ReadDValue((int)DeviceChannel.D_Address.AlarmID, 1)[0]);
+            ShowBZoneErrorWindow(ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ReadDValue((int)DeviceChannel.D_Address.ERROR, 1)[0]);
         }
 
         private void btnAAlarm_Click(object sender, RoutedEventArgs e)
@@ -969,7 +969,7 @@ namespace PCRPrepare
                 return;
             }
 
-            ShowErrorWindow(ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ReadDValue((int)DeviceChannel.D_Address.AlarmID, 1)[0]);
+            ShowErrorWindow(ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ReadDValue((int)DeviceChannel.D_Address.ERROR, 1)[0]);
         }
 
         /// <summary>
@@ -990,7 +990,7 @@ namespace PCRPrepare
 
             foreach (ProcessMonitor.ErrorCode enErrorCode in Enum.GetValues(typeof(ProcessMonitor.ErrorCode)))
             {
-                if (nErrorCode == (int)enErrorCode && enErrorCode != ProcessMonitor.ErrorCode.Normal)
+                if (nErrorCode == (int)enErrorCode && enErrorCode != ProcessMonitor.ErrorCode.NO_ERROR)
                 {
                     string szErrors = enErrorCode.ToString();
                     // An open window is reused and updated in place, so a new alarm never stacks a
@@ -1073,7 +1073,7 @@ namespace PCRPrepare
             foreach (ProcessMonitor.ErrorCode enErrorCode in Enum.GetValues(typeof(ProcessMonitor.ErrorCode)))
             {
                 // Codes with no matching enum member, and Normal, are not written to the history.
-                if (nErrorCode == (int)enErrorCode && enErrorCode != ProcessMonitor.ErrorCode.Normal)
+                if (nErrorCode == (int)enErrorCode && enErrorCode != ProcessMonitor.ErrorCode.NO_ERROR)
                 {
                     string szErrors = enErrorCode.ToString();
                     using (StreamWriter sw = new StreamWriter("AlarmHistory.txt"))
@@ -1496,11 +1496,11 @@ namespace PCRPrepare
         private void Reset()
         {
             // Reset is sent before the E-stop bit is cleared.
-            ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].WriteMValue((int)DeviceChannel.M_Address.ResetAZone, true);
-            ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].WriteMValue((int)DeviceChannel.M_Address.EmergencyStopOn, false);
+            ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].WriteMValue((int)DeviceChannel.M_Address.ALARM_RESET, true);
+            ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].WriteMValue((int)DeviceChannel.M_Address.E_STOP, false);
             // The E-stop look is set from the bit read back from the controller, not from the
             // value just written, so the button shows what the machine actually holds.
-            bool nEstop = ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ReadMValue((int)DeviceChannel.M_Address.EmergencyStopOn, 1)[0];
+            bool nEstop = ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ReadMValue((int)DeviceChannel.M_Address.E_STOP, 1)[0];
 
             if (nEstop) //調整Estop狀態  
             {

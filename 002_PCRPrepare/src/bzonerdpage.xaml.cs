@@ -1,6 +1,6 @@
-using FunctionBase;
+using static PCRPrepare.FunctionBase;
 using MODBUSTest;
-using MODBUSTest.DeviceChannel;
+using static MODBUSTest.DeviceChannel;
 using PLCCommunicateTool;
 using System;
 using System.Collections.Generic;
@@ -613,35 +613,35 @@ namespace PCRPrepare
         {
             // X, Y and C speeds are stored ×100, so a register of 1500 shows as 15. Acceleration
             // and deceleration are raw ms for every axis.
-            tbx_BZone_X_HOMESPEED.Text = (m_BModbusChannel.ReadParam((int)AxisSpeed_D_Address.BZone_X_HOMESPD) / 100.0).ToString();
-            tbx_BZone_X_JOGSPEED.Text = (m_BModbusChannel.ReadParam((int)AxisSpeed_D_Address.BZone_X_JOGSPD) / 100.0).ToString();
-            tbx_BZone_X_ACC.Text = (m_BModbusChannel.ReadDValue((int)BzoneAxisAccParam_D_Address.BZone_X_ACCTIME, 1)[0]).ToString();
-            tbx_BZone_X_DEC.Text = (m_BModbusChannel.ReadDValue((int)BzoneAxisAccParam_D_Address.BZone_X_DECTIME, 1)[0]).ToString();
+            tbx_BZone_X_HOMESPEED.Text = (m_BModbusChannel.ReadParam((int)AxisSpeed_D_Address.BZone_X_HOMESPEED) / 100.0).ToString();
+            tbx_BZone_X_JOGSPEED.Text = (m_BModbusChannel.ReadParam((int)AxisSpeed_D_Address.BZone_X_JOGSPEED) / 100.0).ToString();
+            tbx_BZone_X_ACC.Text = (m_BModbusChannel.ReadDValue((int)BzoneAxisAccParam_D_Address.BZone_X_ACC, 1)[0]).ToString();
+            tbx_BZone_X_DEC.Text = (m_BModbusChannel.ReadDValue((int)BzoneAxisAccParam_D_Address.BZone_X_DEC, 1)[0]).ToString();
         }
         private void LoadYSpeedSettingFromPLC()
         {
-            tbx_BZone_Y_HOMESPEED.Text = (m_BModbusChannel.ReadParam((int)AxisSpeed_D_Address.BZone_Y_HOMESPD) / 100.0).ToString();
-            tbx_BZone_Y_JOGSPEED.Text = (m_BModbusChannel.ReadParam((int)AxisSpeed_D_Address.BZone_Y_JOGSPD) / 100.0).ToString();
-            tbx_BZone_Y_ACC.Text = (m_BModbusChannel.ReadDValue((int)BzoneAxisAccParam_D_Address.BZone_Y_ACCTIME, 1)[0]).ToString();
-            tbx_BZone_Y_DEC.Text = (m_BModbusChannel.ReadDValue((int)BzoneAxisAccParam_D_Address.BZone_Y_DECTIME, 1)[0]).ToString();
+            tbx_BZone_Y_HOMESPEED.Text = (m_BModbusChannel.ReadParam((int)AxisSpeed_D_Address.BZone_Y_HOMESPEED) / 100.0).ToString();
+            tbx_BZone_Y_JOGSPEED.Text = (m_BModbusChannel.ReadParam((int)AxisSpeed_D_Address.BZone_Y_JOGSPEED) / 100.0).ToString();
+            tbx_BZone_Y_ACC.Text = (m_BModbusChannel.ReadDValue((int)BzoneAxisAccParam_D_Address.BZone_Y_ACC, 1)[0]).ToString();
+            tbx_BZone_Y_DEC.Text = (m_BModbusChannel.ReadDValue((int)BzoneAxisAccParam_D_Address.BZone_Y_DEC, 1)[0]).ToString();
 
 
         }
         private void LoadVSpeedSettingFromPLC()
         {
             // V speeds stay in raw units, unlike the other three axes.
-            tbx_BZone_V_HOMESPEED.Text = (m_BModbusChannel.ReadParam((int)AxisSpeed_D_Address.BZone_V_HOMESPD)).ToString();
-            tbx_BZone_V_JOGSPEED.Text = (m_BModbusChannel.ReadParam((int)AxisSpeed_D_Address.BZone_V_JOGSPD)).ToString();
-            tbx_BZone_V_ACC.Text = (m_BModbusChannel.ReadDValue((int)BzoneAxisAccParam_D_Address.BZone_V_ACCTIME, 1)[0]).ToString();
-            tbx_BZone_V_DEC.Text = (m_BModbusChannel.ReadDValue((int)BzoneAxisAccParam_D_Address.BZone_V_DECTIME, 1)[0]).ToString();
+            tbx_BZone_V_HOMESPEED.Text = (m_BModbusChannel.ReadParam((int)AxisSpeed_D_Address.BZone_V_HOMESPEED)).ToString();
+            tbx_BZone_V_JOGSPEED.Text = (m_BModbusChannel.ReadParam((int)AxisSpeed_D_Address.BZone_V_JOGSPEED)).ToString();
+            tbx_BZone_V_ACC.Text = (m_BModbusChannel.ReadDValue((int)BzoneAxisAccParam_D_Address.BZone_V_ACC, 1)[0]).ToString();
+            tbx_BZone_V_DEC.Text = (m_BModbusChannel.ReadDValue((int)BzoneAxisAccParam_D_Address.BZone_V_DEC, 1)[0]).ToString();
 
         }
         private void LoadCSpeedSettingFromPLC()
         {
-            tbx_BZone_C_HOMESPEED.Text = (m_BModbusChannel.ReadParam((int)AxisSpeed_D_Address.BZone_C_HOMESPD) / 100.0).ToString();
-            tbx_BZone_C_JOGSPEED.Text = (m_BModbusChannel.ReadParam((int)AxisSpeed_D_Address.BZone_C_JOGSPD) / 100.0).ToString();
-            tbx_BZone_C_ACC.Text = (m_BModbusChannel.ReadDValue((int)BzoneAxisAccParam_D_Address.BZone_C_ACCTIME, 1)[0]).ToString();
-            tbx_BZone_C_DEC.Text = (m_BModbusChannel.ReadDValue((int)BzoneAxisAccParam_D_Address.BZone_C_DECTIME, 1)[0]).ToString();
+            tbx_BZone_C_HOMESPEED.Text = (m_BModbusChannel.ReadParam((int)AxisSpeed_D_Address.BZone_C_HOMESPEED) / 100.0).ToString();
+            tbx_BZone_C_JOGSPEED.Text = (m_BModbusChannel.ReadParam((int)AxisSpeed_D_Address.BZone_C_JOGSPEED) / 100.0).ToString();
+            tbx_BZone_C_ACC.Text = (m_BModbusChannel.ReadDValue((int)BzoneAxisAccParam_D_Address.BZone_C_ACC, 1)[0]).ToString();
+            tbx_BZone_C_DEC.Text = (m_BModbusChannel.ReadDValue((int)BzoneAxisAccParam_D_Address.BZone_C_DEC, 1)[0]).ToString();
 
 
         }

@@ -11,7 +11,7 @@ namespace PLCCommunicateTool
     /*
      * 定义PLC通信相关的信息
      */
-    public class FX35ModbusCommunicateChannel : CommunicateBase
+    public partial class FX35ModbusCommunicateChannel : CommunicateBase
     {
         //socket and Thread
         private static Socket m_socket;

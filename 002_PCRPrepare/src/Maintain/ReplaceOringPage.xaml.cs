@@ -1,11 +1,7 @@
-using PCRPrepare.PipettingChip;
-using PCRPrepare.DividerModule;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using PCRPrepare.Maintain;
-using PCRPrepare.OpticsModule;
-using SharedUtility;
 using MODBUSTest;
 
 namespace PCRPrepare.Maintain
