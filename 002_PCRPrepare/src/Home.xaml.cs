@@ -185,7 +185,7 @@ namespace PCRPrepare
             ModbusManager.Connect((int)MODBUSTest.BasePage.ModelType.AZone, 192, 168, 5, 20);
 
             ////mac address login limit
-            SystemEnviroment.MacAddress = GetMacAddress("192.168.5.20");
+            SystemEnviroment.MacAddress = GetMacAddress(ConfigurationManager.AppSettings["PlcIp"] ?? "192.168.5.20");
             // The controller holds the machine ID string in D registers starting at 1510. The
             // connection opened just above must already be usable, because this read is made
             // synchronously inside the constructor.
@@ -1409,7 +1409,8 @@ namespace PCRPrepare
                 ScreenManager.ToAZoneReport(ofd.FileName);
             }
 
-            if (CSVTool.GetCell(BzoneReport.Title).IndexOf("IXTETOR B Zone Run Report") != -1)
+            // Only the part BZoneFinalReportPage also checks, so a B report it accepts gets through.
+            if (CSVTool.GetCell(BzoneReport.Title).IndexOf("B Zone Run Report") != -1)
             {
                 ScreenManager.ToBZoneFinalReport(ofd.FileName);
             }

@@ -72,6 +72,8 @@ namespace PCRPrepare
         private void btn_SetAuthoroty_Click(object sender, RoutedEventArgs e)
         {
             PasswordAuthority m = new PasswordAuthority();
+            // Accounts added there can log in as soon as it closes.
+            m.Closed += delegate { m_KeyList.Clear(); InitUser(); };
             m.Show();
         }
 

@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+// The tests drive the internal ModbusManager as Home does.
+[assembly: InternalsVisibleTo("PCRPrepare.Tests")]
