@@ -74,6 +74,8 @@ namespace ExportFile
         }
         public static string GetCell(List<string[]> originData,int []Cell)
         {
+            // A cell past the end of a short report reads as empty, so the export skips that well.
+            if (Cell[0] > originData.Count || Cell[1] > originData[Cell[0] - 1].Length) return "";
             return originData[Cell[0] - 1][Cell[1] - 1];
         }
 

@@ -80,11 +80,18 @@ namespace ExportFile
             // Both are cleared first so a failed load leaves no stale table or path.
             lblSelectReport.Content = "";
             dgvReport.ItemsSource = null;
+            dgvReport.Columns.Clear();
 
             try
             {
                 string szFileName = openFileDialog1.FileName;
                 List<string[]> originFile = CSVTool.GetSourceFileStringArray(szFileName);
+                // One column per field, bound by index, so the grid shows the cells and not the
+                // properties of string[].
+                int nColumns = 0;
+                foreach (string[] row in originFile) nColumns = Math.Max(nColumns, row.Length);
+                for (int j = 0; j < nColumns; j++)
+                    dgvReport.Columns.Add(new DataGridTextColumn { Header = (j + 1).ToString(), Binding = new System.Windows.Data.Binding("[" + j + "]") });
 
                        
 
@@ -137,7 +144,7 @@ namespace ExportFile
                 case "Biorad CFX96 import sample list":
                     {
 
-                        for (int i = this.BioradSampleNameGrid[0]; i < stencilFile.Count; i++)
+                        for (int i = this.BioradSampleNameGrid[0]; i <= stencilFile.Count; i++)
                         {
                             string szSampleName = CSVTool.GetCell(originFile, new int[] { this.EDASampleNameGrid[0] + nCount, this.EDASampleNameGrid[1] });                              
                             int[] szBufferIndex = new int[] { i, BioradSampleNameGrid[1] };
@@ -159,7 +166,7 @@ namespace ExportFile
                 case "Bio Molecular System Mic import sample list":
                     {
 
-                        for (int i = this.MicSampleNameGrid[0]; i < stencilFile.Count; i++)
+                        for (int i = this.MicSampleNameGrid[0]; i <= stencilFile.Count; i++)
                         {
                             string szSampleName = CSVTool.GetCell(originFile, new int[] { this.EDASampleNameGrid[0] + nCount, this.EDASampleNameGrid[1] });
                             string szType = CSVTool.GetCell(originFile, new int[] { this.EDATypeGrid[0] + nCount, this.EDATypeGrid[1] });
@@ -186,7 +193,7 @@ namespace ExportFile
                 case "Applied Biosystem QuantStudio import sample list":
                     {
 
-                        for (int i = this.QuantStudioSampleNameGrid[0]; i < stencilFile.Count; i++)
+                        for (int i = this.QuantStudioSampleNameGrid[0]; i <= stencilFile.Count; i++)
                         {
                             string szSampleName = CSVTool.GetCell(originFile, new int[] { this.EDASampleNameGrid[0] + nCount, this.EDASampleNameGrid[1] });
                             string szType = CSVTool.GetCell(originFile, new int[] { this.EDATypeGrid[0] + nCount, this.EDATypeGrid[1] });
@@ -222,7 +229,7 @@ namespace ExportFile
                 case "Roche LC96 import sample list":
                     {
 
-                        for (int i = this.RocheSampleNameGrid[0]; i < stencilFile.Count; i++)
+                        for (int i = this.RocheSampleNameGrid[0]; i <= stencilFile.Count; i++)
                         {
                             string szSampleName = CSVTool.GetCell(originFile, new int[] { this.EDASampleNameGrid[0] + nCount, this.EDASampleNameGrid[1] });
                             string szType = CSVTool.GetCell(originFile, new int[] { this.EDATypeGrid[0] + nCount, this.EDATypeGrid[1] });
