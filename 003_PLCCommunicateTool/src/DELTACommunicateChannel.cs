@@ -18,6 +18,7 @@ namespace PLCCommunicateTool
     private static int[] m_nCurrenMonitorDeviceValue;
     private static bool m_isConnected = false;
     private static bool m_isSendingData = false;
+    private static readonly object m_locker = new object();
     private static System.Net.Sockets.Socket m_socket;
     private static System.Threading.Thread m_KeepCommunicate;
     private enum FunctionCode
@@ -33,7 +34,6 @@ namespace PLCCommunicateTool
       FUNCTION_17 = 0x11,
     }
     public delegate void ConnectChangeDelegate(bool isConnect);
-    public static event ConnectChangeDelegate ConnectChangeCallback;
 
     public delegate void MonitorValueDelegate(int[] nMonitorDevice, int[] nValue);
     public static event MonitorValueDelegate MonitorValueCallback;
@@ -120,8 +120,7 @@ namespace PLCCommunicateTool
       //確認連線後才讀
       if (IsConnected)
       {
-        m_socket.Send(data);
-        m_socket.Receive(buffer);
+        lock (m_locker) { m_socket.Send(data); m_socket.Receive(buffer); }
 
         int nLength = 0;
         if (nAmount % 8 != 0)
@@ -191,8 +190,7 @@ namespace PLCCommunicateTool
       //確認連線後才讀
       if (IsConnected)
       {
-        m_socket.Send(data);
-        m_socket.Receive(buffer);
+        lock (m_locker) { m_socket.Send(data); m_socket.Receive(buffer); }
 
         int nLength = 0;
         if (nAmount % 8 != 0)
@@ -254,7 +252,7 @@ namespace PLCCommunicateTool
       byte[] MBAP_UNIT_ID = { 0x01 };
       byte[] FUNCTION_CODE = { (byte)FunctionCode.FUNCTION_03 };//功能代碼
 
-      byte[] statD = ConvetIntTo2Bytes(nStarD + 46001);//47001起始位置
+      byte[] statD = ConvetIntTo2Bytes(nStarD + nDBASE);
       byte[] m_statDN = ConvetIntTo2Bytes(nAmount);
 
       //將byte陣列合併
@@ -271,8 +269,7 @@ namespace PLCCommunicateTool
       //確認連線後才讀
       if (IsConnected)
       {
-        m_socket.Send(data);
-        m_socket.Receive(buffer);
+        lock (m_locker) { m_socket.Send(data); m_socket.Receive(buffer); }
 
         if (buffer.Length < data.Length)
         {
@@ -347,8 +344,7 @@ namespace PLCCommunicateTool
       //確認連線後才讀
       if (IsConnected)
       {
-        m_socket.Send(data);
-        m_socket.Receive(buffer);
+        lock (m_locker) { m_socket.Send(data); m_socket.Receive(buffer); }
 
         int nLength = 0;
         if (nAmount % 8 != 0)
@@ -436,8 +432,7 @@ namespace PLCCommunicateTool
       //確認連線後才讀
       if (IsConnected)
       {
-        m_socket.Send(data);
-        m_socket.Receive(buffer);
+        lock (m_locker) { m_socket.Send(data); m_socket.Receive(buffer); }
         m_isSendingData = false;
       }
       else
@@ -476,7 +471,7 @@ namespace PLCCommunicateTool
       byte[] MBAP_UNIT_ID = { 0x01 };
       byte[] FUNCTION_CODE = { (byte)FunctionCode.FUNCTION_06 };//功能代碼
 
-      byte[] statD = ConvetIntTo2Bytes(nDevice + 46001);//47001起始位置
+      byte[] statD = ConvetIntTo2Bytes(nDevice + nDBASE);
       byte[] m_statDN = ConvetIntTo2Bytes(nValue);
 
       //將byte陣列合併
@@ -493,8 +488,7 @@ namespace PLCCommunicateTool
       //確認連線後才讀
       if (IsConnected)
       {
-        m_socket.Send(data);
-        m_socket.Receive(buffer);
+        lock (m_locker) { m_socket.Send(data); m_socket.Receive(buffer); }
         m_isSendingData = false;
       }
       else
@@ -553,8 +547,7 @@ namespace PLCCommunicateTool
       //確認連線後才讀
       if (IsConnected)
       {
-        m_socket.Send(DataWithLength);
-        m_socket.Receive(buffer);
+        lock (m_locker) { m_socket.Send(DataWithLength); m_socket.Receive(buffer); }
         m_isSendingData = false;
       }
       else
@@ -608,7 +601,7 @@ namespace PLCCommunicateTool
         int nLow = tempDValue[2 * i + 1];
         int nHigh = tempDValue[2 * i];
         int nReturn = 0;
-        if (nLow == 1 || nHigh < 0)
+        if (nHigh < 0)
         {
           nReturn = nHigh + 65535 + 1;
         }
@@ -616,7 +609,7 @@ namespace PLCCommunicateTool
         {
           nReturn = nHigh;
         }
-        retunN[i] = nReturn;
+        retunN[i] = nReturn + nLow * 65536;
       }
       return retunN;
     }

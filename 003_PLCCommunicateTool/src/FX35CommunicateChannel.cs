@@ -23,6 +23,7 @@ namespace PLCCommunicateTool
     private static int[] m_nCurrenMonitorDeviceValue;
     private static bool m_isConnected = false;
     private static bool m_isSendingData = false;
+    private static readonly object m_locker = new object();
     private static System.Net.Sockets.Socket m_socket;
     private static System.Threading.Thread m_KeepCommunicate;
     private enum FunctionCode
@@ -243,12 +244,14 @@ namespace PLCCommunicateTool
       if (isOn)
       {
         int[] RawData = new int[1];
+        IO_read("M" + nMDevice.ToString(), RawData);
         RawData[0] |= 0x01;
         IO_write("M" + nMDevice.ToString(), RawData);
       }
       else
       {
         int[] RawData = new int[1];
+        IO_read("M" + nMDevice.ToString(), RawData);
         RawData[0] &= 0xFFFE;
 
         //**自己定義陣列物件並預先設值,傳入ref來讓function回寫**
@@ -349,7 +352,7 @@ namespace PLCCommunicateTool
         int nLow = tempDValue[2 * i + 1];
         int nHigh = tempDValue[2 * i];
         int nReturn = 0;
-        if (nLow == 1 || nHigh < 0)
+        if (nHigh < 0)
         {
           nReturn = nHigh + 65535 + 1;
         }
@@ -357,7 +360,7 @@ namespace PLCCommunicateTool
         {
           nReturn = nHigh;
         }
-        retunN[i] = nReturn;
+        retunN[i] = nReturn + nLow * 65536;
       }
       return retunN;
     }
@@ -371,7 +374,7 @@ namespace PLCCommunicateTool
       if (nData >= 65536)
       {
         nLow = nData >> 16;
-        nHigh = nData - 65535 - 1;
+        nHigh = nData & 0xFFFF;
       }
 
       dValue[0] = nHigh;
@@ -389,7 +392,7 @@ namespace PLCCommunicateTool
         if (nData[i] >= 65536)
         {
           nLow = nData[i] >> 16;
-          nHigh = nData[i] - 65535 - 1;
+          nHigh = nData[i] & 0xFFFF;
         }
         dValue[2 * i] = nHigh;
         dValue[2 * i + 1] = nLow;
@@ -410,12 +413,7 @@ namespace PLCCommunicateTool
     //-----------------------對應MCsoftParser---開始-----------------
     private void IO_write(string reg, int[] mRelay)//ipc
     {
-      while (m_isSendingData)
-      {
-        System.Threading.Thread.Sleep(100);
-      }
-      m_isSendingData = true;
-
+      lock (m_locker)
       try
       {
         func_WriteBlock_Register(reg, mRelay.Length, ref mRelay, 0);
@@ -424,21 +422,11 @@ namespace PLCCommunicateTool
       {
         GetDataFailed();
       }
-
-      m_isSendingData = false;
     }
 
     private void IO_read(string reg, int[] dRelay)
     {
-      int nNum = 0;
-      while (m_isSendingData && nNum < 5)
-      {
-        System.Threading.Thread.Sleep(100);
-        nNum++;
-      }
-
-      m_isSendingData = true;
-
+      lock (m_locker)
       try
       {
         func_ReadBlock_Register(reg, dRelay.Length, ref dRelay, 0);
@@ -449,8 +437,6 @@ namespace PLCCommunicateTool
       }
 
       m_nSuccessTimes++;
-
-      m_isSendingData = false;
     }
     //-----------------------對應MCsoftParser結束-----------------
     /// <summary>
