@@ -84,6 +84,8 @@ namespace PCRPrepare
             // The whole file is decrypted at once and split on CRLF with empty lines dropped; a
             // missing file makes the constructor throw.
             string[] fileLines = StringEncrypt.aesDecryptBase64(reader.ReadToEnd()).Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            // Closed here so PasswordAuthority can write the file while LogIn is open.
+            reader.Close();
 
             foreach (string tempLine in fileLines)
             {
