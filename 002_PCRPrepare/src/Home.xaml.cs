@@ -1409,8 +1409,7 @@ namespace PCRPrepare
                 ScreenManager.ToAZoneReport(ofd.FileName);
             }
 
-            // Only the part BZoneFinalReportPage also checks, so a B report it accepts gets through.
-            if (CSVTool.GetCell(BzoneReport.Title).IndexOf("B Zone Run Report") != -1)
+            if (CSVTool.GetCell(BzoneReport.Title).IndexOf("IXTETOR B Zone Run Report") != -1)
             {
                 ScreenManager.ToBZoneFinalReport(ofd.FileName);
             }
