@@ -563,13 +563,13 @@ namespace PCRPrepare
             if (kitPreMix == null)
                 return functionBases;
 
-            List<PreMixKitSetting> preMixIngredient = kitPreMix.GetPremixPrepareSetting(TubeUsage.PreMixIngredients);
+            List<PreMixKitSetting> preMixIngredient = kitPreMix.GetPreMixPrepareList(TubeUsage.PreMixIngredients);
 
             List<PreMixKitSetting> preMixWater = new List<PreMixKitSetting>();
 
             if (kitPreMix.isPremixIngredientNeedWater)
             {
-                preMixWater = kitPreMix.GetPremixPrepareSetting(TubeUsage.PreMixWater);
+                preMixWater = kitPreMix.GetPreMixPrepareList(TubeUsage.PreMixWater);
             }
 
             List<PreMixKitSetting> addPreMixWater = new List<PreMixKitSetting>();
@@ -584,7 +584,7 @@ namespace PCRPrepare
                 addPreMixWater.AddRange(preMixWater);
             }
 
-            List<PreMixKitSetting> PremixKitA = kitPreMix.GetPremixPrepareSetting(TubeUsage.PreMixA);
+            List<PreMixKitSetting> PremixKitA = kitPreMix.GetPreMixPrepareList(TubeUsage.PreMixA);
 
             for (int j=0;j<addPreMixWater.Count;j++)
             {
@@ -691,7 +691,7 @@ namespace PCRPrepare
             }
 
             List<PreMixKitSetting> waterSetting = new List<PreMixKitSetting>();
-            waterSetting.AddRange(KitPremix.GetPremixPrepareSetting(TubeUsage.Water));
+            waterSetting.AddRange(KitPremix.GetPreMixPrepareList(TubeUsage.Water));
             if (waterSetting.Count == 0)
             {
                 return new List<FunctionBase>();
@@ -1212,7 +1212,7 @@ namespace PCRPrepare
 
             functionBases.Add(new FunctionMoveY(m_YZeroPosition, m_YSpeed, FunctionBase.MoveMode.Mechanical));
 
-            List<PreMixKitSetting> preMixKitSettings = KitPremix.GetPremixPrepareSetting(tubeUsage);
+            List<PreMixKitSetting> preMixKitSettings = KitPremix.GetPreMixPrepareList(tubeUsage);
 
             // Positive, negative and standard draws all come from the first setting's tube; NTC
             // picks its source anew for each tube.
@@ -1714,7 +1714,7 @@ namespace PCRPrepare
 
             // Standard sources must sit at consecutive premix positions starting at the first
             // standard setting, one per standard output tube in scan order; tube n uses source n.
-            List<PreMixKitSetting> standarSampleSetting = KitPreMix.GetPremixPrepareSetting(TubeUsage.Standard);
+            List<PreMixKitSetting> standarSampleSetting = KitPreMix.GetPreMixPrepareList(TubeUsage.Standard);
             int nStartPosition = standarSampleSetting[0].ID - 1;
             int nTipIndex = 0;
             double nBottom = KitPreMix.GetCoord(nStartPosition, Tube.TubeCoord.BottomCoord); ;

@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace PCRPrepare
+{
+    /// <summary>
+    /// The kit library (every Kit\**\*.xml, premix agent kits under Kit\Agent Kit\&lt;brand&gt;\) and the deck:
+    /// Kits[0..3] tip positions, [4..8] preparation positions, [9] tip waste, [10] the ELER position.
+    /// Call after TubeManager.Init. Kits of a brand switched off in Authority\KitAuthority.prm stay out of
+    /// KitLibrary; KitAuthority lists every brand with its switch (the file's "KitMode:" lines are
+    /// SystemEnviroment.GetAuthorities' and are skipped here).
+    /// </summary>
+    public static class KitManager
+    {
+        const int DECK_POSITION_COUNT = 11;
+        const string KIT_AUTHORITY_FILE = "Authority\\KitAuthority.prm";
+
+        public static List<Kit> Kits = NewDeck();
+        public static IDictionary<string, Kit> KitLibrary = new Dictionary<string, Kit>();
+        public static List<KitAuthority> KitAuthority = new List<KitAuthority>();
+
+        static List<Kit> NewDeck()
+        {
+            return Enumerable.Range(0, DECK_POSITION_COUNT).Select(i => new Kit()).ToList();
+        }
+
+        public static void Init()
+        {
+            Kits = NewDeck();
+            List<KitAuthority> authorities = ReadKitAuthority();
+            Dictionary<string, Kit> library = new Dictionary<string, Kit>();
+            foreach (string file in Directory.GetFiles("Kit", "*.xml", SearchOption.AllDirectories).OrderBy(f => f))
+            {
+                Kit kit = Kit.Load(file);
+                KitAuthority authority = authorities.Find(a => a.KitBrand == kit.KitBrand);
+                if (authority == null)
+                {
+                    authority = new KitAuthority { KitBrand = kit.KitBrand, IsAuthorityEnable = true };
+                    authorities.Add(authority);
+                }
+                if (authority.IsAuthorityEnable)
+                    library[kit.KitName] = kit;
+            }
+            KitAuthority = authorities;
+            KitLibrary = library;
+        }
+
+        static List<KitAuthority> ReadKitAuthority()
+        {
+            List<KitAuthority> authorities = new List<KitAuthority>();
+            if (!File.Exists(KIT_AUTHORITY_FILE))
+                return authorities;
+            string text = StringEncrypt.aesDecryptBase64(File.ReadAllText(KIT_AUTHORITY_FILE, Encoding.GetEncoding("big5")));
+            foreach (string line in text.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] pair = line.Split('=');
+                if (pair.Length != 2 || line.StartsWith("KitMode:"))
+                    continue;
+                authorities.Add(new KitAuthority { KitBrand = pair[0], IsAuthorityEnable = pair[1] == "True" });
+            }
+            return authorities;
+        }
+
+        /// <summary>
+        /// A new copy of a library kit, to be placed on the deck; null for a name not in the library.
+        /// </summary>
+        public static Kit GetKitFromDataBase(string kitName)
+        {
+            Kit kit;
+            if (kitName == null || !KitLibrary.TryGetValue(kitName, out kit))
+                return null;
+            return Kit.Load(kit.KitFilePath);
+        }
+
+        /// <summary>The first kit of that usage on the deck, or null.</summary>
+        public static Kit GetTargetKit(KitUsage kitUsage)
+        {
+            return Kits.FirstOrDefault(k => k != null && k.KitUsage == kitUsage);
+        }
+
+        /// <summary>The kits of that usage on the deck in position order, or null when there is none.</summary>
+        public static List<Kit> GetTargetKits(KitUsage kitUsage)
+        {
+            List<Kit> kits = Kits.FindAll(k => k != null && k.KitUsage == kitUsage);
+            return kits.Count == 0 ? null : kits;
+        }
+
+        /// <summary>Deck positions without a tray.</summary>
+        public static List<Kit> GetEmptyKits()
+        {
+            return Kits.FindAll(k => k == null || k.UseTray == null);
+        }
+
+        /// <summary>Tips left on the deck.</summary>
+        public static int TotalTip
+        {
+            get { return Kits.Where(k => k != null && k.KitUsage == KitUsage.Tip).Sum(k => k.TipCount); }
+        }
+
+        /// <summary>Points of the output kits on the deck.</summary>
+        public static int TotalOutputPositionCount
+        {
+            get { return Kits.Where(k => k != null && k.KitUsage == KitUsage.Output).Sum(k => k.Tubes.Count); }
+        }
+
+        public static bool isTipKitSet()
+        {
+            return GetTargetKit(KitUsage.Tip) != null;
+        }
+
+        public static bool isPreMixSet()
+        {
+            return GetTargetKit(KitUsage.PreMix) != null;
+        }
+    }
+}
