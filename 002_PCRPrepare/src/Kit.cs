@@ -76,8 +76,10 @@ namespace PCRPrepare
                     {
                         XmlElement p = (XmlElement)premix[i];
                         setting.TubeUsage = (TubeUsage)Enum.Parse(typeof(TubeUsage), p.GetAttribute("Usage"));
-                        setting.Component = p.GetAttribute("Component");
-                        setting.PreMixKitVolume = p.GetAttribute("Volume");
+                        if (p.HasAttribute("Component"))
+                            setting.Component = p.GetAttribute("Component");
+                        if (p.HasAttribute("Volume"))
+                            setting.PreMixKitVolume = p.GetAttribute("Volume");
                         setting.IsActivate = p.GetAttribute("Active") == "True";
                         if (p.GetAttribute("Tube") != "")
                             tubeName = p.GetAttribute("Tube");

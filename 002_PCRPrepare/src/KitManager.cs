@@ -2,21 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
 
 namespace PCRPrepare
 {
     /// <summary>
     /// The kit library (every Kit\**\*.xml, premix agent kits under Kit\Agent Kit\&lt;brand&gt;\) and the deck:
     /// Kits[0..3] tip positions, [4..8] preparation positions, [9] tip waste, [10] the ELER position.
-    /// Call after TubeManager.Init. Kits of a brand switched off in Authority\KitAuthority.prm stay out of
-    /// KitLibrary; KitAuthority lists every brand with its switch (the file's "KitMode:" lines are
-    /// SystemEnviroment.GetAuthorities' and are skipped here).
+    /// Call after TubeManager.Init. KitAuthority holds the brand switches of Authority\KitAuthority.prm, which
+    /// SystemEnviroment.GetAuthorities fills before (Home); Init adds the brands it finds without a line, switched
+    /// on, and leaves the kits of a brand switched off out of KitLibrary.
     /// </summary>
     public static class KitManager
     {
         const int DECK_POSITION_COUNT = 11;
-        const string KIT_AUTHORITY_FILE = "Authority\\KitAuthority.prm";
 
         public static List<Kit> Kits = NewDeck();
         public static IDictionary<string, Kit> KitLibrary = new Dictionary<string, Kit>();
@@ -30,38 +28,20 @@ namespace PCRPrepare
         public static void Init()
         {
             Kits = NewDeck();
-            List<KitAuthority> authorities = ReadKitAuthority();
             Dictionary<string, Kit> library = new Dictionary<string, Kit>();
             foreach (string file in Directory.GetFiles("Kit", "*.xml", SearchOption.AllDirectories).OrderBy(f => f))
             {
                 Kit kit = Kit.Load(file);
-                KitAuthority authority = authorities.Find(a => a.KitBrand == kit.KitBrand);
+                KitAuthority authority = KitAuthority.Find(a => a.KitBrand == kit.KitBrand);
                 if (authority == null)
                 {
                     authority = new KitAuthority { KitBrand = kit.KitBrand, IsAuthorityEnable = true };
-                    authorities.Add(authority);
+                    KitAuthority.Add(authority);
                 }
                 if (authority.IsAuthorityEnable)
                     library[kit.KitName] = kit;
             }
-            KitAuthority = authorities;
             KitLibrary = library;
-        }
-
-        static List<KitAuthority> ReadKitAuthority()
-        {
-            List<KitAuthority> authorities = new List<KitAuthority>();
-            if (!File.Exists(KIT_AUTHORITY_FILE))
-                return authorities;
-            string text = StringEncrypt.aesDecryptBase64(File.ReadAllText(KIT_AUTHORITY_FILE, Encoding.GetEncoding("big5")));
-            foreach (string line in text.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
-            {
-                string[] pair = line.Split('=');
-                if (pair.Length != 2 || line.StartsWith("KitMode:"))
-                    continue;
-                authorities.Add(new KitAuthority { KitBrand = pair[0], IsAuthorityEnable = pair[1] == "True" });
-            }
-            return authorities;
         }
 
         /// <summary>
