@@ -16,11 +16,13 @@ namespace PCRPrepare
             m_BModbusChannel = ModbusManager.modbusChannels[0];
         }
 
-        public static Image PremixASetting{ get; set; }
-        public static Image PremixBSetting{ get; set; }
-        public static Image PremixCSetting{ get; set; }
-        public static Image PremixDSetting{ get; set; }
-        public static Image MeasureSetting{ get; set; }
+        // The pictures are held as objects, so the report's cells can be written where WPF does not load.
+        static object[] s_SettingImages = new object[5];
+        public static Image PremixASetting { get { return (Image)s_SettingImages[0]; } set { s_SettingImages[0] = value; } }
+        public static Image PremixBSetting { get { return (Image)s_SettingImages[1]; } set { s_SettingImages[1] = value; } }
+        public static Image PremixCSetting { get { return (Image)s_SettingImages[2]; } set { s_SettingImages[2] = value; } }
+        public static Image PremixDSetting { get { return (Image)s_SettingImages[3]; } set { s_SettingImages[3] = value; } }
+        public static Image MeasureSetting { get { return (Image)s_SettingImages[4]; } set { s_SettingImages[4] = value; } }
         #region 工作站人員資訊
         public static string UserName { get; set; }
         #endregion

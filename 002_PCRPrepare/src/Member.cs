@@ -10,7 +10,7 @@ namespace PCRPrepare
     public class Member : INotifyPropertyChanged
     {
         string m_Number;
-        Brush m_BackColor;
+        object m_BackColor;   // held as an object so the model loads where WPF does not
         /// <summary>
         /// Derived value that each barcode setter overwrites, so a direct assignment lasts only
         /// until the next barcode change.
@@ -34,7 +34,7 @@ namespace PCRPrepare
         //Sample情報の背景色
         public Brush BackColor
         {
-            get { return m_BackColor; }
+            get { return (Brush)m_BackColor; }
             set
             {
                 m_BackColor = value;

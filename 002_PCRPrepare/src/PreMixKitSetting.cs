@@ -92,9 +92,11 @@ namespace PCRPrepare
         }
 
         /// <summary>
-        /// Plain auto-property, so the screen is not told when it changes.
+        /// Plain property, so the screen is not told when it changes. Held as an object so the model loads
+        /// where WPF does not.
         /// </summary>
-        public Brush BackColor { get; set; }
+        public Brush BackColor { get { return (Brush)m_BackColor; } set { m_BackColor = value; } }
+        object m_BackColor;
 
         public double EstimateVol
         {

@@ -21,7 +21,8 @@ namespace PCRPrepare
         /// <summary>
         /// 显示样本背景颜色
         /// </summary>
-        public Brush BackColor { get; set; }
+        public Brush BackColor { get { return (Brush)m_BackColor; } set { m_BackColor = value; } }
+        object m_BackColor;
 
         /// <summary>
         /// 条码名
@@ -65,7 +66,8 @@ namespace PCRPrepare
         /// <summary>
         /// An image rather than a bool, so the view can show a finished mark.
         /// </summary>
-        public System.Windows.Media.ImageSource SetFinished { get; set; }
+        public System.Windows.Media.ImageSource SetFinished { get { return (ImageSource)m_SetFinished; } set { m_SetFinished = value; } }
+        object m_SetFinished;   // the WPF-typed values are held as objects so the model loads where WPF does not
 
         /// <summary>
         /// 子标本的编号
@@ -85,7 +87,8 @@ namespace PCRPrepare
         /// <summary>
         /// 显示样本背景颜色
         /// </summary>
-        public Brush BackColor { get; set; }
+        public Brush BackColor { get { return (Brush)m_BackColor; } set { m_BackColor = value; } }
+        object m_BackColor;
 
         /// <summary>
         /// 条码名

@@ -1,0 +1,64 @@
+// Kits, tubes and trays loaded from the shipped files (B zone start, HomePage's three Inits) and looked up by
+// name and usage as the B zone page places them.
+using System.Collections.Generic;
+using MODBUSTest;
+using Xunit;
+
+namespace PCRPrepare.Tests
+{
+    public class KitTests
+    {
+        internal static void LoadShippedKits()
+        {
+            ModbusManager.Init();
+            KitManager.KitAuthority.Clear();
+            TubeManager.Init();
+            KitManager.Init();
+            TrayManager.Init();
+        }
+
+        [Fact]
+        public void ShippedKitsLoadAndArePlacedByUsage()
+        {
+            LoadShippedKits();
+
+            foreach (string name in new[] { "24 PreMix Prepare Rack", "24 PreMix Auto Rack", "Dilute Prepare Rack", "Generic PCR Kit", "96 Tip Rack", "96 PCR Plate" })
+                Assert.True(KitManager.KitLibrary.ContainsKey(name), name);
+            Assert.Contains(KitManager.KitAuthority, a => a.KitBrand == "Generic" && a.IsAuthorityEnable);
+
+            Kit premix = KitManager.GetKitFromDataBase("24 PreMix Prepare Rack");
+            Assert.Equal(KitUsage.PreMix, premix.KitUsage);
+            Assert.Equal(24, premix.Tubes.Count);
+            Assert.Equal(2, premix.GetPreMixPrepareList(TubeUsage.Water).Count);
+            Assert.Equal(50 + 38, premix.GetCoord(0, Tube.TubeCoord.BottomCoord));
+            premix.SetTargetTube(TubeUsage.Positive, "PCR Tube 0.2ml");
+            Assert.Equal("PCR Tube 0.2ml", premix.GetTargetTube(TubeUsage.Positive)[0].Name);
+
+            Kit tips = KitManager.GetKitFromDataBase("96 Tip Rack");
+            KitManager.Kits[0] = tips;
+            KitManager.Kits[6] = premix;
+            Assert.True(KitManager.isTipKitSet() && KitManager.isPreMixSet());
+            Assert.Equal(96, KitManager.TotalTip);
+            Assert.Same(premix, KitManager.GetTargetKit(KitUsage.PreMix));
+            Assert.Null(KitManager.GetTargetKits(KitUsage.Output));
+            Assert.Equal(9, KitManager.GetEmptyKits().Count);
+            Assert.Equal(96, KitManager.GetKitFromDataBase("96 Tip Rack").TipCount);
+            Assert.Equal(11, TrayManager.TrayCenterPosition.Count);
+        }
+
+        [Fact]
+        public void BrandSwitchedOffLeavesItsKitsOutOfTheLibrary()
+        {
+            ModbusManager.Init();
+            TubeManager.Init();
+            KitManager.KitAuthority.Clear();
+            KitManager.KitAuthority.Add(new KitAuthority { KitBrand = "Generic", IsAuthorityEnable = false });
+            KitManager.Init();
+
+            Assert.False(KitManager.KitLibrary.ContainsKey("Generic PCR Kit"));
+            Assert.Null(KitManager.GetKitFromDataBase("Generic PCR Kit"));
+            Assert.True(KitManager.KitLibrary.ContainsKey("24 PreMix Auto Rack"));
+            KitManager.KitAuthority.Clear();
+        }
+    }
+}
