@@ -93,6 +93,7 @@ namespace PCRPrepare
             m_PageType = bzonePageType;
 
             InitializeComponent();
+            ConnectLayoutEvents();
 
             InitSampleColor();
 
@@ -104,8 +105,6 @@ namespace PCRPrepare
             GetTrayDataFromDicAndSetDefaultTrayToTreeView(ScreenManager.BPageType.Normal);
             InitReactionSetting();
             InitCanvas();
-
-            tabGroupBZoneSettings.SelectionChanged += TabGroupBZoneSettings_SelectionChanged;
 
             //初始值通知用
             m_AModbusChannel = ModbusManager.modbusChannels[0];
