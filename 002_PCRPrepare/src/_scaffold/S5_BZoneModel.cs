@@ -47,7 +47,7 @@ namespace PCRPrepare
         public static bool isTipKitSet() { throw new NotImplementedException(); } public static bool isPreMixSet() { throw new NotImplementedException(); }
         public static void Init() { }
     }
-    public static class TubeManager { public static Tube GetTubeFromDataBase(string n) { throw new NotImplementedException(); } public static void Init() { } }
+    public static class TubeManager { public static Tube GetTubeFromDataBase(string n) { throw new NotImplementedException(); } public static void Init() { } public static IDictionary<string, Tube> Tubes = new Dictionary<string, Tube>(); }
     public static class TrayManager
     {
         public static List<double[]> TrayCenterPosition = new List<double[]>();
