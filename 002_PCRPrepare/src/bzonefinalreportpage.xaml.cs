@@ -24,7 +24,7 @@ namespace PCRPrepare
             CSVTool.OpenFile(szFileName);
             // IndexOf returns -1 only when the marker text is missing from the title cell. Any
             // title that contains it anywhere is accepted.
-            if(CSVTool.GetCell(BzoneReport.Title).IndexOf("EDA B Zone Run Report")==-1)
+            if(CSVTool.GetCell(BzoneReport.Title).IndexOf("IXTETOR B Zone Run Report")==-1)
             {
                 // The message is shown from the constructor, before the page is displayed. The
                 // page is still created and later loads with an empty canvas.
