@@ -756,14 +756,14 @@ namespace PCRPrepare
         private void dgv_SerialSample_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
         {
             // Only display column 2 holds the barcode. Only rows with SubNumber 0 store it, at
-            // SampleNumber - 1, since SampleNumber counts from 1.
+            // SampleNumber, which counts from 0 (InitDiluteTable).
             if (e.Column.DisplayIndex != 2) return;
             TextBox t = e.EditingElement as TextBox;
             int nSubNumber = ((SerialDiluteSubData)(dgv_SerialSample.SelectedItems[0])).SubNumber;
             int nSampleNumber = ((SerialDiluteSubData)(dgv_SerialSample.SelectedItems[0])).SampleNumber;
             if (nSubNumber == 0)
             {
-                BzoneReport.SampleDiluteData[nSampleNumber - 1].SampleBarcodeName = t.Text;
+                BzoneReport.SampleDiluteData[nSampleNumber].SampleBarcodeName = t.Text;
             }
         }
     }

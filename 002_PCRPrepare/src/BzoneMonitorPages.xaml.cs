@@ -114,9 +114,8 @@ namespace PCRPrepare
             // Without a connection nothing below runs, so the buttons keep their previous
             // visibility and TotalCommand is not reloaded.
             if (BZoneModbusChannel.IsConnected == false) { return; }
-            // This test uses the ProcessMonitor flags, not the BZoneProcessMonitor ones, and needs
-            // both to be set.
-            if (ProcessMonitor.isRunFinished == true && ProcessMonitor.isAborting == true)
+            // Return is shown only when the B run is both finished and aborting.
+            if (BZoneProcessMonitor.isRunFinished == true && BZoneProcessMonitor.isAborting == true)
             {
                 btn_ReturnToConfirm.Visibility = Visibility.Visible;
             }

@@ -385,6 +385,8 @@ namespace PCRPrepare
                 //add to index
                 sampleIndex2 += 1;
             }
+            // The canvas is sized to its lowest row so the scroll viewer can reach every row.
+            Canvas_FinalReport.Height = UITool.GetBottomOfCanvasElement(Canvas_FinalReport) + 50;
         }
     }
 }
