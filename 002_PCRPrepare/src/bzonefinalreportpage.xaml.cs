@@ -24,7 +24,7 @@ namespace PCRPrepare
             CSVTool.OpenFile(szFileName);
             // IndexOf returns -1 only when the marker text is missing from the title cell. Any
             // title that contains it anywhere is accepted.
-            if(CSVTool.GetCell(BzoneReport.Title).IndexOf("EDA B Zone Run Report")==-1)
+            if(CSVTool.GetCell(BzoneReport.Title).IndexOf("IXTETOR B Zone Run Report")==-1)
             {
                 // The message is shown from the constructor, before the page is displayed. The
                 // page is still created and later loads with an empty canvas.
@@ -385,6 +385,8 @@ namespace PCRPrepare
                 //add to index
                 sampleIndex2 += 1;
             }
+            // The canvas is sized to its lowest row so the scroll viewer can reach every row.
+            Canvas_FinalReport.Height = UITool.GetBottomOfCanvasElement(Canvas_FinalReport) + 50;
         }
     }
 }
