@@ -2,6 +2,7 @@ using static PCRPrepare.FunctionBase;
 using MODBUSTest;
 using static MODBUSTest.DeviceChannel;
 using PLCCommunicateTool;
+using static PLCCommunicateTool.FX35ModbusCommunicateChannel;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -1310,7 +1311,7 @@ namespace PCRPrepare
                 // the bit is set.
                 m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_X_GOTO_VALUE, XGotoValue);
                 m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_X_GOTO_VELOCITY, XVeloityValue);
-                m_BModbusChannel.WriteMValue((int)AxisGoto_M_Address.BZone_X_GOTO, true);
+                m_BModbusChannel.WriteMValue((int)M_Address.BZone_X_ABS_GOTO, true);
             }
             catch
             {
@@ -1339,7 +1340,7 @@ namespace PCRPrepare
                 int XVeloityValue = (int)(double.Parse(tbx_BZone_X_JOGSPEED.Text) * 100);
                 m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_X_GOTO_VALUE, XGotoValue);
                 m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_X_GOTO_VELOCITY, XVeloityValue);
-                m_BModbusChannel.WriteMValue((int)AxisGoto_M_Address.BZone_X_REF_GOTO, true);
+                m_BModbusChannel.WriteMValue((int)M_Address.BZone_X_REL_GOTO, true);
             }
             catch
             {
@@ -1355,7 +1356,7 @@ namespace PCRPrepare
                 int YVeloityValue = (int)(double.Parse(tbx_BZone_Y_JOGSPEED.Text) * 100);
                 m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_Y_GOTO_VALUE, YGotoValue);
                 m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_Y_GOTO_VELOCITY, YVeloityValue);
-                m_BModbusChannel.WriteMValue((int)AxisGoto_M_Address.BZone_Y_GOTO, true);
+                m_BModbusChannel.WriteMValue((int)M_Address.BZone_Y_ABS_GOTO, true);
             }
             catch
             {
@@ -1379,7 +1380,7 @@ namespace PCRPrepare
                 int YVeloityValue = (int)(double.Parse(tbx_BZone_Y_JOGSPEED.Text) * 100);
                 m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_Y_GOTO_VALUE, YGotoValue);
                 m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_Y_GOTO_VELOCITY, YVeloityValue);
-                m_BModbusChannel.WriteMValue((int)AxisGoto_M_Address.BZone_Y_REF_GOTO, true);
+                m_BModbusChannel.WriteMValue((int)M_Address.BZone_Y_REL_GOTO, true);
             }
             catch
             {
@@ -1402,7 +1403,7 @@ namespace PCRPrepare
                 int VVeloityValue = int.Parse(tbx_BZone_V_JOGSPEED.Text);
                 m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_V_GOTO_VALUE, VGotoValue);
                 m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_V_GOTO_VELOCITY, VVeloityValue);
-                m_BModbusChannel.WriteMValue((int)AxisGoto_M_Address.BZone_V_GOTO, true);
+                m_BModbusChannel.WriteMValue((int)M_Address.BZone_V_ABS_GOTO, true);
             }
             catch
             {
@@ -1425,7 +1426,7 @@ namespace PCRPrepare
                 int VVeloityValue = int.Parse(tbx_BZone_V_JOGSPEED.Text);
                 m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_V_GOTO_VALUE, VGotoValue);
                 m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_V_GOTO_VELOCITY, VVeloityValue);
-                m_BModbusChannel.WriteMValue((int)AxisGoto_M_Address.BZone_V_REF_GOTO, true);
+                m_BModbusChannel.WriteMValue((int)M_Address.BZone_V_REL_GOTO, true);
             }
             catch
             {
@@ -1447,7 +1448,7 @@ namespace PCRPrepare
                 int CVeloityValue = (int)(double.Parse(tbx_BZone_C_JOGSPEED.Text) * 100);
                 m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_C_GOTO_VALUE, CGotoValue);
                 m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_C_GOTO_VELOCITY, CVeloityValue);
-                m_BModbusChannel.WriteMValue((int)AxisGoto_M_Address.BZone_C_GOTO, true);
+                m_BModbusChannel.WriteMValue((int)M_Address.BZone_C_ABS_GOTO, true);
             }
             catch
             {
@@ -1470,7 +1471,7 @@ namespace PCRPrepare
                 int CVeloityValue = (int)(double.Parse(tbx_BZone_C_JOGSPEED.Text) * 100);
                 m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_C_GOTO_VALUE, CGotoValue);
                 m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_C_GOTO_VELOCITY, CVeloityValue);
-                m_BModbusChannel.WriteMValue((int)AxisGoto_M_Address.BZone_C_REF_GOTO, true);
+                m_BModbusChannel.WriteMValue((int)M_Address.BZone_C_REL_GOTO, true);
             }
             catch
             {
@@ -2401,7 +2402,7 @@ namespace PCRPrepare
                 int VeloityValue = int.Parse(this.tbx_BZone_V_JOGSPEED.Text);
                 m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_V_GOTO_VALUE, PositionValue);
                 m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_V_GOTO_VELOCITY, VeloityValue);
-                m_BModbusChannel.WriteMValue((int)AxisGoto_M_Address.BZone_V_GOTO, true);
+                m_BModbusChannel.WriteMValue((int)M_Address.BZone_V_ABS_GOTO, true);
             }
             catch
             {
@@ -2417,7 +2418,7 @@ namespace PCRPrepare
                 int VeloityValue = int.Parse(this.tbx_BZone_V_JOGSPEED.Text);
                 m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_V_GOTO_VALUE, PositionValue);
                 m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_V_GOTO_VELOCITY, VeloityValue);
-                m_BModbusChannel.WriteMValue((int)AxisGoto_M_Address.BZone_V_GOTO, true);
+                m_BModbusChannel.WriteMValue((int)M_Address.BZone_V_ABS_GOTO, true);
             }
             catch
             {
@@ -2433,7 +2434,7 @@ namespace PCRPrepare
                 int VeloityValue = int.Parse(this.tbx_BZone_V_JOGSPEED.Text);
                 m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_V_GOTO_VALUE, PositionValue);
                 m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_V_GOTO_VELOCITY, VeloityValue);
-                m_BModbusChannel.WriteMValue((int)AxisGoto_M_Address.BZone_V_GOTO, true);
+                m_BModbusChannel.WriteMValue((int)M_Address.BZone_V_ABS_GOTO, true);
             }
             catch
             {
@@ -2449,7 +2450,7 @@ namespace PCRPrepare
 
         private void btnSetTempCoe_Click(object sender, RoutedEventArgs e)
         {
-
+            WriteTempCoeToPLC();
         }
 
         private void btnSetProgramVersion_Click(object sender, RoutedEventArgs e)
@@ -2562,7 +2563,7 @@ namespace PCRPrepare
 
         private void btnUVTotalTimeReset_Click(object sender, RoutedEventArgs e)
         {
-
+            btnUVTimeReset_Click(sender, e);
         }
     }
     #endregion

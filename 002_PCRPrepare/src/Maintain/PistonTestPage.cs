@@ -567,7 +567,7 @@ namespace PCRPrepare.Maintain
 
         private void btnW23Pause_Click(object sender, RoutedEventArgs e)
         {
-
+            btnRunPause_Click(sender, e);
         }
 
         /// <summary>
