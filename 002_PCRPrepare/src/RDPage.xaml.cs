@@ -1987,11 +1987,11 @@ namespace PCRPrepare
             EncryptDic("Product_Recipe", ".rsp");
             EncryptDic("Manual_Recipe", ".rsp");
             EncryptDic("Abort", ".rsp");
-            EncryptDic("C-code Command\\\\Group API", ".rsp");
-            EncryptDic("C-code Command\\\\Sub API", ".rsp");
-            EncryptDic("C-code Command\\\\volume API", ".rsp");
-            EncryptDic("C-code Command\\\\Wash API", ".rsp");
-            EncryptDic("Product_Recipe\\\\Parameter File", ".prm");
+            EncryptDic("C-code Command\\Group API", ".rsp");
+            EncryptDic("C-code Command\\Sub API", ".rsp");
+            EncryptDic("C-code Command\\volume API", ".rsp");
+            EncryptDic("C-code Command\\Wash API", ".rsp");
+            EncryptDic("Product_Recipe\\Parameter File", ".prm");
 
 
         }

@@ -1,0 +1,74 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using MODBUSTest;
+using PCRPrepare;
+using Xunit;
+
+public class RDFileTests
+{
+    // RDPage's Encrypt button: every *.txt in a folder (named as btnEncrypt_Click names the C-code Command
+    // folders) is read as Big5, encrypted and written beside it as .rsp; the program then loads the .rsp
+    // as a script.
+    [Fact]
+    public void RecipeEncryptedAsRDPageWritesItLoadsAsScript()
+    {
+        string dicPath = "RDEncrypt\\Group API";
+        Directory.CreateDirectory(Path.Combine("RDEncrypt", "Group API"));
+        File.WriteAllText(Path.Combine("RDEncrypt", "Group API", "Step.txt"), "'測試\r\nDelay(5)\r\n", Encoding.GetEncoding("big5"));
+
+        foreach (FileInfo file in new DirectoryInfo(dicPath).GetFiles("*.txt"))
+        {
+            string plain;
+            using (StreamReader reader = new StreamReader(file.FullName, Encoding.GetEncoding("big5")))
+                plain = reader.ReadToEnd();
+            using (StreamWriter wr = new StreamWriter(Path.Combine(dicPath, Path.GetFileNameWithoutExtension(file.Name) + ".rsp")))
+                wr.Write(StringEncrypt.aesEncryptBase64(plain));
+        }
+
+        List<int[]> block = FunctionProcessor.ConvertListFunciotnBaseToIntArray(FunctionProcessor.GetBaseFunctionFromFile(@"RDEncrypt\Group API\Step.rsp"));
+        Directory.Delete("RDEncrypt", true);
+        Assert.Equal(new[] { (int)BasicFunction.Comment, (int)BasicFunction.Delay }, block.Select(c => c[0]));
+        Assert.Equal(5, block[1][1]);
+    }
+
+    // BZoneRDPage's two Save buttons write "height volume" CRLF rows, encrypted; BZoneFunctionProcessor
+    // loads both tables back.
+    [Fact]
+    public void BLiquidCalibrationTablesSavedByTheRDPageLoadBack()
+    {
+        string folder = "Product_Recipe\\Parameter File\\";
+        string[] files = { folder + "VolumeCalB_Multi.prm", folder + "VolumeCalB_Single.prm" };
+        string[] shipped = files.Select(f => File.Exists(f) ? File.ReadAllText(f) : null).ToArray();
+        Directory.CreateDirectory(Path.Combine("Product_Recipe", "Parameter File"));
+        try
+        {
+            List<VolumeCalibration> multi = new List<VolumeCalibration> { new VolumeCalibration { Height = 10, Volume = 0 }, new VolumeCalibration { Height = 12.5, Volume = 200 } };
+            List<VolumeCalibration> single = new List<VolumeCalibration> { new VolumeCalibration { Height = 3, Volume = 20 } };
+            foreach (var pair in new[] { (files[0], multi), (files[1], single) })
+            {
+                string strRawData = "";
+                foreach (VolumeCalibration tmpVC in pair.Item2)
+                    strRawData += tmpVC.Height.ToString() + " " + tmpVC.Volume.ToString() + "\r\n";
+                using (StreamWriter sw = new StreamWriter(pair.Item1))
+                    sw.Write(StringEncrypt.aesEncryptBase64(strRawData));
+            }
+            if (ModbusManager.modbusChannels == null)
+                ModbusManager.Init();
+
+            BZoneFunctionProcessor.InitVolumeCalculator();
+
+            Assert.Equal(new[] { 10, 0, 12.5, 200 }, BZoneFunctionProcessor.MuiltiVolumeCalibrationTable.SelectMany(v => new[] { v.Height, v.Volume }));
+            Assert.Equal(new[] { 3.0, 20 }, BZoneFunctionProcessor.SingleVolumeCalibrationTable.SelectMany(v => new[] { v.Height, v.Volume }));
+        }
+        finally
+        {
+            for (int i = 0; i < files.Length; i++)
+            {
+                if (shipped[i] == null) File.Delete(files[i]);
+                else File.WriteAllText(files[i], shipped[i]);
+            }
+        }
+    }
+}
