@@ -8,6 +8,28 @@ using Xunit;
 
 public class RDFileTests
 {
+    // RDPage's Load Default for X and Y: "name offset" lines (a bare name means no offset, offset 0 marks
+    // the reference box); the handler looks up every position box, named after the enum member, in them.
+    [Theory]
+    [InlineData("MechnicalSetting\\AZoneXAxis.txt", typeof(FunctionBase.XPosition))]
+    [InlineData("MechnicalSetting\\AZoneYAxis.txt", typeof(FunctionBase.YPosition))]
+    public void LoadDefaultFileHasAReferenceAndEveryPositionBox(string file, System.Type positions)
+    {
+        Dictionary<string, string> dicPositionDefaultOffset = new Dictionary<string, string>();
+        string szSpot = "";
+        using (StreamReader reader = new StreamReader(file))
+            while (!reader.EndOfStream)
+            {
+                string[] szSplit = reader.ReadLine().Split(' ');
+                if (szSplit.Length == 1) { dicPositionDefaultOffset.Add(szSplit[0], ""); continue; }
+                if (int.Parse(szSplit[szSplit.Length - 1]) == 0) szSpot = szSplit[0];
+                dicPositionDefaultOffset.Add(szSplit[0], szSplit[szSplit.Length - 1]);
+            }
+
+        Assert.Contains(szSpot, System.Enum.GetNames(positions));
+        Assert.All(System.Enum.GetNames(positions), name => Assert.True(dicPositionDefaultOffset.ContainsKey(name), name));
+    }
+
     // RDPage's Encrypt button: every *.txt in a folder (named as btnEncrypt_Click names the C-code Command
     // folders) is read as Big5, encrypted and written beside it as .rsp; the program then loads the .rsp
     // as a script.
