@@ -3,13 +3,22 @@ using System.IO;
 using System.Linq;
 using MODBUSTest;
 using PCRPrepare;
+using PCRPrepare.Tests;
+using PlcStub;
 using Xunit;
 
-public class MaintainScriptTests
+public class MaintainScriptTests : System.IDisposable
 {
+    public MaintainScriptTests()
+    {
+        ModbusManager.Init();
+        PlcStubHost.Connect(ModbusManager.modbusChannels[0]);
+    }
+
+    public void Dispose() => ModbusManager.modbusChannels[0].Close();
+
     // Each maintenance page adds one of these scripts (paths as the pages spell them) to its command block,
-    // converts it and sends it to the PLC. Without a PLC connection the position tables read as zeros,
-    // which is enough to build the block.
+    // converts it and sends it to the PLC, which keeps it in R0 onward.
     [Theory]
     [InlineData(@"Maintainance\CleanNeedle\CleanNeedle1.rsp")]
     [InlineData(@"Maintainance\CleanNeedle\CleanNeedle2.rsp")]
@@ -31,10 +40,9 @@ public class MaintainScriptTests
     [InlineData(@"Maintainance\PistonTest\W3-3.rsp")]
     [InlineData(@"Maintainance\PistonTest\W4-1.rsp")]
     [InlineData(@"Maintainance\PistonTest\W4-2.rsp")]
-    public void ShippedScriptBuildsOneMoveCommandPerMovLine(string script)
+    public void ShippedScriptIsSentToThePlcWithOneMoveCommandPerMovLine(string script)
     {
-        if (ModbusManager.modbusChannels == null)
-            ModbusManager.Init();
+        ProcessMonitor.Init();
         FunctionProcessor.InitAZoneRecipeDefinition();
 
         List<FunctionBase> functions = new List<FunctionBase> { new FunctionDevider("Divider_Right") };
@@ -44,5 +52,9 @@ public class MaintainScriptTests
         string text = StringEncrypt.aesDecryptBase64(File.ReadAllText(script));
         Assert.Equal(text.Split('\n').Count(l => l.StartsWith("Mov(")), block.Count(c => c[0] == (int)BasicFunction.Move));
         Assert.All(block, c => Assert.Equal(FunctionProcessor.EACH_CMD_LENGTH, c.Length));
+
+        Assert.True(ProcessMonitor.SendCmdCodeToPLC(block));
+        int[] sent = block.SelectMany(c => c).ToArray();
+        Assert.Equal(sent, sent.Select((v, i) => (int)PlcStubHost.Memory.HR[PlcMemory.RBase + i]));
     }
 }
