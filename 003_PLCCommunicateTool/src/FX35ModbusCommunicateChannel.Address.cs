@@ -39,8 +39,8 @@ namespace PLCCommunicateTool
             BZone_V_GOTO_VELOCITY = 2652,
             BZone_C_GOTO_VALUE = 2750,
             BZone_C_GOTO_VELOCITY = 2752,
-            BZone_TempCoeA_D = 7908,                    // D_Address.Heater_TEMP_CoeA (RDPage reads the same D7908)
-            BZone_TempCoeB_D = 7910,                    // D_Address.Heater_TEMP_CoeB
+            BZone_TempCoeA_D = 7912,                    // D_Address.Cooler_TEMP_CoeA (ProcessMonitor scales the cooler reading by the B-zone coefficients)
+            BZone_TempCoeB_D = 7914,                    // D_Address.Cooler_TEMP_CoeB
             BZone_PrepareDrawPosition_1_D = 4050,       // unused address
             BZone_SpitAllPosition_1_D = 4052,           // unused address
             BZone_Mix2xVolume_D = 0x115c,               // D_Address.MixVolume2x
