@@ -72,6 +72,8 @@ namespace PCRPrepare
         private void btn_SetAuthoroty_Click(object sender, RoutedEventArgs e)
         {
             PasswordAuthority m = new PasswordAuthority();
+            // Accounts added there can log in as soon as it closes.
+            m.Closed += delegate { m_KeyList.Clear(); InitUser(); };
             m.Show();
         }
 
@@ -82,6 +84,8 @@ namespace PCRPrepare
             // The whole file is decrypted at once and split on CRLF with empty lines dropped; a
             // missing file makes the constructor throw.
             string[] fileLines = StringEncrypt.aesDecryptBase64(reader.ReadToEnd()).Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            // Closed here so PasswordAuthority can write the file while LogIn is open.
+            reader.Close();
 
             foreach (string tempLine in fileLines)
             {
