@@ -4,20 +4,21 @@ using System.IO;
 namespace PCRPrepare
 {
     /// <summary>
-    /// The tube types: every Tube\*.xml file, by its Name attribute.
+    /// The tube types: every Tube\*.xml file, by its Name attribute (Tubes; GetTubeFromDataBase hands out copies).
     /// </summary>
     public static class TubeManager
     {
-        static Dictionary<string, Tube> m_Tubes = new Dictionary<string, Tube>();
+        public static IDictionary<string, Tube> Tubes = new Dictionary<string, Tube>();
 
         public static void Init()
         {
-            m_Tubes = new Dictionary<string, Tube>();
+            Dictionary<string, Tube> tubes = new Dictionary<string, Tube>();
             foreach (string file in Directory.GetFiles("Tube", "*.xml"))
             {
                 Tube tube = Tube.Load(file);
-                m_Tubes[tube.Name] = tube;
+                tubes[tube.Name] = tube;
             }
+            Tubes = tubes;
         }
 
         /// <summary>
@@ -26,7 +27,7 @@ namespace PCRPrepare
         public static Tube GetTubeFromDataBase(string tubeTypeName)
         {
             Tube tube;
-            if (tubeTypeName == null || !m_Tubes.TryGetValue(tubeTypeName, out tube))
+            if (tubeTypeName == null || !Tubes.TryGetValue(tubeTypeName, out tube))
                 return null;
             return tube.Clone();
         }
