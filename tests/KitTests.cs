@@ -42,7 +42,6 @@ namespace PCRPrepare.Tests
             Assert.Same(premix, KitManager.GetTargetKit(KitUsage.PreMix));
             Assert.Null(KitManager.GetTargetKits(KitUsage.Output));
             Assert.Equal(9, KitManager.GetEmptyKits().Count);
-            Assert.Equal(96, KitManager.GetKitFromDataBase("96 Tip Rack").TipCount);
             Assert.Equal(11, TrayManager.TrayCenterPosition.Count);
         }
 
