@@ -2,65 +2,22 @@
 // Batch read (0401) and batch write (1401) in word units on D, R, M, X and Y; M, X and Y words pack 16 bits, lowest first.
 // A request it cannot serve gets a non-zero end code (C059 unknown command/device, C061 data length wrong).
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 
 namespace PlcStub
 {
-    public class McServer
+    public class McServer : PlcServer
     {
-        public readonly PlcMemory Memory;
-        private readonly int m_Port;
-        private TcpListener m_listener;
-        private readonly List<TcpClient> m_clients = new List<TcpClient>();
-
-        public McServer(PlcMemory memory, int port = 8000)
+        public McServer(PlcMemory memory, int port = 8000) : base(memory, port)
         {
-            Memory = memory;
-            m_Port = port;
         }
 
-        public void Start()
-        {
-            m_listener = new TcpListener(IPAddress.Loopback, m_Port);
-            m_listener.Start();
-            new Thread(Accept) { IsBackground = true }.Start();
-        }
-
-        public void Stop()
-        {
-            m_listener.Stop();
-            lock (m_clients)
-                foreach (TcpClient c in m_clients)
-                    c.Close();
-        }
-
-        private void Accept()
+        protected override void Serve(NetworkStream stream)
         {
             try
             {
-                while (true)
-                {
-                    TcpClient client = m_listener.AcceptTcpClient();
-                    client.NoDelay = true;
-                    lock (m_clients)
-                        m_clients.Add(client);
-                    new Thread(() => Serve(client)) { IsBackground = true }.Start();
-                }
-            }
-            catch (SocketException) { }
-            catch (ObjectDisposedException) { }
-        }
-
-        private void Serve(TcpClient client)
-        {
-            try
-            {
-                NetworkStream stream = client.GetStream();
                 while (true)
                 {
                     string header = ReadText(stream, 18);
@@ -81,28 +38,13 @@ namespace PlcStub
                     stream.Write(frame, 0, frame.Length);
                 }
             }
-            catch (IOException) { }
-            catch (ObjectDisposedException) { }
             catch (FormatException) { }
-            finally
-            {
-                client.Close();
-                lock (m_clients)
-                    m_clients.Remove(client);
-            }
         }
 
         private static string ReadText(Stream stream, int count)
         {
-            byte[] buffer = new byte[count];
-            for (int got = 0; got < count;)
-            {
-                int n = stream.Read(buffer, got, count - got);
-                if (n <= 0)
-                    return null;
-                got += n;
-            }
-            return Encoding.ASCII.GetString(buffer);
+            byte[] buffer = ReadExactly(stream, count);
+            return buffer == null ? null : Encoding.ASCII.GetString(buffer);
         }
 
         /// <summary>body = timer(4) cmd(4) sub(4) device(1) '*' number(6, decimal) count(4, hex) [data, 4 hex per word]</summary>

@@ -2,111 +2,45 @@
 // Function codes 1, 2, 3, 4, 5, 6, 15 and 16; any other gets exception 01, an address past the end exception 02.
 // With Delta set, FC2 reads the coil table (the Delta channel writes M by FC5 and reads it by FC2).
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
-using System.Threading;
 
 namespace PlcStub
 {
-    public class ModbusServer
+    public class ModbusServer : PlcServer
     {
-        public readonly PlcMemory Memory;
         public bool Delta;
-        private readonly int m_Port;
-        private TcpListener m_listener;
-        private readonly List<TcpClient> m_clients = new List<TcpClient>();
 
-        public ModbusServer(PlcMemory memory, int port = 502)
+        public ModbusServer(PlcMemory memory, int port = 502) : base(memory, port)
         {
-            Memory = memory;
-            m_Port = port;
         }
 
-        public void Start()
+        protected override void Serve(NetworkStream stream)
         {
-            m_listener = new TcpListener(IPAddress.Loopback, m_Port);
-            m_listener.Start();
-            new Thread(Accept) { IsBackground = true }.Start();
-        }
-
-        public void Stop()
-        {
-            m_listener.Stop();
-            lock (m_clients)
-                foreach (TcpClient c in m_clients)
-                    c.Close();
-        }
-
-        private void Accept()
-        {
-            try
+            while (true)
             {
-                while (true)
+                byte[] header = ReadExactly(stream, 7);
+                int len = header == null ? 0 : header[4] << 8 | header[5];
+                byte[] pdu = len < 2 ? null : ReadExactly(stream, len - 1);
+                if (pdu == null)
+                    break;
+                byte[] reply;
+                try
                 {
-                    TcpClient client = m_listener.AcceptTcpClient();
-                    client.NoDelay = true;
-                    lock (m_clients)
-                        m_clients.Add(client);
-                    new Thread(() => Serve(client)) { IsBackground = true }.Start();
+                    reply = Handle(pdu);
                 }
-            }
-            catch (SocketException) { }
-            catch (ObjectDisposedException) { }
-        }
-
-        private void Serve(TcpClient client)
-        {
-            try
-            {
-                NetworkStream stream = client.GetStream();
-                while (true)
+                catch (IndexOutOfRangeException)
                 {
-                    byte[] header = ReadExactly(stream, 7);
-                    int len = header == null ? 0 : header[4] << 8 | header[5];
-                    byte[] pdu = len < 2 ? null : ReadExactly(stream, len - 1);
-                    if (pdu == null)
-                        break;
-                    byte[] reply;
-                    try
-                    {
-                        reply = Handle(pdu);
-                    }
-                    catch (IndexOutOfRangeException)
-                    {
-                        reply = new byte[] { (byte)(pdu[0] | 0x80), 2 };
-                    }
-                    byte[] frame = new byte[7 + reply.Length];
-                    Array.Copy(header, frame, 4);
-                    frame[4] = (byte)((reply.Length + 1) >> 8);
-                    frame[5] = (byte)(reply.Length + 1);
-                    frame[6] = header[6];
-                    reply.CopyTo(frame, 7);
-                    stream.Write(frame, 0, frame.Length);
+                    reply = new byte[] { (byte)(pdu[0] | 0x80), 2 };
                 }
+                byte[] frame = new byte[7 + reply.Length];
+                Array.Copy(header, frame, 4);
+                frame[4] = (byte)((reply.Length + 1) >> 8);
+                frame[5] = (byte)(reply.Length + 1);
+                frame[6] = header[6];
+                reply.CopyTo(frame, 7);
+                stream.Write(frame, 0, frame.Length);
             }
-            catch (IOException) { }
-            catch (ObjectDisposedException) { }
-            finally
-            {
-                client.Close();
-                lock (m_clients)
-                    m_clients.Remove(client);
-            }
-        }
-
-        private static byte[] ReadExactly(Stream stream, int count)
-        {
-            byte[] buffer = new byte[count];
-            for (int got = 0; got < count;)
-            {
-                int n = stream.Read(buffer, got, count - got);
-                if (n <= 0)
-                    return null;
-                got += n;
-            }
-            return buffer;
         }
 
         private byte[] Handle(byte[] p)
