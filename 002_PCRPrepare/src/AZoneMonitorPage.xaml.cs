@@ -46,6 +46,8 @@ namespace PCRPrepare
             ProcessMonitor.Finished += new ProcessMonitor.FinishedHandle(ProcessMonitor_Finished);
             ProcessMonitor.AbortingFinished += new ProcessMonitor.AbortingFinishedHandle(ProcessMonitor_AbortingFinished);
             ProcessMonitor.TempChanged += new ProcessMonitor.TempChangedHandle(ProcessMonitor_TempChanged);
+            // Home's M0..M199 poll ("MonitorStatus") drives the Finished / To B Zone buttons.
+            AZoneModbusChannel.ThreadingCMDResponseCallback += cmd => { if (cmd.Message == "MonitorStatus") AZoneMonitorPage_StatusValueCallback(cmd.nStartAddress, (bool[])cmd.result); };
 
             this.Loaded += new RoutedEventHandler(AZoneMonitorPage_Loaded);
         }

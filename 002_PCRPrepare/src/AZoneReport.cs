@@ -732,6 +732,31 @@ namespace PCRPrepare
     }
 
     /// <summary>
+    /// The run registers the report reads back: the addresses ParamSelectResultPage.btn_Start_Click
+    /// writes, under their DeviceChannel names.
+    /// </summary>
+    public enum D_REGISTER
+    {
+        PROGRAM_NAME_L = (int)MODBUSTest.DeviceChannel.D_Address.CURRENT_RECIPE,
+        SAMPLE_VOLUME = (int)MODBUSTest.DeviceChannel.D_Address.SAMPLE_VOLUME,
+        ELUTION_VOLUME = (int)MODBUSTest.DeviceChannel.D_Address.ELUTION,
+        STEP_SELECTED = (int)MODBUSTest.DeviceChannel.D_Address.CONTROL_MODE,
+        DNASE_SELECTED = (int)MODBUSTest.DeviceChannel.D_Address.DNASE,
+        INTERNAL_CONTROL_SELECTED = (int)MODBUSTest.DeviceChannel.D_Address.INTERNAL_CONTROL,
+        ELUTION_BUFFER_TYPE_SELECTED = (int)MODBUSTest.DeviceChannel.D_Address.BUFFER,
+        OPTICS_SELECTED = (int)MODBUSTest.DeviceChannel.D_Address.OPTICS,
+        SAMPLE_SELECTED = (int)MODBUSTest.DeviceChannel.D_Address.TOTAL_SAMPLE_NUMBER,
+        // No DeviceChannel name and no writer in this program: the free word D2812 of the run
+        // parameter block, set by the controller; 0 gives the x50 factor.
+        SAMPLE_TYPE = 2812,
+    }
+
+    public enum M_REGISTER
+    {
+        ALLOW_COOL = (int)MODBUSTest.DeviceChannel.M_Address.COOLER,
+    }
+
+    /// <summary>
     /// Every measured value is held as formatted text. ID is 1-based.
     /// </summary>
     public class SampleData

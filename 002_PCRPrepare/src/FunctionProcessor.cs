@@ -309,6 +309,7 @@ namespace PCRPrepare
                         case Sub_API.WASH_4_API:
                         case Sub_API.WASH_5_API:
                         case Sub_API.WASH_6_API:
+                        case Sub_API.WASH_7_API:
                         case Sub_API.WASH_8_API:
                         case Sub_API.WASH_9_API:
                             szFileFolder = @"C-code Command\Wash API\" + sub_API.ToString() + ".rsp";

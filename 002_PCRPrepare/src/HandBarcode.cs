@@ -57,7 +57,8 @@ namespace PCRPrepare
             UpdateBarcodeArea();
             this.Loaded += new RoutedEventHandler(HandBarcode_Loaded);
 
-            BarcodeTest.BarcodeFunction.Connect("192.168.5.99");
+            // The listen address comes from the appSettings key BarcodeListenIp.
+            BarcodeTest.BarcodeFunction.Connect(System.Configuration.ConfigurationManager.AppSettings["BarcodeListenIp"] ?? "192.168.5.99");
             // These events are static, so every constructed HandBarcode stays subscribed and
             // reacts to reads even while it is not shown. Only the disconnect handler checks
             // IsLoaded.
@@ -1058,8 +1059,14 @@ namespace PCRPrepare
             m_nBarcodeIbitCount = 0;
         }
 
+        /// <summary>
+        /// Tube nIndex (0 to 47) has its own 10-word slot (20 ASCII characters) from
+        /// DeviceChannel.D_Address.BARCODE_DATA: D5400 + 10 * nIndex, so the 48 slots end at D5879,
+        /// below OPTICS_COEFFICIENT (D5900).
+        /// </summary>
         private void SaveBarcodeToPLC(int nIndex, string szData)
         {
+            MODBUSTest.ModbusManager.modbusChannels[0].WriteStringToD((int)MODBUSTest.DeviceChannel.D_Address.BARCODE_DATA + nIndex * 10, 10, szData);
         }
     }
 }

@@ -626,6 +626,11 @@ namespace PCRPrepare
                 ScreenManager.ToBZone(ScreenManager.BPageType.Constant_Dilute);
         }
 
+        private void btn_ToAZonePreRunReport_Click(object sender, RoutedEventArgs e)
+        {
+            ScreenManager.ToAZonePreRunReport();
+        }
+
         private void btn_AZonePreRunReport_Click(object sender, RoutedEventArgs e)
         {
             // 直接在AZonePreRun裡面畫Report

@@ -828,6 +828,8 @@ namespace PCRPrepare
 
                         if (SubDisplayChanged != null)
                             SubDisplayChanged(szDisplay);
+                        if (BasicFunctionChanged != null)
+                            BasicFunctionChanged(temp.ToString());
                         break;
 
                     }
