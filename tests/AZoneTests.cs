@@ -129,6 +129,8 @@ namespace PCRPrepare.Tests
                 ProcessMonitor.Init();
                 AzoneReport.Init();
                 SystemEnviroment.UserName = "operator";
+                SampleSourceData.InitSampleData(1);
+                SampleSourceData.Members[0].SampleBarcode = "S001";
                 ProcessMonitor.TotalSampleNumber = 1;
                 // What ParamSelectResultPage.btn_Start_Click writes: D4 program name, D2800-2809, D2810 optics,
                 // D2815 mode (DNase), D2811 IC, M412 cooler.
@@ -139,10 +141,7 @@ namespace PCRPrepare.Tests
                 ch.WriteDValue(2811, 0);
                 ch.WriteMValue(412, true);
 
-                // Its last step, GetBarcodeData, reads SampleSourceData's Member, which holds a WPF brush and does
-                // not load under Mono; the register reads before it have run. The barcode rows are set as it would.
-                try { AzoneReport.GeneratePreRunReport(); } catch (TypeLoadException) { }
-                AzoneReport.SampleDatas = new List<SampleData> { new SampleData { SampleBarcode = "S001", ElutionBarcode = "", BloodBarcode = "" } };
+                AzoneReport.GeneratePreRunReport();
                 Directory.CreateDirectory("ReportBackup");
                 AzoneReport.SavePreRunCSVFile(Directory.GetCurrentDirectory() + @"\ReportBackup\AZonePreRunReport.csv");
                 AzoneReport.GenerateFinalReport();
