@@ -27,6 +27,13 @@ namespace PCRPrepare.Tests
             return ModbusManager.modbusChannels[0];
         }
 
+        /// <summary>Close leaves IsConnected set, and later tests would read the PLC as if connected.</summary>
+        private static void Disconnect(FX35ModbusCommunicateChannel ch)
+        {
+            ch.Close();
+            ch.IsConnected = false;
+        }
+
         /// <summary>What AZonePage's constructor reads: the volume table and the axis tables (X_TIP_2 = 1234, V speeds VSLOW = 7, Mspeed_1 = 9).</summary>
         private static void InitRecipeTables()
         {
@@ -67,7 +74,7 @@ namespace PCRPrepare.Tests
             }
             finally
             {
-                ch.Close();
+                Disconnect(ch);
             }
         }
 
@@ -111,7 +118,7 @@ namespace PCRPrepare.Tests
             }
             finally
             {
-                ch.Close();
+                Disconnect(ch);
                 ProcessMonitor.CurrentLineChanged -= onLine;
                 ProcessMonitor.Finished -= onFinished;
                 ProcessMonitor.AbortingFinished -= onAbort;
@@ -162,7 +169,7 @@ namespace PCRPrepare.Tests
             }
             finally
             {
-                ch.Close();
+                Disconnect(ch);
             }
         }
     }
