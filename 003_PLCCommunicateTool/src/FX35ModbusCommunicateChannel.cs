@@ -31,10 +31,11 @@ namespace PLCCommunicateTool
         }
 
         //读写公用
-        object locker = new object();
+        static object locker = new object();
 
         public override void Close()
         {
+            this.IsConnected = false;
             m_KeepCommunicate.Abort();
             m_KeepCommunicate = null;
         }
