@@ -18,20 +18,10 @@ namespace PCRPrepare.Tests
         private static FX35ModbusCommunicateChannel ConnectPlc()
         {
             PlcStubHost.EnsureStarted();
-            // Close aborts the poll thread without waiting; the socket is static, so a still-ending thread of the
-            // last channel would share the new connection.
-            Thread.Sleep(300);
             ModbusManager.Init();
             ModbusManager.Connect(0, 127, 0, 0, 1);
             Assert.True(ModbusManager.modbusChannels[0].IsConnected);
             return ModbusManager.modbusChannels[0];
-        }
-
-        /// <summary>Close leaves IsConnected set, and later tests would read the PLC as if connected.</summary>
-        private static void Disconnect(FX35ModbusCommunicateChannel ch)
-        {
-            ch.Close();
-            ch.IsConnected = false;
         }
 
         /// <summary>What AZonePage's constructor reads: the volume table and the axis tables (X_TIP_2 = 1234, V speeds VSLOW = 7, Mspeed_1 = 9).</summary>
@@ -74,7 +64,7 @@ namespace PCRPrepare.Tests
             }
             finally
             {
-                Disconnect(ch);
+                PlcStubHost.Close(ch);
             }
         }
 
@@ -118,7 +108,7 @@ namespace PCRPrepare.Tests
             }
             finally
             {
-                Disconnect(ch);
+                PlcStubHost.Close(ch);
                 ProcessMonitor.CurrentLineChanged -= onLine;
                 ProcessMonitor.Finished -= onFinished;
                 ProcessMonitor.AbortingFinished -= onAbort;
@@ -169,7 +159,7 @@ namespace PCRPrepare.Tests
             }
             finally
             {
-                Disconnect(ch);
+                PlcStubHost.Close(ch);
             }
         }
     }

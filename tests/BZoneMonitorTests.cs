@@ -57,7 +57,7 @@ namespace PCRPrepare.Tests
             {
                 BZoneProcessMonitor.isRunFinished = false;
                 if (ch.IsConnected)
-                    ch.Close();
+                    PlcStubHost.Close(ch);
                 mem.HR[5001] = 0;
                 mem.HR[5096] = 0;
                 mem.HR[70] = 0;

@@ -41,7 +41,7 @@ namespace PCRPrepare.Tests
             finally
             {
                 if (ch.IsConnected)
-                    ch.Close();
+                    PlcStubHost.Close(ch);
                 mem.HR[474] = 0;
                 mem.HR[475] = 0;
                 mem.Coil[PlcMemory.MBase + 142] = false;

@@ -15,7 +15,7 @@ public class MaintainScriptTests : System.IDisposable
         PlcStubHost.Connect(ModbusManager.modbusChannels[0]);
     }
 
-    public void Dispose() => ModbusManager.modbusChannels[0].Close();
+    public void Dispose() => PlcStubHost.Close(ModbusManager.modbusChannels[0]);
 
     // Each maintenance page adds one of these scripts (paths as the pages spell them) to its command block,
     // converts it and sends it to the PLC, which keeps it in R0 onward.

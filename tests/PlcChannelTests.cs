@@ -46,7 +46,7 @@ namespace PCRPrepare.Tests
             public void Close()
             {
                 if (!m_closed)
-                    Ch.Close();
+                    PlcStubHost.Close(Ch);
                 m_closed = true;
             }
 

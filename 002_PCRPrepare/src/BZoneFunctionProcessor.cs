@@ -2405,6 +2405,7 @@ namespace PCRPrepare
 
             List<VolumeCalibration> listV = new List<VolumeCalibration>();
             string[] sortArray = StringEncrypt.aesDecryptBase64(sr.ReadToEnd()).Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            sr.Close();
             foreach (string strSortAry in sortArray)
             {
                 VolumeCalibration volumeCalibration = new VolumeCalibration();
@@ -2446,6 +2447,7 @@ namespace PCRPrepare
 
             List<VolumeCalibration> listV = new List<VolumeCalibration>();
             string[] sortArray = StringEncrypt.aesDecryptBase64(sr.ReadToEnd()).Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            sr.Close();
             foreach (string strSortAry in sortArray)
             {
                 VolumeCalibration volumeCalibration = new VolumeCalibration();

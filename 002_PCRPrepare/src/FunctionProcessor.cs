@@ -32,6 +32,7 @@ namespace PCRPrepare
             List<double[]> doubleArray = new List<double[]>();
             // Rows are separated by "\r\n" only, and blank rows are dropped.
             string[] szInputArray = StringEncrypt.aesDecryptBase64(sr.ReadToEnd()).Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            sr.Close();
             foreach (var item in szInputArray)
             {
                 // Splits on single spaces and skips empty tokens, so repeated spaces are allowed.
@@ -178,6 +179,7 @@ namespace PCRPrepare
             // Recipe files are read as UTF-8, while the parameter and command files use big5.
             System.IO.StreamReader sr = new System.IO.StreamReader(szFileName, System.Text.Encoding.UTF8);
             string szInput = StringEncrypt.aesDecryptBase64(sr.ReadToEnd());
+            sr.Close();
             recipeParam.CodeNumber = ReadParamNameFromTxt(szInput);
             recipeParam.SampleVolume = ReadSampleVolumeFromTxt(szInput);
             recipeParam.isDNase = ReadDNaseFromTxt(szInput);

@@ -55,6 +55,17 @@ namespace PCRPrepare.Tests
             return channel;
         }
 
+        /// <summary>
+        /// Closes the channel and waits for its poll thread to end: the channel classes keep the poll thread in a
+        /// static field, and a thread still ending when the next test connects aborts that connection's thread.
+        /// </summary>
+        public static void Close(CommunicateBase channel)
+        {
+            Thread poll = (Thread)channel.GetType().GetField("m_KeepCommunicate", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            channel.Close();
+            poll?.Join(3000);
+        }
+
         /// <summary>Polls the condition every 20 ms; false if it is still not met after timeoutMs.</summary>
         public static bool WaitUntil(Func<bool> condition, int timeoutMs = 5000)
         {
