@@ -41,7 +41,9 @@ namespace PCRPrepare.Tests
             Assert.Equal(96, KitManager.TotalTip);
             Assert.Same(premix, KitManager.GetTargetKit(KitUsage.PreMix));
             Assert.Null(KitManager.GetTargetKits(KitUsage.Output));
-            Assert.Equal(9, KitManager.GetEmptyKits().Count);
+            // Position 10 holds the ELER rack, on which the ELER page puts its samples.
+            Assert.Equal("48 ELER Rack", KitManager.Kits[10].KitName);
+            Assert.Equal(8, KitManager.GetEmptyKits().Count);
             Assert.Equal(11, TrayManager.TrayCenterPosition.Count);
         }
 

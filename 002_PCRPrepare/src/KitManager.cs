@@ -42,6 +42,11 @@ namespace PCRPrepare
                     library[kit.KitName] = kit;
             }
             KitLibrary = library;
+            // Position 10 holds the ELER rack for good: BZonePage only gives it its tray and centre, and never
+            // clears it, and puts the ELER samples on it as on a sample rack.
+            Kit eler = library.Values.FirstOrDefault(k => k.UseTray != null && k.UseTray.Name.IndexOf("ELER") != -1);
+            if (eler != null)
+                Kits[10] = GetKitFromDataBase(eler.KitName);
         }
 
         /// <summary>

@@ -51,7 +51,7 @@ namespace PLCCommunicateTool
 
         public override void Connect(int nIP1, int nIP2, int nIP3, int nIP4)
         {
-            m_socket = new Socket(SocketType.Stream, ProtocolType.Tcp);
+            lock (locker) m_socket = new Socket(SocketType.Stream, ProtocolType.Tcp); // not while a poll thread is between Send and Receive
 
             byte b1 = (byte)nIP1;
             byte b2 = (byte)nIP2;
