@@ -16,18 +16,13 @@ namespace PCRPrepare
     /// </summary>
     public static class BZoneProcessMonitor
     {
-        public delegate void CurrentLineChangedHandle(int nCurrentLine, int nTotalLine);
-        public static event CurrentLineChangedHandle CurrentLineChanged;
-        public delegate void SubDisplayChangedHandle(string szDisplay);
-        public static event SubDisplayChangedHandle SubDisplayChanged;
-        public delegate void ResTimeChangedHandle(TimeSpan szResTime);
-        public static event ResTimeChangedHandle ResTimeChanged;
-        public delegate void FinishedHandle(TimeSpan RealSpendTime);
-        public static event FinishedHandle Finished;
-        public delegate void AbortingFinishedHandle();
-        public static event AbortingFinishedHandle AbortingFinished;
-        public delegate void MaintainTestFinishedHandle();
-        public static event MaintainTestFinishedHandle MaintainTestFinished;
+        // The events ProcessMonitor also has keep its delegate types; they are passed on for a B zone run only.
+        public static event ProcessMonitor.CurrentLineChangedHandle CurrentLineChanged;
+        public static event ProcessMonitor.SubDisplayChangedHandle SubDisplayChanged;
+        public static event ProcessMonitor.ResTimeChangedHandle ResTimeChanged;
+        public static event ProcessMonitor.FinishedHandle Finished;
+        public static event ProcessMonitor.AbortingFinishedHandle AbortingFinished;
+        public static event ProcessMonitor.MaintainTestFinishedHandle MaintainTestFinished;
         public delegate void ProcessStatusChangedHandle(int nStatus, int nSubStatus);
         public static event ProcessStatusChangedHandle ProcessStatusChanged;
         public delegate void RequireUserCheckHandle();
