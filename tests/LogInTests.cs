@@ -20,6 +20,9 @@ namespace PCRPrepare.Tests
                 // A name LogIn already has would make its constructor throw: refused, file unchanged.
                 Assert.False(Authority.AddAccount(path, "alice", "other"));
                 Assert.False(Authority.AddAccount(path, "Demo", "other"));
+                // Names Home exempts from the machine-ID check: refused too.
+                Assert.False(Authority.AddAccount(path, "service01", "other"));
+                Assert.False(Authority.AddAccount(path, "service02", "other"));
 
                 string text = StringEncrypt.aesDecryptBase64(File.ReadAllText(path, Encoding.GetEncoding("big5")));
                 Assert.Equal("alice pw1\r\nbob pw2\r\n", text);

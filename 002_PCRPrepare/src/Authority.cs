@@ -13,16 +13,17 @@ namespace PCRPrepare
         public string Password { get; set; }
 
         /// <summary>
-        /// The accounts LogIn.InitUser adds after the file's; a file account with one of these
-        /// names would make LogIn throw.
+        /// The accounts LogIn.InitUser adds after the file's (a file account with one of these
+        /// names would make LogIn throw), and the names Home exempts from its machine-ID check
+        /// (D1510), which an account anyone can add must not take.
         /// </summary>
-        private static readonly string[] BuiltInNames = { "vender", "ZALVOLOR", "MT168", "Demo" };
+        private static readonly string[] BuiltInNames = { "vender", "ZALVOLOR", "MT168", "Demo", "service01", "service02" };
 
         /// <summary>
         /// Appends "name password" to the account file PasswordAuthority keeps
         /// (Authority\Authority.prm): the whole text, lines ended by CRLF, AES-encrypted to Base64,
         /// as LogIn.InitUser reads it. Refuses (false) an empty name or password, one holding a
-        /// space (InitUser splits on spaces), and a name LogIn already has.
+        /// space (InitUser splits on spaces), a name LogIn already has, and a name Home exempts.
         /// </summary>
         public static bool AddAccount(string szPath, string szName, string szPassword)
         {
