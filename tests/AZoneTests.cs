@@ -15,10 +15,12 @@ namespace PCRPrepare.Tests
 {
     public class AZoneTests
     {
-        private static FX35ModbusCommunicateChannel ConnectPlc()
+        /// <summary>The poll entries go in before Connect, as Home's constructor adds them.</summary>
+        private static FX35ModbusCommunicateChannel ConnectPlc(params ReadCMD[] polls)
         {
             PlcStubHost.EnsureStarted();
             ModbusManager.Init();
+            ModbusManager.modbusChannels[0].ThreadingCMDList.AddRange(polls);
             ModbusManager.Connect(0, 127, 0, 0, 1);
             Assert.True(ModbusManager.modbusChannels[0].IsConnected);
             return ModbusManager.modbusChannels[0];
@@ -74,7 +76,9 @@ namespace PCRPrepare.Tests
         public void ProcessMonitorSendsTheBlockAndFollowsTheRun(bool isAbort)
         {
             PlcMemory mem = PlcStubHost.Memory;
-            FX35ModbusCommunicateChannel ch = ConnectPlc();
+            mem.Coil[PlcMemory.MBase + 6] = false; // polled from Connect on: no finished run left by another test (BZoneMonitorTests)
+            // Home's polling of the run.
+            FX35ModbusCommunicateChannel ch = ConnectPlc(new ReadCMD(CMDType.DValue, 9, 1, "MonitorCurrentLine"), new ReadCMD(CMDType.MValue, 0, 200, "MonitorStatus"));
             ProcessMonitor.Init();
             int lastLine = -1;
             bool finished = false, abortFinished = false;
@@ -95,9 +99,6 @@ namespace PCRPrepare.Tests
                 ProcessMonitor.isAborting = isAbort;
                 Assert.True(ProcessMonitor.SendCmdCodeToPLC(block));
                 ch.WriteDValue(7, block.Count);
-                // Home's polling of the run.
-                ch.ThreadingCMDList.Add(new ReadCMD(CMDType.DValue, 9, 1, "MonitorCurrentLine"));
-                ch.ThreadingCMDList.Add(new ReadCMD(CMDType.MValue, 0, 200, "MonitorStatus"));
                 ProcessMonitor.CycleStart();
 
                 Assert.Equal(block[1], Enumerable.Range(PlcMemory.RBase + 10, 10).Select(a => (int)mem.HR[a]));

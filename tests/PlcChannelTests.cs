@@ -23,7 +23,8 @@ namespace PCRPrepare.Tests
             public readonly int O;
             private bool m_closed;
 
-            public Link(string kind)
+            /// <summary>fillPollLists runs before Connect, as Home fills its poll lists before connecting.</summary>
+            public Link(string kind, Action<Link> fillPollLists = null)
             {
                 Delta = kind == "delta";
                 PlcStubHost.EnsureStarted().Delta = Delta;
@@ -33,6 +34,7 @@ namespace PCRPrepare.Tests
                     case "delta": var d = new DELTACommunicateChannel(); d.ConnectChangeCallback += Reports.Add; Ch = d; O = 1000; break;
                     default: var f = new FX35CommunicateChannel(); f.ConnectChangeCallback += Reports.Add; Ch = f; O = 2000; break;
                 }
+                fillPollLists?.Invoke(this);
                 PlcStubHost.Connect(Ch);
             }
 
@@ -169,17 +171,21 @@ namespace PCRPrepare.Tests
         [InlineData("mc")]
         public void Polling_lists_raise_their_callbacks_until_Close(string kind)
         {
-            using (Link l = new Link(kind))
+            ReadCMD polled = null, single = null;
+            // The lists are filled before Connect, as Home does: an Add while the poll thread runs can hand it a null entry.
+            Action<Link> fillPollLists = l =>
             {
-                int o = l.O;
-                l.Mem.HR[l.D(o + 70)] = 42;
-                l.Mem.Coil[l.M(o + 71)] = true;
-                ReadCMD polled = null, single = null;
+                l.Mem.HR[l.D(l.O + 70)] = 42;
+                l.Mem.Coil[l.M(l.O + 71)] = true;
                 l.Ch.ThreadingCMDResponseCallback += c => polled = c;
                 l.Ch.SingleCMDResponseCallback += c => single = c;
-                l.Ch.ThreadingCMDList.Add(new ReadCMD(CMDType.DValue, o + 70, 1, "poll"));
-                l.Ch.SingleCMDList.Add(new ReadCMD(CMDType.MValue, o + 71, 1, "once"));
-                l.Ch.SingleWriteCMDList.Add(new WriteCMD(CMDType.DValue, o + 72, new[] { 9 }, "write"));
+                l.Ch.ThreadingCMDList.Add(new ReadCMD(CMDType.DValue, l.O + 70, 1, "poll"));
+                l.Ch.SingleCMDList.Add(new ReadCMD(CMDType.MValue, l.O + 71, 1, "once"));
+                l.Ch.SingleWriteCMDList.Add(new WriteCMD(CMDType.DValue, l.O + 72, new[] { 9 }, "write"));
+            };
+            using (Link l = new Link(kind, fillPollLists))
+            {
+                int o = l.O;
 
                 Assert.True(PlcStubHost.WaitUntil(() => polled != null && single != null && l.Mem.HR[l.D(o + 72)] == 9));
                 Assert.Equal(42, ((int[])polled.result)[0]);
