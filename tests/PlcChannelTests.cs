@@ -72,7 +72,7 @@ namespace PCRPrepare.Tests
             }
         }
 
-        /// <summary>Delta: a list write (base 4096) was not seen by a read (base 46001).</summary>
+        /// <summary>Delta: a list write (base 4096) was not seen by a read (base 46001). MC: a negative word went out as 8 hex digits and was lost, and read back unsigned.</summary>
         [Theory]
         [InlineData("modbus")]
         [InlineData("delta")]
@@ -88,6 +88,9 @@ namespace PCRPrepare.Tests
                 Assert.Equal(new[] { 1234, 5, 6 }, l.Ch.ReadDValue(o + 20, 3));
                 l.Mem.HR[l.D(o + 30)] = 777;
                 Assert.Equal(777, l.Ch.ReadDValue(o + 30, 1)[0]);
+                l.Ch.WriteDValue(o + 24, -5);
+                l.Ch.WriteDValueList(o + 25, new[] { -6, 7 });
+                Assert.Equal(new[] { -5, -6, 7 }, l.Ch.ReadDValue(o + 24, 3));
                 if (l.Delta)
                     return; // the Delta channel has no R
                 l.Ch.WriteRValue(o + 1, 11);
@@ -123,7 +126,8 @@ namespace PCRPrepare.Tests
             }
         }
 
-        /// <summary>Delta and MC: ReadParamList gave 13392 for 210000 and was wrong below 0; MC WriteParam sent 210000 in a malformed frame.</summary>
+        /// <summary>Delta and MC: ReadParamList gave 13392 for 210000 and was wrong below 0; MC WriteParam sent 210000 in a malformed frame;
+        /// WriteParam and WriteParamList did not split a negative value (Delta read -5 back as 65531, MC lost the write).</summary>
         [Theory]
         [InlineData("modbus")]
         [InlineData("delta")]
@@ -142,6 +146,11 @@ namespace PCRPrepare.Tests
                 l.Mem.HR[l.D(o + 51)] = 0xFFFF;
                 Assert.Equal(-5, l.Ch.ReadParam(o + 50));
                 Assert.Equal(new[] { 5, -5 }, l.Ch.ReadParamList(o + 48, 2));
+                l.Ch.WriteParam(o + 52, -5);
+                Assert.Equal(-5, l.Ch.ReadParam(o + 52));
+                int[] negatives = { -210000, 5, -1 };
+                l.Ch.WriteParamList(o + 54, negatives);
+                Assert.Equal(negatives, l.Ch.ReadParamList(o + 54, 3));
             }
         }
 

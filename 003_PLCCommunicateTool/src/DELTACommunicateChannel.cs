@@ -620,7 +620,7 @@ namespace PLCCommunicateTool
       int nLow = 0;
       int nHigh = nData;
 
-      if (nData >= 65536)
+      if (nData >= 65536 || nData < 0)
       {
         nLow = nData >> 16;
         nHigh = nData - 65535 - 1;
@@ -638,7 +638,7 @@ namespace PLCCommunicateTool
       {
         int nLow = 0;
         int nHigh = nData[i];
-        if (nData[i] >= 65536)
+        if (nData[i] >= 65536 || nData[i] < 0)
         {
           nLow = nData[i] >> 16;
           nHigh = nData[i] - 65535 - 1;

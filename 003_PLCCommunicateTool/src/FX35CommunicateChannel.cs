@@ -371,7 +371,7 @@ namespace PLCCommunicateTool
       int nLow = 0;
       int nHigh = nData;
 
-      if (nData >= 65536)
+      if (nData >= 65536 || nData < 0)
       {
         nLow = nData >> 16;
         nHigh = nData & 0xFFFF;
@@ -389,7 +389,7 @@ namespace PLCCommunicateTool
       {
         int nLow = 0;
         int nHigh = nData[i];
-        if (nData[i] >= 65536)
+        if (nData[i] >= 65536 || nData[i] < 0)
         {
           nLow = nData[i] >> 16;
           nHigh = nData[i] & 0xFFFF;
@@ -476,7 +476,7 @@ namespace PLCCommunicateTool
         {
           for (int i = 0; i < RawData.Length; i++)
           {
-            RawData[i] = System.Convert.ToInt32(_tagvalue.Substring(i * 4, 4), 16);//16進位字串轉成數值
+            RawData[i] = (short)System.Convert.ToInt32(_tagvalue.Substring(i * 4, 4), 16);//16進位字串轉成數值
           }
 
           return 0;//0:正常
@@ -659,7 +659,7 @@ namespace PLCCommunicateTool
 
           for (int i = 0; i < RawDataNo; i++) //字組
           {
-            DataCodeTemp += (Convert.ToString(RawData[i], 16)).PadLeft(4, '0');//不足長度補0
+            DataCodeTemp += (Convert.ToString(RawData[i] & 0xFFFF, 16)).PadLeft(4, '0');//不足長度補0
           }
           DataCode = Fun_Code + SubCode + RegType + "*" + RelayNo + Convert.ToString(NumOfData, 16).PadLeft(4, '0').ToUpper()
             + DataCodeTemp;
