@@ -1,8 +1,9 @@
 // The B zone run report written at the end of a run (BzoneReport, from ReportTemp\BZoneReport.csv through the
-// pre-run copy in ReportBackup\): names and types where ExportFile reads them (row 8 on, columns 8 and 9) and
-// the per-output PASS/NG from the run's NG flags.
+// pre-run copy in ReportBackup\): the user, names and types where ExportFile reads them (row 8 on, columns 8 and
+// 9) and the per-output PASS/NG from the run's NG flags, on all 192 rows BZoneFinalReportPage reads.
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace PCRPrepare.Tests
@@ -10,7 +11,7 @@ namespace PCRPrepare.Tests
     public class BZoneReportTests
     {
         [Fact]
-        public void FinalReportHoldsOutputNamesTypesAndResults()
+        public void FinalReportHoldsUserAnd192OutputRowsWithNamesTypesAndResults()
         {
             KitTests.LoadShippedKits();
             ScreenManager.BPageCurrentType = ScreenManager.BPageType.Normal;
@@ -32,6 +33,7 @@ namespace PCRPrepare.Tests
                 new Member { SampleBarcodeName = "S1", Type = "Sample", SampleConcentration = "10" },
                 new Member { SampleBarcodeName = "N1", Type = "NTC", SampleConcentration = "" },
             };
+            SystemEnviroment.UserName = "operator1";
             Directory.CreateDirectory("ReportBackup");
 
             BzoneReport.GeneratePreRunReport(members);
@@ -42,14 +44,20 @@ namespace PCRPrepare.Tests
             BzoneReport.GenerateFinalReport();
             BzoneReport.SaveFinalReportFile("ReportBackup\\BzoneReportTest.csv");
 
+            // Cell by cell, as BZoneFinalReportPage.Page_Loaded reads its 192 deck rows (position, name, type, result).
             CSVTool.OpenFile("ReportBackup\\BzoneReportTest.csv");
+            List<string[]> rows = new List<string[]>();
+            for (int item = 0; item < 192; item++)
+                rows.Add(new[] { BzoneReport.CellOutputTableCoord, BzoneReport.CellOutputTableName, BzoneReport.CellOutputTableType, BzoneReport.CellSampleResult }
+                    .Select(cell => CSVTool.GetCell(new[] { cell[0] + item, cell[1] })).ToArray());
             Assert.Contains("B Zone Run Report", CSVTool.GetCell(BzoneReport.Title));
-            Assert.Equal("S1", CSVTool.GetCell(new[] { 8, 8 }));
-            Assert.Equal("Sample", CSVTool.GetCell(new[] { 8, 9 }));
-            Assert.Equal("N1", CSVTool.GetCell(new[] { 9, 8 }));
-            Assert.Equal("NTC", CSVTool.GetCell(new[] { 9, 9 }));
+            Assert.Equal("operator1", CSVTool.GetCell(BzoneReport.CellUserName));
+            // One position a row, numbered on into the second plate's 96 rows.
+            Assert.Equal(Enumerable.Range(1, 192).Select(n => n.ToString()), rows.Select(r => r[0]));
+            Assert.Equal(new[] { "1", "S1", "Sample", "PASS" }, rows[0]);
+            Assert.Equal(new[] { "2", "N1", "NTC", "PASS" }, rows[1]);
+            Assert.Equal(new[] { "3", "S1", "Sample", "NG" }, rows[2]);
             Assert.Equal("Reaction_A", CSVTool.GetCell(new[] { 8, 10 }));
-            Assert.Equal(new[] { "PASS", "PASS", "NG" }, new[] { CSVTool.GetCell(new[] { 8, 11 }), CSVTool.GetCell(new[] { 9, 11 }), CSVTool.GetCell(new[] { 10, 11 }) });
             Assert.Equal("24 Sample Rack", CSVTool.GetCell(BzoneReport.CellSampleTrayName));
         }
     }

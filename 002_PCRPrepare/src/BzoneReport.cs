@@ -136,6 +136,7 @@ namespace PCRPrepare
             CSVTool.OpenFile(System.IO.Directory.GetCurrentDirectory() + @"\ReportTemp\BZoneReport.csv");
 
             // 共同的資訊( IsSampleRun & IsOutputRun 都要寫 )
+            CSVTool.ModifyCell(CellUserName, UserName);
             // 寫入StartTime資訊
             CSVTool.ModifyCell(new int[] { CellStartTime[0], CellStartTime[1] }, StartDateTime);
 
