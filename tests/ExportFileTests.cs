@@ -49,15 +49,19 @@ public class ExportFileTests
     }
 
     [Theory]
-    [InlineData("Biorad CFX96 import sample list", 4)]
-    [InlineData("Bio Molecular System Mic import sample list", 3)]
-    [InlineData("Applied Biosystem QuantStudio import sample list", 3)]
-    [InlineData("Roche LC96 import sample list", 6)]
-    public void EachTemplateHasAHeaderAndA96WellRowReachingTheWrittenColumns(string style, int lastWrittenColumn)
+    [InlineData("Biorad CFX96 import sample list", 4, 1)]
+    [InlineData("Bio Molecular System Mic import sample list", 3, 1)]
+    [InlineData("Applied Biosystem QuantStudio import sample list", 3, 2)]
+    [InlineData("Roche LC96 import sample list", 6, 1)]
+    public void EachTemplateHasAHeaderAndA96WellRowReachingTheWrittenColumns(string style, int lastWrittenColumn, int wellColumn)
     {
         List<string[]> template = CSVTool.GetSourceFileStringArray(Path.Combine(Templates, style + ".csv"));
 
         Assert.Equal(97, template.Count);
         Assert.All(template, row => Assert.True(row.Length >= lastWrittenColumn));
+        // Template row 2+n takes report row 8+n, the plate's point n, which the B zone names down each column:
+        // A1, B1 ... H1, A2.
+        Assert.Equal(Enumerable.Range(0, 96).Select(n => (char)('A' + n % 8) + (n / 8 + 1).ToString()),
+            template.Skip(1).Select(row => row[wellColumn - 1]));
     }
 }

@@ -48,6 +48,21 @@ namespace PCRPrepare.Tests
         }
 
         [Fact]
+        public void TrayPointsRunDownEachColumnAsTheWellLabelsCountThem()
+        {
+            LoadShippedKits();
+            Tray plate = KitManager.GetKitFromDataBase("96 PCR Plate").UseTray;
+
+            // BZoneReportPage labels point j with the letter j % CNumber and the number j / CNumber + 1:
+            // B1 lies one pitch below A1 in the same column, A2 starts the next column on A1's row.
+            Assert.Equal(8, plate.CNumber);
+            Assert.Equal(plate.TrayPoints[0].XPosition, plate.TrayPoints[1].XPosition);
+            Assert.Equal(plate.TrayPoints[0].CPosition + 9, plate.TrayPoints[1].CPosition);
+            Assert.Equal(plate.TrayPoints[0].CPosition, plate.TrayPoints[8].CPosition);
+            Assert.Equal(plate.TrayPoints[0].XPosition + 9, plate.TrayPoints[8].XPosition);
+        }
+
+        [Fact]
         public void BrandSwitchedOffLeavesItsKitsOutOfTheLibrary()
         {
             ModbusManager.Init();

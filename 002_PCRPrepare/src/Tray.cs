@@ -16,8 +16,8 @@ namespace PCRPrepare
     /// <summary>
     /// The tray a kit sits on (Kit.UseTray), read from Tray\&lt;name&gt;.xml: its points either listed as
     /// &lt;Point X= C=/&gt; or, when none are listed, a grid of XNumber x CNumber points XPitch/CPitch apart,
-    /// centred on the tray centre, numbered along X first. CenterCoord is the deck position set when the kit is
-    /// placed ([0] = X, [1] = C).
+    /// centred on the tray centre, numbered down each column (C first, as the B zone names the wells A1, B1 ... A2).
+    /// CenterCoord is the deck position set when the kit is placed ([0] = X, [1] = C).
     /// </summary>
     public class Tray
     {
@@ -45,8 +45,8 @@ namespace PCRPrepare
             if (tray.TrayPoints.Count == 0)
             {
                 double xPitch = Tube.Num(e, "XPitch"), cPitch = Tube.Num(e, "CPitch");
-                for (int c = 0; c < tray.CNumber; c++)
-                    for (int x = 0; x < tray.XNumber; x++)
+                for (int x = 0; x < tray.XNumber; x++)
+                    for (int c = 0; c < tray.CNumber; c++)
                         tray.TrayPoints.Add(new TrayPoint
                         {
                             XPosition = (x - (tray.XNumber - 1) / 2.0) * xPitch,
