@@ -1,6 +1,7 @@
 // Kits, tubes and trays loaded from the shipped files (B zone start, HomePage's three Inits) and looked up by
 // name and usage as the B zone page places them.
 using System.Collections.Generic;
+using System.Linq;
 using MODBUSTest;
 using Xunit;
 
@@ -33,6 +34,8 @@ namespace PCRPrepare.Tests
             Assert.Equal(50 + 38, premix.GetCoord(0, Tube.TubeCoord.BottomCoord));
             premix.SetTargetTube(TubeUsage.Positive, "PCR Tube 0.2ml");
             Assert.Equal("PCR Tube 0.2ml", premix.GetTargetTube(TubeUsage.Positive)[0].Name);
+            // TubeSelectForm offers the tube types a rack holds, not the tip.
+            Assert.Equal(new[] { "1.5ml Tube", "PCR Tube 0.2ml" }, TubeManager.GetRackTubeNames().OrderBy(n => n));
 
             Kit tips = KitManager.GetKitFromDataBase("96 Tip Rack");
             KitManager.Kits[0] = tips;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace PCRPrepare
 {
@@ -30,6 +31,14 @@ namespace PCRPrepare
             if (tubeTypeName == null || !Tubes.TryGetValue(tubeTypeName, out tube))
                 return null;
             return tube.Clone();
+        }
+
+        /// <summary>
+        /// The names of the tube types a rack can hold: every type but the tip (a tip has no volume calibration).
+        /// </summary>
+        public static List<string> GetRackTubeNames()
+        {
+            return Tubes.Values.Where(tube => !tube.isTip).Select(tube => tube.Name).ToList();
         }
     }
 }

@@ -19,7 +19,7 @@ namespace PCRPrepare
         {
             InitializeComponent();
             Title = "Select Tube Type - " + usage.ToString();
-            foreach (string tubeName in TubeManager.Tubes.Keys)
+            foreach (string tubeName in TubeManager.GetRackTubeNames())
             {
                 lstTubeType.Items.Add(tubeName);
             }
