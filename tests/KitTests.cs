@@ -1,6 +1,7 @@
 // Kits, tubes and trays loaded from the shipped files (B zone start, HomePage's three Inits) and looked up by
 // name and usage as the B zone page places them.
 using System.Collections.Generic;
+using System.Linq;
 using MODBUSTest;
 using Xunit;
 
@@ -33,6 +34,8 @@ namespace PCRPrepare.Tests
             Assert.Equal(50 + 38, premix.GetCoord(0, Tube.TubeCoord.BottomCoord));
             premix.SetTargetTube(TubeUsage.Positive, "PCR Tube 0.2ml");
             Assert.Equal("PCR Tube 0.2ml", premix.GetTargetTube(TubeUsage.Positive)[0].Name);
+            // TubeSelectForm offers the tube types a rack holds, not the tip.
+            Assert.Equal(new[] { "1.5ml Tube", "PCR Tube 0.2ml" }, TubeManager.GetRackTubeNames().OrderBy(n => n));
 
             Kit tips = KitManager.GetKitFromDataBase("96 Tip Rack");
             KitManager.Kits[0] = tips;
@@ -45,6 +48,21 @@ namespace PCRPrepare.Tests
             Assert.Equal("48 ELER Rack", KitManager.Kits[10].KitName);
             Assert.Equal(8, KitManager.GetEmptyKits().Count);
             Assert.Equal(11, TrayManager.TrayCenterPosition.Count);
+        }
+
+        [Fact]
+        public void TrayPointsRunDownEachColumnAsTheWellLabelsCountThem()
+        {
+            LoadShippedKits();
+            Tray plate = KitManager.GetKitFromDataBase("96 PCR Plate").UseTray;
+
+            // BZoneReportPage labels point j with the letter j % CNumber and the number j / CNumber + 1:
+            // B1 lies one pitch below A1 in the same column, A2 starts the next column on A1's row.
+            Assert.Equal(8, plate.CNumber);
+            Assert.Equal(plate.TrayPoints[0].XPosition, plate.TrayPoints[1].XPosition);
+            Assert.Equal(plate.TrayPoints[0].CPosition + 9, plate.TrayPoints[1].CPosition);
+            Assert.Equal(plate.TrayPoints[0].CPosition, plate.TrayPoints[8].CPosition);
+            Assert.Equal(plate.TrayPoints[0].XPosition + 9, plate.TrayPoints[8].XPosition);
         }
 
         [Fact]
