@@ -24,13 +24,12 @@ namespace PCRPrepare.Tests
             return ModbusManager.modbusChannels[0];
         }
 
-        /// <summary>What AZonePage's constructor reads: the volume table and the axis tables (X_TIP_2 = 1234, V speeds VSLOW = 7, Mspeed_1 = 9).</summary>
+        /// <summary>
+        /// What AZonePage's constructor reads: the volume table and the stand-in's axis tables (MachineSetup.txt:
+        /// X_TIP_2 = 4000, V speeds VSLOW = 50, Mspeed_1 = 200).
+        /// </summary>
         private static void InitRecipeTables()
         {
-            PlcMemory mem = PlcStubHost.Memory;
-            mem.HR[3200 + 2 * (int)FunctionBase.XPosition.X_TIP_2] = 1234;
-            mem.HR[2212] = 7;
-            mem.HR[2212 + 2 * (int)FunctionBase.VelocityV.Mspeed_1] = 9;
             FunctionProcessor.InitVolumeCalculator();
             FunctionProcessor.InitAZoneRecipeDefinition();
         }
@@ -56,10 +55,10 @@ namespace PCRPrepare.Tests
                 // Group, volume, wash and sub API calls, each framed by 25 ... 26.
                 Assert.Equal(new[] { 5, 10, 16, 23 }, Enumerable.Range(0, rows.Count).Where(i => rows[i][0] == 25));
                 Assert.Equal(new[] { 9, 15, 22, 29 }, Enumerable.Range(0, rows.Count).Where(i => rows[i][0] == 26));
-                Assert.Equal(new[] { 1, 1, 1234, 0 }, rows[6].Take(4));          // Mov(X_TIP_2,SLOW)
-                Assert.Equal(new[] { 11, 0, 200, 0, 7, 0 }, rows[13].Take(6));   // Draw(volume=200,VSLOW)
+                Assert.Equal(new[] { 1, 1, 4000, 0 }, rows[6].Take(4));          // Mov(X_TIP_2,SLOW)
+                Assert.Equal(new[] { 11, 0, 200, 0, 50, 0 }, rows[13].Take(6));  // Draw(volume=200,VSLOW)
                 Assert.Equal(new[] { 3, 2, 0, 21 }, rows[18].Take(4));           // For times=2, its For End at 21
-                Assert.Equal(new[] { 11, 0, 300, 0, 9 }, rows[25].Take(5));      // Draw(volume=300,Mspeed_1)
+                Assert.Equal(new[] { 11, 0, 300, 0, 200 }, rows[25].Take(5));    // Draw(volume=300,Mspeed_1)
                 Assert.Equal(new[] { 19, 10 }, rows[30].Take(2));                // Delay(10)
             }
             finally

@@ -1,16 +1,28 @@
-// A B zone set-up (tips, premix rack, output plate, reactions) -> the command block BZoneFunctionProcessor builds.
+// A B zone set-up (tips, premix rack, output plate, reactions) -> the command block BZoneFunctionProcessor builds
+// against the PLC stand-in's machine set-up (deck and run parameters from MachineSetup.txt).
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using MODBUSTest;
 using Xunit;
 
 namespace PCRPrepare.Tests
 {
-    public class BZoneCommandTests
+    public class BZoneCommandTests : IDisposable
     {
+        public BZoneCommandTests()
+        {
+            KitTests.LoadShippedKits();
+            PlcStubHost.Connect(ModbusManager.modbusChannels[0]);
+        }
+
+        public void Dispose() => PlcStubHost.Close(ModbusManager.modbusChannels[0]);
+
         [Fact]
         public void PremixToOutputTakesOneTipRefillsAndSpitsIntoEachOutputTube()
         {
-            KitTests.LoadShippedKits();
+            // Home's start: the deck and the run parameters come from the PLC.
+            TrayManager.Init();
             BZoneFunctionProcessor.InitVolumeCalculator();
             BZoneFunctionProcessor.isExcuteMode = true;
             BZoneFunctionProcessor.ReactionSettingList = Enumerable.Range(0, 4).Select(i => new ReactionSetting { PreMixVolume = 15, isEnable = true }).ToList();
@@ -37,7 +49,10 @@ namespace PCRPrepare.Tests
             Assert.Equal(5, Count(BZoneBasicFunction.Spit_Liquid));
             int[] firstSpit = rows.First(r => r[0] == (int)BZoneBasicFunction.Spit_Liquid);
             Assert.Equal((int)(plate.GetCoord(0, Tube.TubeCoord.PreMixCoord) * 100), firstSpit[1]);
-            Assert.Equal(15, plate.Tubes[0].PreMixVolume);
+            // Each draw moves the piston a full premix draw (4220 pulses = 42.2 ul), each tube gets 15 ul (1500 pulses).
+            Assert.All(rows.Where(r => r[0] == (int)BZoneBasicFunction.Draw_Liquid), r => Assert.Equal(4220, r[5] | r[6] << 16));
+            Assert.Equal(1500, firstSpit[5] | firstSpit[6] << 16);
+            Assert.Equal(new double[] { 15, 15, 15 }, plate.Tubes.Take(3).Select(t => t.PreMixVolume));
             Assert.Equal(95, KitManager.TotalTip);
         }
     }

@@ -60,8 +60,9 @@ public class RDFileTests
     [Fact]
     public void BLiquidCalibrationTablesSavedByTheRDPageLoadBack()
     {
-        string folder = "Product_Recipe\\Parameter File\\";
-        string[] files = { folder + "VolumeCalB_Multi.prm", folder + "VolumeCalB_Single.prm" };
+        // Built with Path.Combine: Mono's File.Exists finds no backslash path, so the shipped tables were not put back.
+        string folder = Path.Combine("Product_Recipe", "Parameter File");
+        string[] files = { Path.Combine(folder, "VolumeCalB_Multi.prm"), Path.Combine(folder, "VolumeCalB_Single.prm") };
         string[] shipped = files.Select(f => File.Exists(f) ? File.ReadAllText(f) : null).ToArray();
         Directory.CreateDirectory(Path.Combine("Product_Recipe", "Parameter File"));
         try

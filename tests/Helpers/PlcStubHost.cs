@@ -1,5 +1,6 @@
 // Shared in-process PLC stand-in for the whole test run: Modbus TCP on 127.0.0.1:502 and MC 3E ASCII on
-// 127.0.0.1:8000 over one PlcMemory, seeded with Home's start values (never D1510..D1519).
+// 127.0.0.1:8000 over one PlcMemory, seeded with Home's start values and the shipped machine set-up
+// (stubs/PlcStub/MachineSetup.txt, copied beside the tests), never with D1510..D1519.
 // The channels keep their socket and poll thread in statics, so tests run one at a time (attribute below).
 using System;
 using System.Diagnostics;
@@ -30,6 +31,7 @@ namespace PCRPrepare.Tests
                     PlcMemory memory = new PlcMemory();
                     foreach (string seed in PlcMemory.HomeSeeds)
                         memory.Seed(seed);
+                    memory.SeedFile("MachineSetup.txt");
                     ModbusServer modbus = new ModbusServer(memory, ModbusPort);
                     modbus.Start();
                     s_mc = new McServer(memory, McPort);
