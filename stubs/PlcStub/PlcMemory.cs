@@ -1,8 +1,10 @@
-// PLC stand-in: the memory behind the Modbus TCP and MC protocol servers, and the one run rule.
+// PLC stand-in: the memory behind the Modbus TCP and MC protocol servers, the run rule and the scan count rule.
 // Map (as the program's Modbus channel addresses it): D n = HR n, R n = HR 9000+n, M n = coil 8192+n,
 // Y n = coil n, X n = DI n. D1510..D1519 (the machine ID) are never seeded.
 // Run rule: writing M55 on while M142 is off sets M142 (busy), steps D9 from 0 up to D7 (one step per 50 ms),
 // then sets M6 (finished) and clears M142.
+// Scan count rule (primary tubes, as HandBarcode reads it): writing M418 on sets D158 to 1, the count of the first
+// tube; each M417 written off while M418 is on adds one, so D158 holds the next tube's count before its code comes.
 using System;
 using System.IO;
 using System.Threading;
@@ -52,9 +54,13 @@ namespace PlcStub
         /// <summary>Called by the servers after coils start..start+count-1 were written.</summary>
         public void CoilsWritten(int start, int count)
         {
-            int m55 = MBase + 55;
+            int m55 = MBase + 55, m417 = MBase + 417, m418 = MBase + 418;
             lock (this)
             {
+                if (m418 >= start && m418 < start + count && Coil[m418])
+                    HR[158] = 1;
+                else if (m417 >= start && m417 < start + count && !Coil[m417] && Coil[m418])
+                    HR[158]++;
                 if (m55 < start || m55 >= start + count || !Coil[m55] || Coil[MBase + 142])
                     return;
                 Coil[MBase + 142] = true;
