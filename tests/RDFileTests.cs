@@ -10,10 +10,12 @@ public class RDFileTests
 {
     // RDPage's Load Default for X and Y: "name offset" lines (a bare name means no offset, offset 0 marks
     // the reference box); the handler looks up every position box, named after the enum member, in them.
+    // With the boxes read from the stand-in's axis table (as Read fills them), every box gets reference +
+    // its offset, which is the table's own value, so Write would send the machine set-up back unchanged.
     [Theory]
-    [InlineData("MechnicalSetting\\AZoneXAxis.txt", typeof(FunctionBase.XPosition))]
-    [InlineData("MechnicalSetting\\AZoneYAxis.txt", typeof(FunctionBase.YPosition))]
-    public void LoadDefaultFileHasAReferenceAndEveryPositionBox(string file, System.Type positions)
+    [InlineData("MechnicalSetting\\AZoneXAxis.txt", typeof(FunctionBase.XPosition), 3200)]
+    [InlineData("MechnicalSetting\\AZoneYAxis.txt", typeof(FunctionBase.YPosition), 3400)]
+    public void LoadDefaultFileHasAReferenceAndEveryPositionBox(string file, System.Type positions, int nTableStart)
     {
         Dictionary<string, string> dicPositionDefaultOffset = new Dictionary<string, string>();
         string szSpot = "";
@@ -26,8 +28,26 @@ public class RDFileTests
                 dicPositionDefaultOffset.Add(szSplit[0], szSplit[szSplit.Length - 1]);
             }
 
-        Assert.Contains(szSpot, System.Enum.GetNames(positions));
-        Assert.All(System.Enum.GetNames(positions), name => Assert.True(dicPositionDefaultOffset.ContainsKey(name), name));
+        string[] names = System.Enum.GetNames(positions);
+        Assert.Contains(szSpot, names);
+        Assert.All(names, name => Assert.True(dicPositionDefaultOffset.ContainsKey(name), name));
+
+        ModbusManager.Init();
+        PCRPrepare.Tests.PlcStubHost.Connect(ModbusManager.modbusChannels[0]);
+        int[] table;
+        try
+        {
+            table = ModbusManager.modbusChannels[0].ReadParamList(nTableStart, names.Length);
+        }
+        finally
+        {
+            PCRPrepare.Tests.PlcStubHost.Close(ModbusManager.modbusChannels[0]);
+        }
+        int nSpot = table[System.Array.IndexOf(names, szSpot)];
+        int[] boxes = names.Select((name, i) => name == szSpot ? table[i]
+            : dicPositionDefaultOffset[name] != "" ? nSpot + int.Parse(dicPositionDefaultOffset[name]) : 0).ToArray();
+        Assert.DoesNotContain(0, boxes);
+        Assert.Equal(table, boxes);
     }
 
     // RDPage's Encrypt button: every *.txt in a folder (named as btnEncrypt_Click names the C-code Command
