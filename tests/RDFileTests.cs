@@ -30,29 +30,41 @@ public class RDFileTests
         Assert.All(System.Enum.GetNames(positions), name => Assert.True(dicPositionDefaultOffset.ContainsKey(name), name));
     }
 
-    // RDPage's Encrypt button: every *.txt in a folder (named as btnEncrypt_Click names the C-code Command
-    // folders) is read as Big5, encrypted and written beside it as .rsp; the program then loads the .rsp
-    // as a script.
+    // RDPage's Encrypt button walks these folders, named as btnEncrypt_Click names them, in the program's working
+    // directory (the handler's EncryptDic, which a WPF page keeps out of reach here, repeated): every folder ships
+    // (a missing one makes GetFiles throw), and every *.txt in one is read as Big5, encrypted and written beside it
+    // under the folder's extension; the program then loads the .rsp as a script.
     [Fact]
-    public void RecipeEncryptedAsRDPageWritesItLoadsAsScript()
+    public void EncryptWalksEveryShippedFolderAndItsRspLoadsAsScript()
     {
-        string dicPath = "RDEncrypt\\Group API";
-        Directory.CreateDirectory(Path.Combine("RDEncrypt", "Group API"));
-        File.WriteAllText(Path.Combine("RDEncrypt", "Group API", "Step.txt"), "'測試\r\nDelay(5)\r\n", Encoding.GetEncoding("big5"));
-
-        foreach (FileInfo file in new DirectoryInfo(dicPath).GetFiles("*.txt"))
+        string[,] folders = {
+            { "Product_Recipe", ".rsp" }, { "Manual_Recipe", ".rsp" }, { "Abort", ".rsp" },
+            { "C-code Command\\Group API", ".rsp" }, { "C-code Command\\Sub API", ".rsp" },
+            { "C-code Command\\volume API", ".rsp" }, { "C-code Command\\Wash API", ".rsp" },
+            { "Product_Recipe\\Parameter File", ".prm" } };
+        string source = Path.Combine("C-code Command", "Group API", "Step.txt");
+        File.WriteAllText(source, "'測試\r\nDelay(5)\r\n", Encoding.GetEncoding("big5"));
+        try
         {
-            string plain;
-            using (StreamReader reader = new StreamReader(file.FullName, Encoding.GetEncoding("big5")))
-                plain = reader.ReadToEnd();
-            using (StreamWriter wr = new StreamWriter(Path.Combine(dicPath, Path.GetFileNameWithoutExtension(file.Name) + ".rsp")))
-                wr.Write(StringEncrypt.aesEncryptBase64(plain));
-        }
+            for (int i = 0; i < folders.GetLength(0); i++)
+                foreach (FileInfo file in new DirectoryInfo(folders[i, 0]).GetFiles("*.txt"))
+                {
+                    string plain;
+                    using (StreamReader reader = new StreamReader(file.FullName, Encoding.GetEncoding("big5")))
+                        plain = reader.ReadToEnd();
+                    using (StreamWriter wr = new StreamWriter(Path.Combine(folders[i, 0], Path.GetFileNameWithoutExtension(file.Name) + folders[i, 1])))
+                        wr.Write(StringEncrypt.aesEncryptBase64(plain));
+                }
 
-        List<int[]> block = FunctionProcessor.ConvertListFunciotnBaseToIntArray(FunctionProcessor.GetBaseFunctionFromFile(@"RDEncrypt\Group API\Step.rsp"));
-        Directory.Delete("RDEncrypt", true);
-        Assert.Equal(new[] { (int)BasicFunction.Comment, (int)BasicFunction.Delay }, block.Select(c => c[0]));
-        Assert.Equal(5, block[1][1]);
+            List<int[]> block = FunctionProcessor.ConvertListFunciotnBaseToIntArray(FunctionProcessor.GetBaseFunctionFromFile(@"C-code Command\Group API\Step.rsp"));
+            Assert.Equal(new[] { (int)BasicFunction.Comment, (int)BasicFunction.Delay }, block.Select(c => c[0]));
+            Assert.Equal(5, block[1][1]);
+        }
+        finally
+        {
+            File.Delete(source);
+            File.Delete(Path.ChangeExtension(source, ".rsp"));
+        }
     }
 
     // BZoneRDPage's two Save buttons write "height volume" CRLF rows, encrypted; BZoneFunctionProcessor
