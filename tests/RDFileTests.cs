@@ -67,6 +67,16 @@ public class RDFileTests
         }
     }
 
+    // RDPage's one-slot optics tests (reference, sample, dark) name the slot "Slot_" + the number picked; the
+    // command FunctionOpticMeasure makes of it carries that slot number (0 would measure all slots).
+    [Fact]
+    public void OneSlotOpticsTestSendsItsSlotNumber()
+    {
+        string szSlotNo = "5";
+        List<int[]> block = FunctionProcessor.ConvertListFunciotnBaseToIntArray(new List<FunctionBase> { new FunctionOpticMeasure("GET_REFERENCE", "Slot_" + szSlotNo, "0", "FINISH", true) });
+        Assert.Equal(new[] { (int)BasicFunction.Start_OPTIC_MEASURE, 5, 16 }, block[0].Take(3));
+    }
+
     // BZoneRDPage's two Save buttons write "height volume" CRLF rows, encrypted; BZoneFunctionProcessor
     // loads both tables back.
     [Fact]

@@ -1639,10 +1639,10 @@ namespace PCRPrepare
 
         private void btnOneReferenceTest_Click(object sender, RoutedEventArgs e)
         {
-            // The target is C_Slot_ followed by the selected number, 1 to 48.
+            // The target is Slot_ followed by the selected number, 1 to 48 (FunctionBase.CPosition names Slot_1 to Slot_24).
             string szSlotNo = cbxSlotSelect.SelectionBoxItem.ToString();
             List<FunctionBase> funcList = new List<FunctionBase>();
-            FunctionOpticMeasure func = new FunctionOpticMeasure("GET_REFERENCE", "C_Slot_" + szSlotNo, "0", "FINISH", true);
+            FunctionOpticMeasure func = new FunctionOpticMeasure("GET_REFERENCE", "Slot_" + szSlotNo, "0", "FINISH", true);
             funcList.Add(func);
             List<int[]> regArrayList = FunctionProcessor.ConvertListFunciotnBaseToIntArray(funcList);
             ProcessMonitor.SendCmdCodeToPLC(regArrayList);
@@ -1665,7 +1665,7 @@ namespace PCRPrepare
         {
             string szSlotNo = cbxSlotSelect.SelectionBoxItem.ToString();
             List<FunctionBase> funcList = new List<FunctionBase>();
-            FunctionOpticMeasure func = new FunctionOpticMeasure("GET_SAMPLE", "C_Slot_" + szSlotNo, "0", "FINISH", true);
+            FunctionOpticMeasure func = new FunctionOpticMeasure("GET_SAMPLE", "Slot_" + szSlotNo, "0", "FINISH", true);
             funcList.Add(func);
             List<int[]> regArrayList = FunctionProcessor.ConvertListFunciotnBaseToIntArray(funcList);
             ProcessMonitor.SendCmdCodeToPLC(regArrayList);
@@ -1690,7 +1690,7 @@ namespace PCRPrepare
 
             string szSlotNo = cbxSlotSelect.SelectionBoxItem.ToString();
             List<FunctionBase> funcList = new List<FunctionBase>();
-            FunctionOpticMeasure func = new FunctionOpticMeasure("GET_DARK", "C_Slot_" + szSlotNo, "0", "FINISH", true);
+            FunctionOpticMeasure func = new FunctionOpticMeasure("GET_DARK", "Slot_" + szSlotNo, "0", "FINISH", true);
             funcList.Add(func);
             List<int[]> regArrayList = FunctionProcessor.ConvertListFunciotnBaseToIntArray(funcList);
             ProcessMonitor.SendCmdCodeToPLC(regArrayList);
