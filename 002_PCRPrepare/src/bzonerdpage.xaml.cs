@@ -656,7 +656,7 @@ namespace PCRPrepare
             // Shown raw. btn_PrepareDraw_Click and btn_SpitAll_Click send these label texts back
             // as V targets, so they must stay plain integers.
             lblPrepare.Content = (m_BModbusChannel.ReadParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_PrepareDrawPosition_1_D)).ToString();
-            lblSpitAll.Content = (m_BModbusChannel.ReadParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_SpitAllPosition_1_D)).ToString();
+            lblSpitAll.Content = (m_BModbusChannel.ReadParam((int)EHierarchy0Register.ExpansionTravelDistance)).ToString();
 
             tbxMix2xVolume.Text= (m_BModbusChannel.ReadDValue((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_Mix2xVolume_D,1)[0]).ToString();
             tbxMix4xVolume.Text = (m_BModbusChannel.ReadDValue((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_Mix4xVolume_D,1)[0]).ToString();

@@ -42,7 +42,6 @@ namespace PLCCommunicateTool
             BZone_TempCoeA_D = 7912,                    // D_Address.Cooler_TEMP_CoeA (ProcessMonitor scales the cooler reading by the B-zone coefficients)
             BZone_TempCoeB_D = 7914,                    // D_Address.Cooler_TEMP_CoeB
             BZone_PrepareDrawPosition_1_D = 4050,       // unused address
-            BZone_SpitAllPosition_1_D = 4052,           // unused address
             BZone_Mix2xVolume_D = 0x115c,               // D_Address.MixVolume2x
             BZone_Mix4xVolume_D = 0x115e,               // D_Address.MixVolume4x
             BZone_Mix10xVolume_D = 0x1160,              // D_Address.MixVolume10x
