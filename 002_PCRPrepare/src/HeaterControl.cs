@@ -37,6 +37,19 @@ namespace PCRPrepare
             }
         }
 
+        /// <summary>
+        /// Home subscribes this to the PLC channel's poll replies once the heater is connected: the run's line
+        /// (D9, "MonitorCurrentLine") and basic function (D10, "MonitorCurrentBasicFunction") go on to the
+        /// handler below.
+        /// </summary>
+        public static void ModbusChannel_ThreadingCMDResponseCallback(PLCCommunicateTool.ReadCMD ThreadingCMD)
+        {
+            if (ThreadingCMD.Message == "MonitorCurrentLine" || ThreadingCMD.Message == "MonitorCurrentBasicFunction")
+            {
+                ModbusChannel_MonitorValueCallback(new int[] { ThreadingCMD.nStartAddress }, (int[])ThreadingCMD.result);
+            }
+        }
+
         private delegate void DeviceChangeInvoker(int[] nDevice, int[] nValue);
         private static void ModbusChannel_MonitorValueCallback(int[] nMonitorDevice, int[] nValue)
         {

@@ -201,6 +201,13 @@ namespace PCRPrepare
                 System.Environment.Exit(System.Environment.ExitCode);
             }
 
+            // The serial heater on the first serial port, started once the PLC channel is connected. Its handler
+            // follows the run's line and basic function polled above; with no heater it is not subscribed.
+            if (HeaterControl.ConnectToHeater())
+            {
+                ModbusManager.modbusChannels[(int)MODBUSTest.BasePage.ModelType.AZone].ThreadingCMDResponseCallback += HeaterControl.ModbusChannel_ThreadingCMDResponseCallback;
+            }
+
             // ReadParam(164) is in minutes, and integer division truncates to whole hours. For
             // example, 66060 min gives 1101 h and triggers the warning, while 66059 min gives 1100
             // h and does not.
@@ -712,6 +719,7 @@ namespace PCRPrepare
             xmlDoc.AppendChild(FileRecordEle);
             xmlDoc.Save("FileRecord.xml");
 
+            HeaterControl.Close();
             // Exit also stops the Modbus polling threads, which would otherwise keep the process
             // alive after the window closes.
             System.Environment.Exit(System.Environment.ExitCode);
