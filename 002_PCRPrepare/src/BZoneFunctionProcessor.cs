@@ -1213,6 +1213,13 @@ namespace PCRPrepare
             functionBases.Add(new FunctionMoveY(m_YZeroPosition, m_YSpeed, FunctionBase.MoveMode.Mechanical));
 
             List<PreMixKitSetting> preMixKitSettings = KitPremix.GetPreMixPrepareList(tubeUsage);
+            if (tubeUsage == TubeUsage.NTC)
+            {
+                // NTC water comes from the water rows, PreMixWater first, in the order the page
+                // books water on them (PutWaterOnWaterTube).
+                preMixKitSettings = KitPremix.GetPreMixPrepareList(TubeUsage.PreMixWater);
+                preMixKitSettings.AddRange(KitPremix.GetPreMixPrepareList(TubeUsage.Water));
+            }
 
             // Positive, negative and standard draws all come from the first setting's tube; NTC
             // picks its source anew for each tube.
