@@ -788,7 +788,7 @@ namespace PCRPrepare
                     KitManager.Kits[nOutputIndex].Tubes[nOutputPointIndex].isNTC = true;
                     KitManager.Kits[nOutputIndex].Tubes[nOutputPointIndex].ReactionSelect = reaction;
                     // IDs continue after the samples. With 10 samples, 1 PC, 1 NC and 2 NTCs, the
-                    // IDs are: PC 10, NC 11, NTC 12 and 13, and standards 14.
+                    // IDs are: PC 10, NC 11, NTC 12 and 13, and standards 14, 15...
                     KitManager.Kits[nOutputIndex].Tubes[nOutputPointIndex].NTCID = nSampleNumber + nPC + nNC + j;
                 }
                 if (reaction == Reactions.Reaction_A && m_nStandardNumber != 0)
@@ -805,7 +805,7 @@ namespace PCRPrepare
                         KitManager.Kits[nOutputIndex].Tubes[nOutputPointIndex].isOutput = true;
                         KitManager.Kits[nOutputIndex].Tubes[nOutputPointIndex].isStandard = true;
                         KitManager.Kits[nOutputIndex].Tubes[nOutputPointIndex].ReactionSelect = reaction;
-                        KitManager.Kits[nOutputIndex].Tubes[nOutputPointIndex].STANDARD_ID = nSampleNumber + nPC + nNC + nNTCcount;
+                        KitManager.Kits[nOutputIndex].Tubes[nOutputPointIndex].STANDARD_ID = nSampleNumber + nPC + nNC + nNTCcount + j;
                     }
                 }
             }
