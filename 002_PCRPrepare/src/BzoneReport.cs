@@ -226,9 +226,9 @@ namespace PCRPrepare
                     switch (ScreenManager.BPageCurrentType )
                     {
                         case ScreenManager.BPageType.Serial_Dilute:
-                            // In Serial_Dilute mode SampleID is treated as 1-based and shifted to
-                            // index isSampleNG from 0. The other modes use SampleID as is.
-                            SampleID = kit[iSearchKitNumber].Tubes[iSearchTubeNumber].SampleID-1;  
+                            // The dilution sample number counts from 0 (InitDiluteTable), as
+                            // isSampleNG does.
+                            SampleID = kit[iSearchKitNumber].Tubes[iSearchTubeNumber].SampleID;  
                             break;
                         case ScreenManager.BPageType.Normal:
                         case ScreenManager.BPageType.ELER:
@@ -330,9 +330,9 @@ namespace PCRPrepare
                     rowOffset = 0;
                     for (int iSampleNumber = 0; iSampleNumber < SampleDiluteData.Count; iSampleNumber++)
                     {
-                        // Each sample's row is found through its SampleNumber (1-based) and
-                        // SubNumber 0.
-                        int nSubIndex = GetIndexInSampleDiluteSubData(iSampleNumber + 1, 0);
+                        // Each sample's row is found through its SampleNumber (counted from 0)
+                        // and SubNumber 0.
+                        int nSubIndex = GetIndexInSampleDiluteSubData(iSampleNumber, 0);
                         // 寫入Sample Tray的檢體Name的表格
                         CSVTool.ModifyCell(new int[] { CellSampleTableName[0] + rowOffset, CellSampleTableName[1] }, SampleDiluteSubData[nSubIndex].SampleBarcodeName);
                         // 寫入Sample Tray的檢體Type的表格
@@ -569,7 +569,7 @@ namespace PCRPrepare
         public static string StartDateTime { get; set; } // 産生報表時的開始時間資訊
         public static string EndDateTime { get; set; } // 産生報表時的終止時間資訊
         /// <summary>
-        /// Indexed by sample position after the 1-based shift in serial dilute mode.
+        /// Indexed by the sample number (from 0) in serial dilute mode.
         /// </summary>
         public static bool[] isSampleNG { get; set; }       // 第一部分NG資訊
         /// <summary>
