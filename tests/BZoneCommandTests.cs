@@ -53,6 +53,10 @@ namespace PCRPrepare.Tests
             Assert.All(rows.Where(r => r[0] == (int)BZoneBasicFunction.Draw_Liquid), r => Assert.Equal(4220, r[5] | r[6] << 16));
             Assert.Equal(1500, firstSpit[5] | firstSpit[6] << 16);
             Assert.Equal(new double[] { 15, 15, 15 }, plate.Tubes.Take(3).Select(t => t.PreMixVolume));
+            // The calibration read at the start offsets C by C1 (15.00 mm) and Y by Y1 (12.00 mm).
+            FunctionMoveXC toFirstTube = block.Take(block.FindIndex(f => f is FunctionSpitLiquid)).OfType<FunctionMoveXC>().Last();
+            Assert.Equal((int)((plate.UseTray.TrayPoints[0].CPosition + plate.UseTray.CenterCoord[1] + 15) * 100), toFirstTube.C_Position);
+            Assert.Equal(3200, new FunctionMoveY(20, 50, FunctionBase.MoveMode.Program).Position);
             Assert.Equal(95, KitManager.TotalTip);
         }
     }

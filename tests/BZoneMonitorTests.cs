@@ -23,6 +23,7 @@ namespace PCRPrepare.Tests
             mem.Coil[PlcMemory.MBase + 112] = true;   // an A zone run before
             mem.HR[5001] = 1;                         // output 2 NG
             mem.HR[5096] = 1;                         // sample 1 NG
+            mem.HR[5123] = 1;                         // output 124 (on the second plate) NG
             TimeSpan? finished = null;
             int[] status = null;
             bool userCheck = false;
@@ -50,6 +51,8 @@ namespace PCRPrepare.Tests
                 Assert.False(mem.Coil[PlcMemory.MBase + 112]);
                 Assert.Equal(new[] { false, true }, new[] { BZoneProcessMonitor.isOutputRunNG[0], BZoneProcessMonitor.isOutputRunNG[1] });
                 Assert.True(BZoneProcessMonitor.isSampleRunNG[0]);
+                Assert.Equal(192, BZoneProcessMonitor.isOutputRunNG.Length);
+                Assert.True(BZoneProcessMonitor.isOutputRunNG[123]);
                 Assert.Equal(new[] { 2, 2 }, status);
                 Assert.True(userCheck);
             }
@@ -60,6 +63,7 @@ namespace PCRPrepare.Tests
                     PlcStubHost.Close(ch);
                 mem.HR[5001] = 0;
                 mem.HR[5096] = 0;
+                mem.HR[5123] = 0;
                 mem.HR[70] = 0;
                 mem.HR[62] = 0;
                 mem.HR[10] = 0;

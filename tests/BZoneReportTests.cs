@@ -80,7 +80,22 @@ namespace PCRPrepare.Tests
             premixWater.ResetVolume();
             KitManager.Kits[6] = agent;
             Assert.Equal(Point(agent, premixWater.ID - 1), DrawnFrom(BZoneFunctionProcessor.PutRefOnOutput(TubeUsage.NTC), 2));
+            // Constant dilution with the agent kit: a sample of 100 diluted to 20 gets its water from that row too.
+            Kit eler = KitManager.GetTargetKit(KitUsage.Sample);
+            SampleSourceData.InitSampleData(1);
+            SampleSourceData.Members[0].SampleConcentration = "100";
+            List<int[]> dilutionMoves = BZoneFunctionProcessor.PutWaterForSameConcentration(1, 20).OfType<FunctionMoveXC>().Select(m => new[] { m.X_Position, m.C_Position }).ToList();
+            Assert.Equal(new[] { Point(agent, premixWater.ID - 1), Point(eler, 24) }, dilutionMoves.Take(2));
 
+            // More wells of the sample and a second plate make 124 output wells (the page allows 192 on two plates).
+            Kit plate2 = KitManager.GetKitFromDataBase("96 PCR Plate");
+            foreach (Tube tube in plate.Tubes.Skip(5).Take(23).Concat(plate2.Tubes))
+            {
+                tube.isOutput = true;
+                tube.ReactionSelect = Reactions.Reaction_A;
+                tube.SampleID = 0;
+            }
+            KitManager.Kits[7] = plate2;
             List<Member> members = new List<Member>
             {
                 new Member { SampleBarcodeName = "S1", Type = "unknown", SampleConcentration = "10" },
@@ -92,9 +107,10 @@ namespace PCRPrepare.Tests
             Directory.CreateDirectory("ReportBackup");
             BzoneReport.GeneratePreRunReport(members);
             BzoneReport.SavePreRunCSVFile("ReportBackup\\BZonePreRunReport.csv");
-            BZoneProcessMonitor.isOutputRunNG = new bool[96];
+            BZoneProcessMonitor.isOutputRunNG = new bool[192];
             BZoneProcessMonitor.isOutputRunNG[1] = true;
             BZoneProcessMonitor.isOutputRunNG[2] = true;
+            BZoneProcessMonitor.isOutputRunNG[123] = true;
             BzoneReport.GenerateFinalReport();
             BzoneReport.SaveFinalReportFile("ReportBackup\\BzoneReportTest.csv");
 
@@ -115,6 +131,7 @@ namespace PCRPrepare.Tests
             Assert.Equal("Reaction_A", CSVTool.GetCell(new[] { 8, 10 }));
             // Controls and standards pass whatever their flag says.
             Assert.Equal(new[] { "PASS", "NG", "PASS", "PASS", "PASS" }, Column(11));
+            Assert.Equal(Enumerable.Repeat("PASS", 118).Concat(new[] { "NG" }), Enumerable.Range(13, 119).Select(r => CSVTool.GetCell(new[] { r, 11 })));
         }
 
         [Fact]

@@ -32,6 +32,12 @@ namespace PCRPrepare.Tests
             Assert.Equal(24, premix.Tubes.Count);
             Assert.Equal(2, premix.GetPreMixPrepareList(TubeUsage.Water).Count);
             Assert.Equal(50 + 38, premix.GetCoord(0, Tube.TubeCoord.BottomCoord));
+            // The agent and auto kits leave a 5 ul template share beside their premix ingredients and water.
+            foreach (string name in new[] { "Generic PCR Kit", "24 PreMix Auto Rack" })
+            {
+                Kit kit = KitManager.GetKitFromDataBase(name);
+                Assert.Equal(5, kit.TotalVolume - kit.PreMixKitSettings.Where(p => p.TubeUsage == TubeUsage.PreMixIngredients || p.TubeUsage == TubeUsage.PreMixWater).Sum(p => double.Parse(p.PreMixKitVolume)));
+            }
             premix.SetTargetTube(TubeUsage.Positive, "PCR Tube 0.2ml");
             Assert.Equal("PCR Tube 0.2ml", premix.GetTargetTube(TubeUsage.Positive)[0].Name);
             // TubeSelectForm offers the tube types a rack holds, not the tip.

@@ -127,7 +127,8 @@ namespace PCRPrepare.Tests
         }
 
         /// <summary>Delta and MC: ReadParamList gave 13392 for 210000 and was wrong below 0; MC WriteParam sent 210000 in a malformed frame;
-        /// WriteParam and WriteParamList did not split a negative value (Delta read -5 back as 65531, MC lost the write).</summary>
+        /// WriteParam and WriteParamList did not split a negative value (Delta read -5 back as 65531, MC lost the write).
+        /// With the poll lists empty, as a library caller may leave them, MC calls waited up to minutes for the poll thread.</summary>
         [Theory]
         [InlineData("modbus")]
         [InlineData("delta")]
@@ -137,6 +138,7 @@ namespace PCRPrepare.Tests
             using (Link l = new Link(kind))
             {
                 int o = l.O;
+                System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
                 l.Ch.WriteParam(o + 40, 210000);
                 Assert.Equal(210000, l.Ch.ReadParam(o + 40));
                 int[] values = { 210000, 100000, 70000, 5 };
@@ -151,6 +153,7 @@ namespace PCRPrepare.Tests
                 int[] negatives = { -210000, 5, -1 };
                 l.Ch.WriteParamList(o + 54, negatives);
                 Assert.Equal(negatives, l.Ch.ReadParamList(o + 54, 3));
+                Assert.InRange(watch.ElapsedMilliseconds, 0, 1000);
             }
         }
 

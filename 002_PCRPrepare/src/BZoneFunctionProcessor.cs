@@ -690,7 +690,9 @@ namespace PCRPrepare
                 return new List<FunctionBase>();
             }
 
-            List<PreMixKitSetting> waterSetting = new List<PreMixKitSetting>();
+            // The water rows, PreMixWater first, in the order the page books water on them
+            // (PutWaterOnWaterTube).
+            List<PreMixKitSetting> waterSetting = KitPremix.GetPreMixPrepareList(TubeUsage.PreMixWater);
             waterSetting.AddRange(KitPremix.GetPreMixPrepareList(TubeUsage.Water));
             if (waterSetting.Count == 0)
             {
@@ -2385,16 +2387,16 @@ namespace PCRPrepare
 
             //試劑台校正投影
             P1[0] = ModbusManager.modbusChannels[0].ReadParam((ushort)EHierarchy0Register.X1Value) / 100.0;
-            P1[1] = ModbusManager.modbusChannels[0].ReadParam((ushort)EHierarchy0Register.Y1Value) / 100.0;
-            P1[2] = ModbusManager.modbusChannels[0].ReadParam((ushort)EHierarchy0Register.C1Value) / 100.0;
+            P1[2] = ModbusManager.modbusChannels[0].ReadParam((ushort)EHierarchy0Register.Y1Value) / 100.0;
+            P1[1] = ModbusManager.modbusChannels[0].ReadParam((ushort)EHierarchy0Register.C1Value) / 100.0;
 
             P2[0] = ModbusManager.modbusChannels[0].ReadParam((ushort)EHierarchy0Register.X2Value) / 100.0;
-            P2[1] = ModbusManager.modbusChannels[0].ReadParam((ushort)EHierarchy0Register.Y2Value) / 100.0;
-            P2[2] = ModbusManager.modbusChannels[0].ReadParam((ushort)EHierarchy0Register.C2Value) / 100.0;
+            P2[2] = ModbusManager.modbusChannels[0].ReadParam((ushort)EHierarchy0Register.Y2Value) / 100.0;
+            P2[1] = ModbusManager.modbusChannels[0].ReadParam((ushort)EHierarchy0Register.C2Value) / 100.0;
 
             P3[0] = ModbusManager.modbusChannels[0].ReadParam((ushort)EHierarchy0Register.X3Value) / 100.0;
-            P3[1] = ModbusManager.modbusChannels[0].ReadParam((ushort)EHierarchy0Register.Y3Value) / 100.0;
-            P3[2] = ModbusManager.modbusChannels[0].ReadParam((ushort)EHierarchy0Register.C3Value) / 100.0;
+            P3[2] = ModbusManager.modbusChannels[0].ReadParam((ushort)EHierarchy0Register.Y3Value) / 100.0;
+            P3[1] = ModbusManager.modbusChannels[0].ReadParam((ushort)EHierarchy0Register.C3Value) / 100.0;
 
             CalculateCoordConvertArray(P1, P2, P3);
         }

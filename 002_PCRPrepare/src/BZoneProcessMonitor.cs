@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using MODBUSTest;
 using PLCCommunicateTool;
 
@@ -12,7 +13,7 @@ namespace PCRPrepare
     /// cleared, and ProcessMonitor's run events are passed on here only for such a run. B only: the step status
     /// (D70 status, D62 sub-status, polled by Home as "MonitorIDStatus"), the user check (current function D10 at
     /// the premix-check code), the premix heights the liquid detection leaves from D310, and the NG flags per output
-    /// (D5000 on) and per sample (D5096 on) read when the run finishes. Call after ProcessMonitor.Init.
+    /// (D5000-D5191) and per sample (D5096 on) read when the run finishes. Call after ProcessMonitor.Init.
     /// </summary>
     public static class BZoneProcessMonitor
     {
@@ -35,7 +36,7 @@ namespace PCRPrepare
         static int m_nStatus = -1, m_nSubStatus = -1, m_nCurrentFunction;
 
         public static bool isPremixDetecting { get; set; }
-        public static bool[] isOutputRunNG = new bool[NG_COUNT];
+        public static bool[] isOutputRunNG = new bool[2 * NG_COUNT];
         public static bool[] isSampleRunNG = new bool[NG_COUNT];
 
         public static void Init()
@@ -91,7 +92,9 @@ namespace PCRPrepare
                 return;
             int[] output = m_BModbusChannel.ReadDValue((int)DeviceChannel.D_Address.OUTPUT_RESULT, NG_COUNT);
             int[] sample = m_BModbusChannel.ReadDValue((int)DeviceChannel.D_Address.OUTPUT_RESULT + NG_COUNT, NG_COUNT);
-            isOutputRunNG = Array.ConvertAll(output, v => v != 0);
+            // One flag per output well the page allows (two plates, the words D5000-D5191 it zeroes), read as two
+            // blocks of 96 as Modbus allows: the second plate's flags are the words the sample flags come from.
+            isOutputRunNG = Array.ConvertAll(output.Concat(sample).ToArray(), v => v != 0);
             isSampleRunNG = Array.ConvertAll(sample, v => v != 0);
             if (Finished != null)
                 Finished(span);

@@ -435,6 +435,10 @@ namespace PLCCommunicateTool
       {
         GetDataFailed();
       }
+      // The poll thread reads back to back while its lists are empty; a short pause after each of its reads lets a
+      // caller waiting on m_locker in, as the first commit's m_isSendingData wait did.
+      if (System.Threading.Thread.CurrentThread == m_KeepCommunicate)
+        System.Threading.Thread.Sleep(10);
 
       m_nSuccessTimes++;
     }
