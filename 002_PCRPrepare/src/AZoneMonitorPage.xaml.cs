@@ -460,6 +460,8 @@ namespace PCRPrepare
         {
             btn_Abort_BigTip.Visibility = Visibility.Hidden;
             btn_Abort_SmallTip.Visibility = Visibility.Hidden;
+            btnConfirmAbort.Visibility = Visibility.Visible;
+            btnCancelAbort.Visibility = Visibility.Visible;
             CanvasAbort.Visibility = Visibility.Visible;
             CanvasDoorClosed.Visibility = Visibility.Hidden;
             CanvasDoorOpened.Visibility = Visibility.Hidden;
