@@ -412,7 +412,7 @@ namespace PCRPrepare
 
         private void cboOptics_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            if (ProcessMonitor.TotalSampleNumber != 0)
+            if (ProcessMonitor.TotalSampleNumber != 0 && cboOptics.SelectedIndex != -1)
             {
                 Btn_CheckParam.IsEnabled = true;
             }
@@ -502,7 +502,7 @@ namespace PCRPrepare
             }
             else
             {
-                MoveToUp(cboSampleVolume, lblElutionVolumeTitle);
+                MoveToUp(cboSampleVolume, lblSampleVolumeTitle);
                 cboSampleVolume.Items.Clear();
                 // Zero entries are left out of the list. A list position therefore equals its
                 // index in SampleVolume and TactTime, as CollectParamDataForPLC assumes, only
@@ -674,17 +674,11 @@ namespace PCRPrepare
             {
                 if ((string)lblDNaseTitle.Content == "Internal Control" && cboDNase.SelectedValue != null)
                 {
-                    if (cboDNase.SelectedValue.ToString() == "Yes")
-                    {
-                        ProcessMonitor.RecipeParam.SelectedInternalControl = true;
-                    }
+                    ProcessMonitor.RecipeParam.SelectedInternalControl = cboDNase.SelectedValue.ToString() == "Yes";
                 }
                 if ((string)lblDNaseTitle.Content == "DNase Treatment" && cboDNase.SelectedValue != null)
                 {
-                    if (cboDNase.SelectedValue.ToString() == "Yes")
-                    {
-                        ProcessMonitor.RecipeParam.SelectedDNase = true;
-                    }
+                    ProcessMonitor.RecipeParam.SelectedDNase = cboDNase.SelectedValue.ToString() == "Yes";
                 }
                 if ((string)lblDNaseTitle.Content == "Elution Buffer" && cboDNase.SelectedValue != null)
                 {
