@@ -301,7 +301,7 @@ namespace PCRPrepare
             Label_Cooler.BorderThickness = new Thickness(1.5);
             Label_Cooler.Height = 50;
             Label_Cooler.Width = 300;
-            Label_Cooler.Background = (SolidColorBrush)new BrushConverter().ConvertFrom("#FFDEEBF7");
+            Label_Cooler.Background = Brushes.Transparent;
             Label_Cooler.HorizontalContentAlignment = HorizontalAlignment.Center;
 
             Canvas_PreRunReport.Children.Add(Label_Cooler);
@@ -315,7 +315,7 @@ namespace PCRPrepare
             Label_Cooler_text.BorderThickness = new Thickness(1.5);
             Label_Cooler_text.Height = 50;
             Label_Cooler_text.Width = 300;
-            Label_Cooler_text.Background = (SolidColorBrush)new BrushConverter().ConvertFrom("#FFDEEBF7");
+            Label_Cooler_text.Background = Brushes.Transparent;
             Label_Cooler_text.HorizontalContentAlignment = HorizontalAlignment.Center;
 
             Canvas_PreRunReport.Children.Add(Label_Cooler_text);
