@@ -285,7 +285,7 @@ namespace PCRPrepare
                 Canvas.SetLeft(lbl_ODValue2, 1160);
                 /////////////////////////////////////////
                 Label lbl_ODValue3 = new Label();
-                lbl_ODValue3.Content = "A320";
+                lbl_ODValue3.Content = "A230";
                 lbl_ODValue3.FontSize = 30;
                 lbl_ODValue3.BorderBrush = null;
                 lbl_ODValue3.Background = FORM_ROW1_COLOR;
