@@ -66,7 +66,8 @@ namespace PCRPrepare.Tests
             block.AddRange(BZoneFunctionProcessor.PutStandartOnOutput());
 
             Assert.Equal(Point(premix, water[0].ID - 1), DrawnFrom(block, 2));
-            Assert.Equal(500 - BZoneFunctionProcessor.FullPremixDrawVolume, water[0].ResVolume, 6);
+            // The NTC books only its template volume against its water row.
+            Assert.Equal(500 - 5, water[0].ResVolume, 6);
             Assert.Equal(5, plate.Tubes[2].WaterVolume);
             // Standard tube n draws from the n-th of the consecutive Standard rows.
             Assert.Equal(standards[0].ID + 1, standards[1].ID);

@@ -240,6 +240,7 @@ namespace PCRPrepare
             double lastTargetC = 0;
             Tube spitTube = new Tube();
             int waterIndex = 0;
+            double dRemainWater = 0;
 
             functionBases.AddRange(GetTip());
 
@@ -256,7 +257,7 @@ namespace PCRPrepare
                     continue;
                 }
                 
-                double needWaterVolume = serialDiluteSubDatas[i].WaterVolume;
+                double needWaterVolume = dRemainWater > 0 ? dRemainWater : serialDiluteSubDatas[i].WaterVolume;
                 
                 // Refill when dispensing this entry would leave less than the DRAW_RES_VOLUME
                 // reserve in the tip. Example: tip 20 and need 18 leave 2, which is below 5, so
@@ -270,6 +271,7 @@ namespace PCRPrepare
                         return new List<FunctionBase>();
                     }
 
+                    waterSetting[tipIndex].ResVolume -= m_FullDiluteDrawVolume - FullPremixDrawVolume;
                     waterIndex = waterSetting[tipIndex].ID - 1;
                     spitTube = preMixKit.Tubes[waterIndex];
                     lastTargetX = preMixKit.UseTray.TrayPoints[waterIndex].XPosition;
@@ -325,6 +327,11 @@ namespace PCRPrepare
                 functionBases.Add(new FunctionSpitLiquid(trayToGo.GetCoord(nPointIndex, Tube.TubeCoord.WaterCoord), m_YSpitReturnPosition, nSpitWater, nSpitWaterSpitSize, SpitMethod.MultiSpit));
                 nCurrentTipWater -= nSpitWater;
                 trayToGo.Tubes[nPointIndex].WaterVolume += nSpitWater;
+                dRemainWater = needWaterVolume - nSpitWater;
+                if (dRemainWater > 0)
+                {
+                    i--;
+                }
             }
 
             //結束時若Tip還有水 回到內置槽排掉
@@ -654,6 +661,7 @@ namespace PCRPrepare
 
                     functionBases.Add(new FunctionDrawLiquid(bottomTargetVolume,
                         topTargetVolume, targetDrawVolume, DrawMethod.Default));
+                    needVol -= targetDrawVolume;
                     functionBases.Add(new FunctionMoveXC(targetOutXPosition, targetOutCPosition, m_XCSpeed, FunctionBase.MoveMode.Program));
                     functionBases.Add(new FunctionSpitLiquid(kitPreMix.GetCoord(PremixKitA[k].ID - 1, Tube.TubeCoord.BottomCoord), m_YSpitReturnPosition, 0, 0, SpitMethod.SingleSpit));
                     functionBases.Add(new FunctionDropTip(TrayManager.TrayCenterPosition[9][0], TrayManager.TrayCenterPosition[9][1], m_XCSpeed));
@@ -744,9 +752,8 @@ namespace PCRPrepare
                 //需要多少水
                 while (needWaterV > 0)
                 {
-                    // Each pass returns to a water source, spits back what the tip holds and tops
-                    // up to one full draw. A new source is picked only when the tip cannot cover
-                    // the remaining need plus the reserve.
+                    // Only when the tip cannot cover the remaining need plus the reserve does a
+                    // pass pick a source, spit back what the tip holds and top up to one full draw.
                     if ((nCurrentTipWater - needWaterV) < DRAW_RES_VOLUME)
                     {
                         //需要抽水
@@ -758,7 +765,6 @@ namespace PCRPrepare
 
                         delTipIndex = waterSetting[delPosition].ID - 1;
                         delTube = KitPremix.Tubes[delTipIndex];                        
-                    }
 
                     //現在有足夠水去稀釋了
                     double targetFullV = waterSetting[delPosition].ResVolume - 50;
@@ -786,6 +792,7 @@ namespace PCRPrepare
 
 
                     nCurrentTipWater = FullPremixDrawVolume;
+                    }
 
                     //抽水完畢 直接移動到目標位置
                     double targetXPosition = KitSample.UseTray.TrayPoints[24+i].XPosition + KitSample.UseTray.CenterCoord[0];
@@ -1022,13 +1029,14 @@ namespace PCRPrepare
             // double.Parse throws if it is not a number, and an empty list throws on index 0.
             double nSpitWaterVolume = double.Parse(preMixKitSettings[0].PreMixKitVolume);
 
-            // This check already books one full draw against the chosen source's ResVolume, and
-            // the first refill in the loop books another.
+            // This check books one full draw against the chosen source's ResVolume, which is
+            // handed back at once, so only the refills in the loop book draws.
             int nDelTipIndex = GetNextAvalableWaterIndex(preMixKitSettings, 0);
             if (nDelTipIndex == -1)
             {
                 return new List<FunctionBase>();
             }
+            preMixKitSettings[nDelTipIndex].ResVolume += FullPremixDrawVolume;
             double nCurrentTipCap = preMixKitSettings[nDelTipIndex].ResVolume - 50;
 
             List<FunctionBase> functionBases = new List<FunctionBase>();
@@ -1267,12 +1275,12 @@ namespace PCRPrepare
                     {
                         //ntc 只會有一個 
                         int delIndex = GetNextAvalableWaterIndex(preMixKitSettings, 0);
-                        // Each NTC tube books a full draw against its water source, even though
-                        // only the template volume is drawn.
+                        // Each NTC tube books only its template volume against its water source.
                         if (delIndex == -1)
                         {
                             return new List<FunctionBase>();
                         }
+                        preMixKitSettings[delIndex].ResVolume += FullPremixDrawVolume - nTemplateVolume;
 
                         nStartPosition = preMixKitSettings[delIndex].ID-1;
                     }
@@ -1635,9 +1643,10 @@ namespace PCRPrepare
                         functionBases.Add(new FunctionMoveXC(templateSourceTargetX, templateSourceTargetC, m_XCSpeed, FunctionBase.MoveMode.Program));
 
                         //得到下降位置
-                        double bottom = sampleKit.GetCoord(nPointIndex,Tube.TubeCoord.BottomCoord);
-                        double topTargetV = bottom - CalculateHeightFromVolume(dTemplateRequire, sampleKit.Tubes[nPointIndex]);
-                        double tempTopPosition = sampleKit.GetCoord(nPointIndex, Tube.TubeCoord.TopCoord);
+                        int nSourceIndex = isConstantConcentrate ? nPointIndex + 24 : nPointIndex;
+                        double bottom = sampleKit.GetCoord(nSourceIndex,Tube.TubeCoord.BottomCoord);
+                        double topTargetV = bottom - CalculateHeightFromVolume(dTemplateRequire, sampleKit.Tubes[nSourceIndex]);
+                        double tempTopPosition = sampleKit.GetCoord(nSourceIndex, Tube.TubeCoord.TopCoord);
 
                         //如果使用混勻 則必須先添加動作 (因為必須直接進入1號管吸取 所以必須先混勻)
                         if (isMixAspirate && isNeedMixup)
