@@ -215,6 +215,7 @@ namespace PCRPrepare
             BorderReactionB.MouseDown += Rec_Output_MouseDown;
             BorderReactionB.MouseEnter += Rec_Output_MouseEnter;
             BorderReactionC.MouseDown += Rec_Output_MouseDown;
+            BorderReactionC.MouseEnter += Rec_Output_MouseEnter;
             BorderReactionD.MouseDown += Rec_Output_MouseDown;
             BorderReactionD.MouseEnter += Rec_Output_MouseEnter;
             DiluteOutput.MouseDown += Rec_Output_MouseDown;
@@ -255,6 +256,7 @@ namespace PCRPrepare
             // Unchecked, so when chkAll's handlers change these boxes, CheckRunOneAllChecked runs
             // once for every box that actually changes.
             chkPlaceInTip.Checked += CheckRunOneAllChecked;
+            chkPlaceInTip.Unchecked += CheckRunOneAllChecked;
             chkPlaceInSample.Checked += CheckRunOneAllChecked;
             chkPlaceInSample.Unchecked += CheckRunOneAllChecked;
             chkScan.Checked += CheckRunOneAllChecked;
