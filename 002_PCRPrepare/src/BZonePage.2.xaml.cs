@@ -101,7 +101,7 @@ namespace PCRPrepare
 
                     case "StandardTubeType":
                         m_changeTube = TubeUsage.Standard;
-                        btnStandardTubeType.Content = (xmlNode.InnerText);
+                        btnStandardTubeTypeShow.Content = (xmlNode.InnerText);
                         SelectForm_TubeSelect(xmlNode.InnerText);
                         break;
 
@@ -445,6 +445,7 @@ namespace PCRPrepare
             cbx_SerialSampleCount.SelectedIndex = -1;
             // Replaces the dilution list with an empty list rather than clearing the old one.
             BzoneReport.SampleDiluteData = new List<SerialDilute>();
+            BzoneReport.SampleDiluteSubData = GetSubDataFromDiluteSetting(BzoneReport.SampleDiluteData);
             dgv_SerialSample.ItemsSource = BzoneReport.SampleDiluteSubData;
             cbx_SerialRepeatTimes.SelectedIndex = -1;
 
