@@ -410,7 +410,7 @@ namespace PCRPrepare
                 // A new brand folder opens only when the brand differs from the previous listed
                 // kit's. Kits of one brand end up in a single folder only if the library yields
                 // them next to each other.
-                if (kitBrand != tempKit.KitBrand)
+                if (TreePrepareTray.Items.Count == 0 || kitBrand != tempKit.KitBrand)
                 {
                     MenuItem newFolder = new MenuItem()
                     {
