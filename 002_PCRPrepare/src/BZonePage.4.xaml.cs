@@ -413,8 +413,8 @@ namespace PCRPrepare
                     Kit tempKit = KitManager.GetKitFromDataBase(szTrayName);
                     PutKitOnAssignPosition(EmptyIndex[i], tempKit);
                 }
-                CanvasReactionOutput.Visibility = Visibility.Visible;
-                CanvasTranferOutput.Visibility = Visibility.Collapsed;
+                CanvasReactionOutput.Visibility = Visibility.Collapsed;
+                CanvasTranferOutput.Visibility = Visibility.Visible;
             }
             else if(kit.KitUsage==KitUsage.Tip)
             {
@@ -464,7 +464,7 @@ namespace PCRPrepare
                         AllowableIndex = new int[] { nThisTrayIndex, nThisTrayIndex - 3 };
                         break;
                     default:
-
+                        AllowableIndex = new int[0];
                         break;
 
                 }
@@ -486,6 +486,9 @@ namespace PCRPrepare
                         break;
                     case 8:
                         AllowableIndex = new int[] { 8, 5, 4 };
+                        break;
+                    default:
+                        AllowableIndex = new int[0];
                         break;
 
                 }
@@ -661,7 +664,7 @@ namespace PCRPrepare
             {
                 for (int nPointIndex = 0; nPointIndex < ExistOutput[KitIndex].Tubes.Count; nPointIndex++)
                 {
-                    if (ExistOutput[KitIndex].Tubes[nPointIndex].isOutput == false) return;
+                    if (ExistOutput[KitIndex].Tubes[nPointIndex].isOutput == false) { CheckDeckSettingOK(); return; }
                     int nOutputIndex = -1;
                     int nOutputPointIndex = -1;
                     GetNextOutputPointIsEmpty(KitUsage.Transfer, out nOutputIndex, out nOutputPointIndex);
