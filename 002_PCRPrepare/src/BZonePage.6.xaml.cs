@@ -374,11 +374,11 @@ namespace PCRPrepare
                             {
                                 continue;
                             }
-                            // Starts a new pipetting pass only where the tube usage differs from
-                            // the entry just before it in the list, whether or not that entry is
-                            // active. Consecutive entries with the same usage therefore share one
-                            // PutPreMixOnOutput pass.
-                            if (PreMixKit.PreMixKitSettings[i].TubeUsage != PreMixKit.PreMixKitSettings[i - 1].TubeUsage)
+                            // Starts a new pipetting pass at the first entry and where the tube
+                            // usage differs from the entry just before it in the list, whether or
+                            // not that entry is active. Consecutive entries with the same usage
+                            // therefore share one PutPreMixOnOutput pass.
+                            if (i == 0 || PreMixKit.PreMixKitSettings[i].TubeUsage != PreMixKit.PreMixKitSettings[i - 1].TubeUsage)
                             {
                                 // The sub-status counts the pipetting passes 1, 2, 3... in the
                                 // order they are emitted.
