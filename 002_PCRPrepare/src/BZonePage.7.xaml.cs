@@ -198,9 +198,9 @@ namespace PCRPrepare
                 Canvas_PreRunReport.Children.Add(imgPremix);
                 Canvas.SetTop(imgPremix, 900);
                 Canvas.SetLeft(imgPremix, 1000);
-                if (1200 + imgPremix.Height > Canvas_PreRunReport.ActualHeight)
+                if (Canvas.GetTop(imgPremix) + imgPremix.Height > Canvas_PreRunReport.ActualHeight)
                 {
-                    Canvas_PreRunReport.Height = 1200 + imgPremix.Height;
+                    Canvas_PreRunReport.Height = Canvas.GetTop(imgPremix) + imgPremix.Height;
                 }
             }
         }
