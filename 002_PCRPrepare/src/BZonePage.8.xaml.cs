@@ -281,16 +281,25 @@ namespace PCRPrepare
                     cbx_KitList.IsEnabled = false;
                     CanvasPremixMode_MouseLeave(CanvasAgentName, null);
                     CanvasPremixMode_MouseLeave(CanvasAutomaticSetup, null);
+                    CanvasPremixMode_MouseLeave(CanvasDiluteKitSetup, null);
                     break;
                 case PreMixMode.AgentName:
                     cbx_KitList.IsEnabled = true;
                     CanvasPremixMode_MouseLeave(CanvasManualSetup, null);
                     CanvasPremixMode_MouseLeave(CanvasAutomaticSetup, null);
+                    CanvasPremixMode_MouseLeave(CanvasDiluteKitSetup, null);
                     break;
                 case PreMixMode.AutomaticSetup:
                     cbx_KitList.IsEnabled = false;
                     CanvasPremixMode_MouseLeave(CanvasAgentName, null);
                     CanvasPremixMode_MouseLeave(CanvasManualSetup, null);
+                    CanvasPremixMode_MouseLeave(CanvasDiluteKitSetup, null);
+                    break;
+                case PreMixMode.DiluteKitSetup:
+                    cbx_KitList.IsEnabled = false;
+                    CanvasPremixMode_MouseLeave(CanvasAgentName, null);
+                    CanvasPremixMode_MouseLeave(CanvasManualSetup, null);
+                    CanvasPremixMode_MouseLeave(CanvasAutomaticSetup, null);
                     break;
                 default:
                     break;
@@ -528,8 +537,8 @@ namespace PCRPrepare
                     if(m_PageType == ScreenManager.BPageType.Constant_Dilute)
                     {
                         // constant dilute的特例(要打subsample的貴水)
-                        var dDesireTargetConcentration = double.Parse(tbxTargetConcentration.Text);
-                        dWaterTotalCount += BZoneFunctionProcessor.CalculateConstantDiluteTotalWaterVolume(m_nSampleNumber, dDesireTargetConcentration);
+                        if (double.TryParse(tbxTargetConcentration.Text, out var dDesireTargetConcentration))
+                            dWaterTotalCount += BZoneFunctionProcessor.CalculateConstantDiluteTotalWaterVolume(m_nSampleNumber, dDesireTargetConcentration);
                     }
                     
                     if (dWaterTotalCount > 0)
@@ -599,25 +608,25 @@ namespace PCRPrepare
                     {
                         // ReactionSettingList entries 0 to 3 map to the reaction A to D boxes.
                         // Each enabled reaction adds its template volume once per NTC well.
-                        totalWater += double.Parse(tbxReactionA_TemplateVolume.Text) * m_nNTCNumber;
+                        totalWater += ParseVolumeOrZero(tbxReactionA_TemplateVolume.Text) * m_nNTCNumber;
                     }
                     if (BZoneFunctionProcessor.ReactionSettingList[1].isEnable)
                     {
-                        totalWater += double.Parse(tbxReactionB_TemplateVolume.Text) * m_nNTCNumber;
+                        totalWater += ParseVolumeOrZero(tbxReactionB_TemplateVolume.Text) * m_nNTCNumber;
                     }
                     if (BZoneFunctionProcessor.ReactionSettingList[2].isEnable)
                     {
-                        totalWater += double.Parse(tbxReactionC_TemplateVolume.Text) * m_nNTCNumber;
+                        totalWater += ParseVolumeOrZero(tbxReactionC_TemplateVolume.Text) * m_nNTCNumber;
                     }
                     if (BZoneFunctionProcessor.ReactionSettingList[3].isEnable)
                     {
-                        totalWater += double.Parse(tbxReactionD_TemplateVolume.Text) * m_nNTCNumber;
+                        totalWater += ParseVolumeOrZero(tbxReactionD_TemplateVolume.Text) * m_nNTCNumber;
                     }
                     if(m_PageType == ScreenManager.BPageType.Constant_Dilute)
                     {
                         // constant dilute的特例(要打subsample的貴水)
-                        var dDesireTargetConcentration = double.Parse(tbxTargetConcentration.Text);
-                        totalWater += BZoneFunctionProcessor.CalculateConstantDiluteTotalWaterVolume(m_nSampleNumber, dDesireTargetConcentration);
+                        if (double.TryParse(tbxTargetConcentration.Text, out var dDesireTargetConcentration))
+                            totalWater += BZoneFunctionProcessor.CalculateConstantDiluteTotalWaterVolume(m_nSampleNumber, dDesireTargetConcentration);
                     }
                     if (totalWater > 0)
                     {
@@ -638,16 +647,16 @@ namespace PCRPrepare
                                 // Only reaction A counts the standards. B to D use
                                 // m_nTotalSampleCount alone. Each row also gets two full draws of
                                 // margin.
-                                premixKit.PreMixKitSettings[i].CalculateVol = double.Parse(tbxReactionA_PremixVolume.Text) * (m_nTotalSampleCount + m_nStandardNumber) + BZoneFunctionProcessor.FullPremixDrawVolume * 2;
+                                premixKit.PreMixKitSettings[i].CalculateVol = ParseVolumeOrZero(tbxReactionA_PremixVolume.Text) * (m_nTotalSampleCount + m_nStandardNumber) + BZoneFunctionProcessor.FullPremixDrawVolume * 2;
                                 break;
                             case TubeUsage.PreMixB:
-                                premixKit.PreMixKitSettings[i].CalculateVol = double.Parse(tbxReactionB_PremixVolume.Text) * (m_nTotalSampleCount) + BZoneFunctionProcessor.FullPremixDrawVolume * 2;
+                                premixKit.PreMixKitSettings[i].CalculateVol = ParseVolumeOrZero(tbxReactionB_PremixVolume.Text) * (m_nTotalSampleCount) + BZoneFunctionProcessor.FullPremixDrawVolume * 2;
                                 break;
                             case TubeUsage.PreMixC:
-                                premixKit.PreMixKitSettings[i].CalculateVol = double.Parse(tbxReactionC_PremixVolume.Text) * (m_nTotalSampleCount) + BZoneFunctionProcessor.FullPremixDrawVolume * 2;
+                                premixKit.PreMixKitSettings[i].CalculateVol = ParseVolumeOrZero(tbxReactionC_PremixVolume.Text) * (m_nTotalSampleCount) + BZoneFunctionProcessor.FullPremixDrawVolume * 2;
                                 break;
                             case TubeUsage.PreMixD:
-                                premixKit.PreMixKitSettings[i].CalculateVol = double.Parse(tbxReactionD_PremixVolume.Text) * (m_nTotalSampleCount) + BZoneFunctionProcessor.FullPremixDrawVolume * 2;
+                                premixKit.PreMixKitSettings[i].CalculateVol = ParseVolumeOrZero(tbxReactionD_PremixVolume.Text) * (m_nTotalSampleCount) + BZoneFunctionProcessor.FullPremixDrawVolume * 2;
                                 break;
                         }
 
@@ -733,6 +742,10 @@ namespace PCRPrepare
                     dWaterVolume -= waterKitSettings[i].tube.TubeVolume;
                 }
             }
+        }
+        private static double ParseVolumeOrZero(string text)
+        {
+            return double.TryParse(text, out var dVolume) ? dVolume : 0;
         }
         //注意不能改成reference，因為會跟原始資料有關聯
         private void ActivatePremixTube(int nIndex, bool isActivate)
