@@ -131,10 +131,9 @@ namespace PCRPrepare
         /// </summary>
         public void ToFinalReport()
         {
-            // This branches on the shared ScreenManager.BPageCurrentType, which the constructor
-            // sets and SwitchToMode does not, while the report receives m_PageType. Any type not
+            // This branches on m_PageType, the same type the report receives. Any type not
             // listed here produces no report.
-            switch (ScreenManager.BPageCurrentType)
+            switch (m_PageType)
             {
                 case ScreenManager.BPageType.Normal:
                 case ScreenManager.BPageType.ELER:
