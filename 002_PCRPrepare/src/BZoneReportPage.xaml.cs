@@ -739,10 +739,11 @@ namespace PCRPrepare
             double previousBottom2 = UITool.GetBottomOfCanvasElement(Canvas_FinalReport) + 50;
 
             // A PreMixMeasure that was never laid out (ActualWidth 0) drops the premix and run
-            // result sections. The canvas height is then not recomputed and keeps its earlier
-            // value.
+            // result sections. The canvas height is then set from the lowest element drawn so
+            // far.
             if (PreMixMeasure.ActualWidth == 0)
             {
+                Canvas_FinalReport.Height = UITool.GetBottomOfCanvasElement(Canvas_FinalReport) + 50;
                 
             }
             else
@@ -792,11 +793,11 @@ namespace PCRPrepare
                 }
 
                 var RunKits = KitManager.GetTargetKits(KitUsage.Output);
+                // runNow counts output tubes across all kits. It drives both the row position and,
+                // outside Serial_Dilute, the NG index.
+                int runNow = 0;
                 for (int i = 0; i < RunKits.Count; i++)
                 {
-                    // runNow restarts at 0 for each kit. It drives both the row position and,
-                    // outside Serial_Dilute, the NG index.
-                    int runNow = 0;
                     for (int j = 0; j < RunKits[i].Tubes.Count; j++)
                     {
 
@@ -866,7 +867,7 @@ namespace PCRPrepare
                             case ScreenManager.BPageType.Constant_Dilute:
                                 // NTC, PC, NC and standard tubes always report PASS, whatever the
                                 // NG flag says. For other tubes the flag is looked up by runNow,
-                                // which is the ordinal of the output tube within the current kit,
+                                // which is the ordinal of the output tube across all kits,
                                 // not by j.
                                 if (RunKits[i].Tubes[j].isNTC == true || RunKits[i].Tubes[j].isPC == true || RunKits[i].Tubes[j].isNC == true || RunKits[i].Tubes[j].isStandard == true || isNG[runNow] == false)
                                 {
