@@ -46,10 +46,10 @@ namespace BarcodeTest
             {
                 myThead.Abort();
                 myThead = null;
-                sock.Disconnect(true);
-                sock.Dispose();
-                newSocket.Disconnect(true);
-                newSocket.Dispose();
+                if (sock != null && sock.Connected) sock.Disconnect(true);
+                sock?.Dispose();
+                if (newSocket != null && newSocket.Connected) newSocket.Disconnect(true);
+                newSocket?.Dispose();
                 sock = null;
                 newSocket = null;
             }
@@ -74,6 +74,7 @@ namespace BarcodeTest
                 {
                     Byte[] temBytes = new Byte[1024];
                     int index = newSocket.Receive(temBytes);
+                    if (index == 0) break;
 
                     // Decoded with the system ANSI code page. Only the text before the first CRLF
                     // in a chunk is raised; a chunk without CRLF raises nothing.
@@ -82,15 +83,21 @@ namespace BarcodeTest
                     int tail = receiveString.IndexOf("\r\n");
                     if ((receiveString != null) && (tail != -1))
                     {
-                        ScanBarcodeHappened(receiveString.Substring(0, tail));
+                        ScanBarcodeHappened?.Invoke(receiveString.Substring(0, tail));
                     }
                 }
+                if (ScannerDisconnected != null) ScannerDisconnected();
             }
             catch
             {
                 // Any exception, including an unparsable IP, ends listening, and it is not
                 // restarted.
                 if (ScannerDisconnected != null) ScannerDisconnected();
+            }
+            finally
+            {
+                newSocket?.Close();
+                sock?.Close();
             }
         }
 
