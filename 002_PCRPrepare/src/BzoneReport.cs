@@ -207,6 +207,7 @@ namespace PCRPrepare
 
             // 搜尋產生的Kit,每一個Sample做一次
             int GeneratePCRNumber = 0;
+            int nResultRowOffset = 0;
             for (int iSearchKitNumber = 0; iSearchKitNumber < kit.Count; iSearchKitNumber++)
             {
                 //將檢體一個一個找出來
@@ -253,14 +254,13 @@ namespace PCRPrepare
                                 kit[iSearchKitNumber].Tubes[iSearchTubeNumber].isNC == true || kit[iSearchKitNumber].Tubes[iSearchTubeNumber].isStandard == true ||
                                 isOutputNG[GeneratePCRNumber] == false)
                             {
-                                // GeneratePCRNumber counts only the tubes that passed the filter
-                                // above, so result rows are packed one per tube with no
-                                // alternating gaps. The third tube written goes to row 8 + 2 = 10.
-                                CSVTool.ModifyCell(new int[] { CellSampleResult[0] + GeneratePCRNumber, CellSampleResult[1] }, "PASS");
+                                // Result rows follow the same row layout as the output tray rows,
+                                // including the alternating gaps.
+                                CSVTool.ModifyCell(new int[] { CellSampleResult[0] + nResultRowOffset, CellSampleResult[1] }, "PASS");
                             }
                             else
                             {
-                                CSVTool.ModifyCell(new int[] { CellSampleResult[0] + GeneratePCRNumber, CellSampleResult[1] }, "NG");
+                                CSVTool.ModifyCell(new int[] { CellSampleResult[0] + nResultRowOffset, CellSampleResult[1] }, "NG");
                             }
                             break;
                         case ScreenManager.BPageType.Serial_Dilute:
@@ -268,16 +268,25 @@ namespace PCRPrepare
                             // dilution tube of one sample gets that sample's verdict.
                             if (isSampleNG[SampleID] == false)
                             {
-                                CSVTool.ModifyCell(new int[] { CellSampleResult[0] + GeneratePCRNumber, CellSampleResult[1] }, "PASS");
+                                CSVTool.ModifyCell(new int[] { CellSampleResult[0] + nResultRowOffset, CellSampleResult[1] }, "PASS");
                             }
                             else
                             {
-                                CSVTool.ModifyCell(new int[] { CellSampleResult[0] + GeneratePCRNumber, CellSampleResult[1] }, "NG");
+                                CSVTool.ModifyCell(new int[] { CellSampleResult[0] + nResultRowOffset, CellSampleResult[1] }, "NG");
                             }
                             break;
                     }
                     #endregion
                     GeneratePCRNumber++;
+                    if (kit[iSearchKitNumber].UseTray.Name.IndexOf("Alternating") != -1 &&
+                        iSearchTubeNumber % kit[iSearchKitNumber].UseTray.CNumber == kit[iSearchKitNumber].UseTray.CNumber - 1)
+                    {
+                        nResultRowOffset = nResultRowOffset + kit[iSearchKitNumber].UseTray.CNumber + 1;
+                    }
+                    else
+                    {
+                        nResultRowOffset++;
+                    }
                 }
             }
 
