@@ -45,25 +45,27 @@ namespace PCRPrepare
         /// <param name="szFileName"></param>
         public static void SaveFile(string szFileName)
         {
-            StreamWriter ssw = new StreamWriter(szFileName);
+            int nRowCount = m_szCSVFileText.Count;
 
-            for (int nIndex = 0; nIndex < m_szCSVFileText.Count; nIndex++)
+            using (StreamWriter ssw = new StreamWriter(szFileName))
             {
-                for (int nIndex1 = 0; nIndex1 < m_szCSVFileText[nIndex].Length; nIndex1++)
+                for (int nIndex = 0; nIndex < nRowCount; nIndex++)
                 {
-                    if (nIndex1 != m_szCSVFileText[nIndex].Length - 1)
+                    for (int nIndex1 = 0; nIndex1 < m_szCSVFileText[nIndex].Length; nIndex1++)
                     {
-                        ssw.Write(m_szCSVFileText[nIndex][nIndex1] + ",");
-                    }
-                    else
-                    {
-                        // Each row ends with CRLF. An empty input line splits into one empty cell
-                        // and is written back as a bare line break.
-                        ssw.Write(m_szCSVFileText[nIndex][nIndex1] + "\r\n");
+                        if (nIndex1 != m_szCSVFileText[nIndex].Length - 1)
+                        {
+                            ssw.Write(m_szCSVFileText[nIndex][nIndex1] + ",");
+                        }
+                        else
+                        {
+                            // Each row ends with CRLF. An empty input line splits into one empty cell
+                            // and is written back as a bare line break.
+                            ssw.Write(m_szCSVFileText[nIndex][nIndex1] + "\r\n");
+                        }
                     }
                 }
             }
-            ssw.Close();
         }
 
         /// <summary>
