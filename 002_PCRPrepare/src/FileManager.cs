@@ -63,18 +63,19 @@ namespace PCRPrepare
         /// <param name="szPath">需添加的路径</param>
         public static void UpdateFileHistory(string szPath)      
         {
-            // Only the empty string is turned away here; null goes on to IndexOf.
+            // Only the empty string is turned away here; null goes on to the comparison.
             if (szPath == "")         //文件名为空
             {
                 return;
             }
             for (int i = 0; i < m_FilePath.Count; i++)
             {
-                // This is a substring test, not equality: any stored full path that contains
-                // szPath counts as already present.
-                if (m_FilePath[i].szFullPath.IndexOf(szPath) != -1)        //文件名已存在，则删除原有文件名
+                // This is an equality test: any stored full path equal to szPath
+                // counts as already present.
+                if (m_FilePath[i].szFullPath == szPath)        //文件名已存在，则删除原有文件名
                 {
                     m_FilePath.RemoveAt(i);
+                    i--;
                 }
             }
             // The newest file always sits at index 0. Nothing here caps the list length.
