@@ -643,7 +643,7 @@ namespace PCRPrepare
                 Y_Velocity = (int)(Yvelocity * 100);
                 V_Position = (int)(Vposition * 100);
                 V_Velocity = (int)(Vvelocity * 100);
-                BZoneFunctionProcessor.CurrentY = Yposition - BZoneFunctionProcessor.OffsetOrigin[1];
+                BZoneFunctionProcessor.CurrentY = Yposition - BZoneFunctionProcessor.OffsetOrigin[2];
             }
         }
 
