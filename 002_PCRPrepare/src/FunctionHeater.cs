@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace PCRPrepare
@@ -14,10 +15,10 @@ namespace PCRPrepare
         public FunctionHeater(string setTemp, string leaveTemp, string szTimes)
         {
             BaseFunctionName = BasicFunction.Heater;
-            // The calibrated value is truncated before the ×10. With A = 1 and B = 0, "65.7" gives
-            // 650, not 657.
-            SetTemp = (int)(double.Parse(setTemp) * ProcessMonitor.TempCoeA + ProcessMonitor.TempCoeB)*10;
-            LeaveTemp = (int)(double.Parse(leaveTemp) * ProcessMonitor.TempCoeA + ProcessMonitor.TempCoeB)*10; 
+            // The calibrated value is scaled by 10 to tenths of a degree. With A = 1 and B = 0, "65.7" gives
+            // 657.
+            SetTemp = (int)Math.Round((double.Parse(setTemp) * ProcessMonitor.TempCoeA + ProcessMonitor.TempCoeB)*10);
+            LeaveTemp = (int)Math.Round((double.Parse(leaveTemp) * ProcessMonitor.TempCoeA + ProcessMonitor.TempCoeB)*10); 
             // Times are scaled by 10, e.g. "30" gives 300.
             Times = int.Parse(szTimes)*10;
         }
