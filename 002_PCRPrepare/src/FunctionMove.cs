@@ -73,6 +73,7 @@ namespace PCRPrepare
             
             if (processflag==false)
             { 
+            AxisIDCode = AxisID.AV;
             //ok
             }
             else if ( Enum.TryParse<XPosition>(Position, out m_xPosition))//如果可以转换
