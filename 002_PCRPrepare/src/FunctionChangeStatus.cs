@@ -73,7 +73,7 @@ namespace PCRPrepare
             MixTimes = nTimes;
             MixSpeed = nVelocityRate;
             // Hundredths, truncated toward zero: 12.345 becomes 1234.
-            MixYPosition = (int)(mixPosition * 100);
+            MixYPosition = (int)Math.Round(mixPosition * 100);
 
             // Mix volume uses the multi-spit volume-to-pulse formula, not the single-spit one used
             // by FunctionDrawLiquid.
@@ -242,8 +242,8 @@ namespace PCRPrepare
             // later GetTip, DropTip and MoveXC steps.
             BZoneFunctionProcessor.CurrentY = YEnd - BZoneFunctionProcessor.OffsetOrigin[2];
 
-            SpitPosition = (int)(YStart * 100);
-            ReturnPosition = (int)(YEnd * 100);
+            SpitPosition = (int)Math.Round(YStart * 100);
+            ReturnPosition = (int)Math.Round(YEnd * 100);
             // Multi and single spit convert volume to pulses with different formulas. A volume of
             // exactly 0.0 means spit all and sends 0 pulses.
             if (MuiltiOrSingle == BZoneFunctionProcessor.SpitMethod.MultiSpit)
@@ -271,7 +271,7 @@ namespace PCRPrepare
             // SpitVolume is read only by PrintData.
             SpitVolume = Volume;
             // Hundredths: an offset of 1.5 becomes 150.
-            SpitOffset = (int)(Offset * 100);
+            SpitOffset = (int)Math.Round(Offset * 100);
             StartPostionCode = FunctionProcessor.ConvetIntTo2Words(SpitPosition);
             EndPostionCode = FunctionProcessor.ConvetIntTo2Words(ReturnPosition);
             SpitPulseCode = FunctionProcessor.ConvetIntTo2Words(SpitHeight);
@@ -290,13 +290,13 @@ namespace PCRPrepare
         {
             BZoneFunctionProcessor.CurrentY = YEnd - BZoneFunctionProcessor.OffsetOrigin[2];
 
-            SpitPosition = (int)(YStart * 100);
-            ReturnPosition = (int)(YEnd * 100);
+            SpitPosition = (int)Math.Round(YStart * 100);
+            ReturnPosition = (int)Math.Round(YEnd * 100);
 
             // The pulse count is truncated to int without conversion. A pulse of 0 gives the same
             // frame word as spit all in the volume constructor.
             SpitHeight = (int)(Pulse);
-            SpitOffset = (int)(Offset * 100);
+            SpitOffset = (int)Math.Round(Offset * 100);
             StartPostionCode = FunctionProcessor.ConvetIntTo2Words(SpitPosition);
             EndPostionCode = FunctionProcessor.ConvetIntTo2Words(ReturnPosition);
             SpitPulseCode = FunctionProcessor.ConvetIntTo2Words(SpitHeight);
@@ -360,8 +360,8 @@ namespace PCRPrepare
         public FunctionDrawLiquid(double StartHeight, double EndHeight, int nOutputID, double Volume,
             BZoneFunctionProcessor.DrawMethod drawMethod) 
         {
-            StartPosition = (int)(StartHeight * 100);
-            EndPosition = (int)(EndHeight * 100);
+            StartPosition = (int)Math.Round(StartHeight * 100);
+            EndPosition = (int)Math.Round(EndHeight * 100);
             DrawVolume = Volume;
             // Draw pulses always use the single-spit formula, whatever drawMethod is.
             DrawPulse = (int)BZoneFunctionProcessor.CalculateSingleSpitPistonTravelDistanceFromVolume(Volume);
@@ -379,8 +379,8 @@ namespace PCRPrepare
         /// <param name="drawMethod">取样方式,单移双移</param>
         public FunctionDrawLiquid(double StartHeight, double EndHeight, double Volume,BZoneFunctionProcessor.DrawMethod drawMethod)
         {
-            StartPosition = (int)(StartHeight * 100);
-            EndPosition = (int)(EndHeight * 100);
+            StartPosition = (int)Math.Round(StartHeight * 100);
+            EndPosition = (int)Math.Round(EndHeight * 100);
             DrawVolume = Volume;
             DrawPulse = (int)BZoneFunctionProcessor.CalculateSingleSpitPistonTravelDistanceFromVolume(Volume);
             DrawMethod = drawMethod;
@@ -395,8 +395,8 @@ namespace PCRPrepare
         /// <param name="drawMethod">取样方式,单移双移</param>
         public FunctionDrawLiquid(double StartHeight, double EndHeight, int Pulse, BZoneFunctionProcessor.DrawMethod drawMethod)
         {
-            StartPosition = (int)(StartHeight * 100);
-            EndPosition = (int)(EndHeight * 100);
+            StartPosition = (int)Math.Round(StartHeight * 100);
+            EndPosition = (int)Math.Round(EndHeight * 100);
             // DrawVolume stays 0 here, so PrintData reports "Max" unless the method is
             // DetectHeight.
             DrawPulse = Pulse;
@@ -488,16 +488,16 @@ namespace PCRPrepare
             // by zero.
             if (Deta == 0.0)
             {
-                X_Position = (int)(position[0] * 100);
+                X_Position = (int)Math.Round(position[0] * 100);
                 X_Velocity = (int)(Speed * 100);
-                C_Position = (int)(position[1] * 100);
+                C_Position = (int)Math.Round(position[1] * 100);
                 C_Velocity = (int)(Speed * 100);
             }
             else
             {
-                X_Position = (int)(position[0] * 100);
+                X_Position = (int)Math.Round(position[0] * 100);
                 X_Velocity = (int)(Speed * DeltaX * 100 / Deta);
-                C_Position = (int)(position[1] * 100);
+                C_Position = (int)Math.Round(position[1] * 100);
                 C_Velocity = (int)(Speed * DeltaC * 100 / Deta);
             }
             XPositionCode = FunctionProcessor.ConvetIntTo2Words(X_Position);
@@ -564,16 +564,16 @@ namespace PCRPrepare
             double[] position = BZoneFunctionProcessor.ConvertFormOriginPointToRealMachine(new double[] { Xposition, Cposition, CurrentYTemp });
             if (Deta == 0.0)
             {
-                X_Position = (int)(position[0] * 100);
+                X_Position = (int)Math.Round(position[0] * 100);
                 X_Velocity = (int)(Speed * 100);
-                C_Position = (int)(position[1] * 100);
+                C_Position = (int)Math.Round(position[1] * 100);
                 C_Velocity = (int)(Speed * 100);
             }
             else
             {
-                X_Position = (int)(position[0] * 100);
+                X_Position = (int)Math.Round(position[0] * 100);
                 X_Velocity = (int)(Speed * DeltaX * 100 / Deta);
-                C_Position = (int)(position[1] * 100);
+                C_Position = (int)Math.Round(position[1] * 100);
                 C_Velocity = (int)(Speed * DeltaC * 100 / Deta);
             }
             XPositionCode = FunctionProcessor.ConvetIntTo2Words(X_Position);
@@ -629,9 +629,9 @@ namespace PCRPrepare
                 double CTemp = BZoneFunctionProcessor.CurrentC;
                 BZoneFunctionProcessor.CurrentY = Yposition;
                 double[] position = BZoneFunctionProcessor.ConvertFormOriginPointToRealMachine(new double[] { XTemp, CTemp, Yposition });
-                Y_Position = (int)(position[2] * 100);
+                Y_Position = (int)Math.Round(position[2] * 100);
                 Y_Velocity = (int)(Yvelocity * 100);
-                V_Position = (int)(Vposition * 100);
+                V_Position = (int)Math.Round(Vposition * 100);
                 V_Velocity = (int)(Vvelocity * 100);
 
             }
@@ -639,9 +639,9 @@ namespace PCRPrepare
             {
                 // Machine mode: Y is sent as given, and the tracked Y is recovered by removing the
                 // origin offset.
-                Y_Position = (int)(Yposition * 100);
+                Y_Position = (int)Math.Round(Yposition * 100);
                 Y_Velocity = (int)(Yvelocity * 100);
-                V_Position = (int)(Vposition * 100);
+                V_Position = (int)Math.Round(Vposition * 100);
                 V_Velocity = (int)(Vvelocity * 100);
                 BZoneFunctionProcessor.CurrentY = Yposition - BZoneFunctionProcessor.OffsetOrigin[2];
             }
@@ -696,16 +696,16 @@ namespace PCRPrepare
                 double[] position = BZoneFunctionProcessor.ConvertFormOriginPointToRealMachine(new double[] { Xposition, Cposition, CurrentYTemp });
                 if (Deta == 0.0)
                 {
-                    X_Position = (int)(position[0] * 100);
+                    X_Position = (int)Math.Round(position[0] * 100);
                     X_Velocity = (int)(Speed * 100);
-                    C_Position = (int)(position[1] * 100);
+                    C_Position = (int)Math.Round(position[1] * 100);
                     C_Velocity = (int)(Speed * 100);
                 }
                 else
                 {
-                    X_Position = (int)(position[0] * 100);
+                    X_Position = (int)Math.Round(position[0] * 100);
                     X_Velocity = (int)(Speed * DeltaX * 100 / Deta);
-                    C_Position = (int)(position[1] * 100);
+                    C_Position = (int)Math.Round(position[1] * 100);
                     C_Velocity = (int)(Speed * DeltaC * 100 / Deta);
                 }
             }
@@ -718,16 +718,16 @@ namespace PCRPrepare
                 double Deta = Math.Pow((DeltaX * DeltaX + DeltaC * DeltaC), 0.5);
                 if (Deta == 0.0)
                 {
-                    X_Position = (int)(Xposition * 100);
+                    X_Position = (int)Math.Round(Xposition * 100);
                     X_Velocity = (int)(Speed * 100);
-                    C_Position = (int)(Cposition * 100);
+                    C_Position = (int)Math.Round(Cposition * 100);
                     C_Velocity = (int)(Speed * 100);
                 }
                 else
                 {
-                    X_Position = (int)(Xposition * 100);
+                    X_Position = (int)Math.Round(Xposition * 100);
                     X_Velocity = (int)(Speed * DeltaX * 100 / Deta);
-                    C_Position = (int)(Cposition * 100);
+                    C_Position = (int)Math.Round(Cposition * 100);
                     C_Velocity = (int)(Speed * DeltaC * 100 / Deta);
                 }
                 // Stored back as program coordinates, so later Program-mode steps compute deltas
@@ -800,12 +800,12 @@ namespace PCRPrepare
                 double XTemp = BZoneFunctionProcessor.CurrentX;
                 double YTemp = BZoneFunctionProcessor.CurrentY;
                 double[] position = BZoneFunctionProcessor.ConvertFormOriginPointToRealMachine(new double[] { XTemp, Cposition, YTemp });
-                Position = (int)(position[1] * 100);
+                Position = (int)Math.Round(position[1] * 100);
                 BZoneFunctionProcessor.CurrentC = Cposition;
             }
             else
             {
-                Position = (int)(Cposition * 100);
+                Position = (int)Math.Round(Cposition * 100);
                 BZoneFunctionProcessor.CurrentC = Cposition - BZoneFunctionProcessor.OffsetOrigin[1];
             }
             // Velocity is scaled to hundredths in both modes; only the position depends on the

@@ -19,7 +19,7 @@ namespace PCRPrepare
         {
             Velocity = (int)(velocity * 100);
             ID = nPointID;
-            TubeBottomPosition = (int)(BottomPosition * 100);
+            TubeBottomPosition = (int)System.Math.Round(BottomPosition * 100);
         }
 
         public override List<int[]> GetCommand()

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace PCRPrepare
@@ -20,13 +21,13 @@ namespace PCRPrepare
                 double currentY = BZoneFunctionProcessor.CurrentY;
                 double[] realPos = BZoneFunctionProcessor.ConvertFormOriginPointToRealMachine(new double[] { Xposition, currentC, currentY });
 
-                Position = (int)(realPos[0] * 100);
+                Position = (int)Math.Round(realPos[0] * 100);
                 // CurrentX keeps the program coordinate, while Position holds the machine value.
                 BZoneFunctionProcessor.CurrentX = Xposition;
             }
             else
             {
-                Position = (int)(Xposition * 100);
+                Position = (int)Math.Round(Xposition * 100);
                 // In mechanical mode only OffsetOrigin[0] is subtracted, not the full conversion.
                 BZoneFunctionProcessor.CurrentX = Xposition - BZoneFunctionProcessor.OffsetOrigin[0];
             }

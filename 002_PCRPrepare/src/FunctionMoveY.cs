@@ -18,7 +18,7 @@ namespace PCRPrepare
         {
             if (moveMode == MoveMode.Mechanical)
             {
-                Position = (int)(Yposition * 100);
+                Position = (int)System.Math.Round(Yposition * 100);
                 // CurrentY is always kept in program coordinates. With OffsetOrigin[2] = 10, a
                 // machine Y of 15 gives CurrentY = 5.
                 BZoneFunctionProcessor.CurrentY = Yposition - BZoneFunctionProcessor.OffsetOrigin[2];

@@ -1303,7 +1303,7 @@ namespace PCRPrepare
             try
             {
                 // Entered in mm with decimals, then sent ×100 and truncated: 12.345 becomes 1234.
-                int XGotoValue = (int)(double.Parse(tbxXGOTO.Text) * 100);
+                int XGotoValue = (int)Math.Round(double.Parse(tbxXGOTO.Text) * 100);
                 // The go-to velocity comes from the Jog Speed box and is scaled ×100 like it.
                 // double.Parse here accepts decimals.
                 int XVeloityValue = (int)(double.Parse(tbx_BZone_X_JOGSPEED.Text) * 100);
@@ -1329,13 +1329,13 @@ namespace PCRPrepare
                 // distance, and any other name moves in the positive direction.
                 if (((Button)sender).Name.IndexOf("Minus") == -1)
                 {
-                    XGotoValue = (int)(double.Parse(tbxXGOTO_REL.Text) * 100);
+                    XGotoValue = (int)Math.Round(double.Parse(tbxXGOTO_REL.Text) * 100);
                 }
                 else
                 {
                     // The sign is applied after truncation, so -1.239 mm and +1.239 mm send -123
                     // and 123.
-                    XGotoValue = -(int)(double.Parse(tbxXGOTO_REL.Text) * 100);
+                    XGotoValue = -(int)Math.Round(double.Parse(tbxXGOTO_REL.Text) * 100);
                 }
                 int XVeloityValue = (int)(double.Parse(tbx_BZone_X_JOGSPEED.Text) * 100);
                 m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_X_GOTO_VALUE, XGotoValue);
@@ -1352,7 +1352,7 @@ namespace PCRPrepare
         {
             try
             {
-                int YGotoValue = (int)(double.Parse(tbxYGOTO.Text) * 100);
+                int YGotoValue = (int)Math.Round(double.Parse(tbxYGOTO.Text) * 100);
                 int YVeloityValue = (int)(double.Parse(tbx_BZone_Y_JOGSPEED.Text) * 100);
                 m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_Y_GOTO_VALUE, YGotoValue);
                 m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_Y_GOTO_VELOCITY, YVeloityValue);
@@ -1371,11 +1371,11 @@ namespace PCRPrepare
                 int YGotoValue = 0;
                 if (((Button)sender).Name.IndexOf("Minus") == -1)
                 {
-                    YGotoValue = (int)(double.Parse(tbxYGOTO_REL.Text) * 100);
+                    YGotoValue = (int)Math.Round(double.Parse(tbxYGOTO_REL.Text) * 100);
                 }
                 else
                 {
-                    YGotoValue = -(int)(double.Parse(tbxYGOTO_REL.Text) * 100);
+                    YGotoValue = -(int)Math.Round(double.Parse(tbxYGOTO_REL.Text) * 100);
                 }
                 int YVeloityValue = (int)(double.Parse(tbx_BZone_Y_JOGSPEED.Text) * 100);
                 m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_Y_GOTO_VALUE, YGotoValue);
@@ -1444,7 +1444,7 @@ namespace PCRPrepare
             try
             {
                 // C uses the same hundredths scale as X and Y, in degrees.
-                int CGotoValue = (int)(double.Parse(tbxCGOTO.Text) * 100);
+                int CGotoValue = (int)Math.Round(double.Parse(tbxCGOTO.Text) * 100);
                 int CVeloityValue = (int)(double.Parse(tbx_BZone_C_JOGSPEED.Text) * 100);
                 m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_C_GOTO_VALUE, CGotoValue);
                 m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_C_GOTO_VELOCITY, CVeloityValue);
@@ -1462,11 +1462,11 @@ namespace PCRPrepare
                 int CGotoValue = 0;
                 if (((Button)sender).Name.IndexOf("Minus") == -1)
                 {
-                    CGotoValue = (int)(double.Parse(tbxCGOTO_REL.Text) * 100);
+                    CGotoValue = (int)Math.Round(double.Parse(tbxCGOTO_REL.Text) * 100);
                 }
                 else
                 {
-                    CGotoValue = -(int)(double.Parse(tbxCGOTO_REL.Text) * 100);
+                    CGotoValue = -(int)Math.Round(double.Parse(tbxCGOTO_REL.Text) * 100);
                 }
                 int CVeloityValue = (int)(double.Parse(tbx_BZone_C_JOGSPEED.Text) * 100);
                 m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_C_GOTO_VALUE, CGotoValue);
@@ -1518,17 +1518,17 @@ namespace PCRPrepare
         private void WriteCalibrationDataToPLC()
         {
             // 123.45 in the box is stored as 12345; further decimals are truncated.
-            int XCalibrationPosition1 = (int)(double.Parse(tbxP1X.Text) * 100);
-            int CCalibrationPosition1 = (int)(double.Parse(tbxP1C.Text) * 100);
-            int YCalibrationPosition1 = (int)(double.Parse(tbxP1Y.Text) * 100);
+            int XCalibrationPosition1 = (int)Math.Round(double.Parse(tbxP1X.Text) * 100);
+            int CCalibrationPosition1 = (int)Math.Round(double.Parse(tbxP1C.Text) * 100);
+            int YCalibrationPosition1 = (int)Math.Round(double.Parse(tbxP1Y.Text) * 100);
 
-            int XCalibrationPosition2 = (int)(double.Parse(tbxP2X.Text) * 100);
-            int CCalibrationPosition2 = (int)(double.Parse(tbxP2C.Text) * 100);
-            int YCalibrationPosition2 = (int)(double.Parse(tbxP2Y.Text) * 100);
+            int XCalibrationPosition2 = (int)Math.Round(double.Parse(tbxP2X.Text) * 100);
+            int CCalibrationPosition2 = (int)Math.Round(double.Parse(tbxP2C.Text) * 100);
+            int YCalibrationPosition2 = (int)Math.Round(double.Parse(tbxP2Y.Text) * 100);
 
-            int XCalibrationPosition3 = (int)(double.Parse(tbxP3X.Text) * 100);
-            int CCalibrationPosition3 = (int)(double.Parse(tbxP3C.Text) * 100);
-            int YCalibrationPosition3 = (int)(double.Parse(tbxP3Y.Text) * 100);
+            int XCalibrationPosition3 = (int)Math.Round(double.Parse(tbxP3X.Text) * 100);
+            int CCalibrationPosition3 = (int)Math.Round(double.Parse(tbxP3C.Text) * 100);
+            int YCalibrationPosition3 = (int)Math.Round(double.Parse(tbxP3Y.Text) * 100);
 
             m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_CalibrationPosition_X_1_D, XCalibrationPosition1);
             m_BModbusChannel.WriteParam((int)FX35ModbusCommunicateChannel.AxisD_Address.BZone_CalibrationPosition_C_1_D, CCalibrationPosition1);
