@@ -26,7 +26,7 @@ namespace PCRPrepare
             else
             {
                 // Program Y 5 with offset 10 gives machine 15, sent as 1500.
-                Position = (int)((Yposition + BZoneFunctionProcessor.OffsetOrigin[2]) * 100);
+                Position = (int)System.Math.Round((Yposition + BZoneFunctionProcessor.OffsetOrigin[2]) * 100);
                 BZoneFunctionProcessor.CurrentY = Yposition;
             }
             Velocity = (int)(YVelocity * 100);
