@@ -98,7 +98,7 @@ namespace PCRPrepare
         {
             get
             {
-                return m_AzoneCPosition;
+                return m_AzoneXSpeed;
             }
         }
         #endregion
@@ -227,6 +227,7 @@ namespace PCRPrepare
             // Only "\n" separates lines, so a trailing "\r" stays on each line. Matching uses
             // IndexOf, so the "\r" does not affect which command is recognised.
             string[] szInputArray = StringEncrypt.aesDecryptBase64(sr.ReadToEnd()).Split(new string[] { "\n" }, StringSplitOptions.RemoveEmptyEntries);
+            sr.Close();
             foreach (var item in szInputArray)
             {
                 szInputLine = item;
