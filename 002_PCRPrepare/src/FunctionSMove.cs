@@ -87,7 +87,10 @@ namespace PCRPrepare
             else
             {
                 
-                VPositionCode = new int[2];
+                if (VPositionCode == null)
+                    VPositionCode = new int[2];
+                else
+                    nAxisBit += 4;
             }
         }
         public override List<int[]> GetCommand()
