@@ -116,10 +116,14 @@ namespace PCRPrepare
             }
 
             //2.本描条码文本和已扫到的条码进行比较,
+            if (m_inputTextbox == null)
+            {
+                m_inputTextbox = m_isERMode ? m_tbxSampleER[0] : m_tbxSampleEL[0];
+            }
             if (Array.IndexOf(m_szBackgroundBarcode, text) != -1)
             {
-                // m_inputTextbox must already point at a box, set by focus or by a click; Rescan
-                // focuses the first box of the active rack for this. A read equal to one of the 24
+                // m_inputTextbox points at a box set by focus or by a click, or else at the first
+                // box of the active rack, as Rescan does. A read equal to one of the 24
                 // background barcodes is stored as the text "Empty", which CheckInputIsFinished
                 // counts as filled, not as empty.
                 m_inputTextbox.Text = "Empty";
