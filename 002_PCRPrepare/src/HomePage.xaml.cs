@@ -120,6 +120,7 @@ namespace PCRPrepare
         private void btn_ExtractAndAssay_Click(object sender, RoutedEventArgs e)
         {
             ScreenManager.UpdateCurrentPageName("Extract and Assay Setup");
+            ScreenManager.APageType previousAPageType = ScreenManager.APageCurrentType;
             ScreenManager.BPageCurrentType = ScreenManager.BPageType.ELER;
             ScreenManager.APageCurrentType = ScreenManager.APageType.ELER;
 
@@ -129,7 +130,7 @@ namespace PCRPrepare
                 ScreenManager.ToAZoneMonitor();
             else if (!ProcessMonitor.isAZoneRunning && (BZoneProcessMonitor.isBusy || BZoneProcessMonitor.isRunFinished))     //B区在跑，。。。
                 ScreenManager.ToBZoneMonitor();
-            else if (ProcessMonitor.isAllFinished && ScreenManager.APageCurrentType == ScreenManager.APageType.ELER) //都跑完了，并且A区是从ELER切的
+            else if (ProcessMonitor.isAllFinished && previousAPageType == ScreenManager.APageType.ELER) //都跑完了，并且A区是从ELER切的
                 ScreenManager.ToBZone(ScreenManager.BPageType.ELER);
             else
                 ScreenManager.ToAZone(ScreenManager.APageType.ELER);
@@ -138,6 +139,7 @@ namespace PCRPrepare
         private void btn_DiluteToSameConcentration_Click(object sender, RoutedEventArgs e)
         {
             ScreenManager.UpdateCurrentPageName("Dilute to Same Concentration");
+            ScreenManager.APageType previousAPageType = ScreenManager.APageCurrentType;
             ScreenManager.BPageCurrentType = ScreenManager.BPageType.Constant_Dilute;
             ScreenManager.APageCurrentType = ScreenManager.APageType.Constant_Dilute;
 
@@ -146,7 +148,7 @@ namespace PCRPrepare
                 ScreenManager.ToAZoneMonitor();
             else if (BZoneProcessMonitor.isBusy || BZoneProcessMonitor.isRunFinished)     //B区在跑，。。。
                 ScreenManager.ToBZoneMonitor();
-            else if (ProcessMonitor.isAllFinished && ScreenManager.APageCurrentType == ScreenManager.APageType.Constant_Dilute)
+            else if (ProcessMonitor.isAllFinished && previousAPageType == ScreenManager.APageType.Constant_Dilute)
                 ScreenManager.ToBZone(ScreenManager.BPageType.Constant_Dilute);
             else
                 ScreenManager.ToAZone(ScreenManager.APageType.Constant_Dilute);
