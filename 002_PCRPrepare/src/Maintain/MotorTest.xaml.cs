@@ -509,8 +509,13 @@ namespace PCRPrepare.Maintain
         {
             CanvasPause.Visibility = Visibility.Hidden;
 
-            // The B-zone run, if busy, is aborted and then resumed. This overlay is reached only
+            // Each zone's run, if busy, is aborted and then resumed. This overlay is reached only
             // through Pause, which paused any busy monitor.
+            if (ProcessMonitor.isBusy)
+            {
+                ProcessMonitor.AbortMotorTest();
+                ProcessMonitor.Continue();
+            }
             if (BZoneProcessMonitor.isBusy)
             {
                 BZoneProcessMonitor.AbortMotorTest();
