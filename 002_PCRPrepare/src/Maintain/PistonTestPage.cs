@@ -55,6 +55,7 @@ namespace PCRPrepare.Maintain
                 m_isW3_2StepFinished = false;
                 m_isW4_1StepFinished = false;
                 m_isAllFinished = false;
+                m_isExcute = false;
                 // The constructor's subscriptions stay in place after Unloaded, so this handler
                 // can run while the page is not shown. The canvas is only touched when the page is
                 // loaded.
