@@ -177,6 +177,7 @@ namespace PCRPrepare.Maintain
         private void btnAbort_Click(object sender, RoutedEventArgs e)
         {
             ProcessMonitor.Abort();
+            m_isExcute = false;
             // A later Finished click now goes back to Maintain and does not send step 2.
             m_isFirstRunFinished = false;
             ShowOringExcute(false);
