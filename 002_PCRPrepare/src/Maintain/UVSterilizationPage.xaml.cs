@@ -216,6 +216,7 @@ namespace PCRPrepare.Maintain
             // Abort only hides the controls; remaining-time polling goes on while the page is
             // loaded.
             BZoneProcessMonitor.Abort();
+            m_isExcute = false;
             ShowUVPause(false);
             ShowUVExcute(false);
         }
