@@ -860,7 +860,7 @@ namespace PCRPrepare
 
                 case "MonitorCurrentLine":
                     {
-                        int m_nCurrentLine = ((int[])ThreadingCMD.result)[0];
+                        m_nCurrentLine = ((int[])ThreadingCMD.result)[0];
 
                         // An abort in progress takes precedence, and no line progress is reported
                         // until the run-finished bit is set.
@@ -908,6 +908,7 @@ namespace PCRPrepare
                             {
                                 isMainTainRunning = false;
                                 isMainTainFinish = false;
+                                ModbusManager.modbusChannels[0].WriteMValue(6, false);
                                 if (AbortingFinished != null)
                                     AbortingFinished();
                             }
