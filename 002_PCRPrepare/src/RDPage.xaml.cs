@@ -472,8 +472,12 @@ namespace PCRPrepare
                 LoadTempSettingFromPLC();
                 #endregion
                 // Started after the initial reads, so the poller does not run alongside them.
-                m_KeepGetPostition = new Thread(TimerGetPositionData);
-                m_KeepGetPostition.Start();
+                if (m_KeepGetPostition == null || !m_KeepGetPostition.IsAlive)
+                {
+                    m_KeepGetPostition = new Thread(TimerGetPositionData);
+                    m_KeepGetPostition.IsBackground = true;
+                    m_KeepGetPostition.Start();
+                }
 
             }
 
@@ -486,7 +490,10 @@ namespace PCRPrepare
             // its loop does not end it, because the runtime re-raises that exception at the end of
             // the catch block. m_KeepGetPostition is assigned only in Page_Loaded, and only when
             // the channel is connected.
-            m_KeepGetPostition.Abort();
+            if (m_KeepGetPostition != null)
+            {
+                m_KeepGetPostition.Abort();
+            }
         }
         /// <summary>
         /// Polls the command and feedback positions of all four axes, and the temperature, in a
@@ -1352,8 +1359,8 @@ namespace PCRPrepare
         }
 
         /// <summary>
-        /// Lines are matched to boxes by the text before the first '='. Every line, including a
-        /// blank one, must contain '=', and text after a second '=' is dropped. Names are
+        /// Lines are matched to boxes by the text before the first '='. A line without '=',
+        /// including a blank one, is skipped, and text after a second '=' is dropped. Names are
         /// case-sensitive; an unknown name shows a message and the rest of the file still loads.
         /// Values go into the boxes unchecked and reach the PLC only through Write.
         /// </summary>
@@ -1370,6 +1377,7 @@ namespace PCRPrepare
                 while (!rd.EndOfStream)
                 {
                     string szRecord = rd.ReadLine();
+                    if (szRecord.IndexOf('=') == -1) continue;
                     string szParamfromFile = szRecord.Split('=')[0];
                     string szValuefromFile = szRecord.Split('=')[1];
                     //Get index
@@ -1706,12 +1714,19 @@ namespace PCRPrepare
             // bit 2303, like btn_CGOTO.
             TextBox tbxPositionToMove = lcol[1];
 
-            int Position = (int)double.Parse(tbxPositionToMove.Text);
-            int Speed = (int)double.Parse(tbx_AZone_C_JOGSPEED.Text);
+            try
+            {
+                int Position = (int)double.Parse(tbxPositionToMove.Text);
+                int Speed = (int)double.Parse(tbx_AZone_C_JOGSPEED.Text);
 
-            m_AModbusChannel.WriteParam(2350, Position);
-            m_AModbusChannel.WriteParam(2354, Speed);
-            m_AModbusChannel.WriteMValue(2303, true);
+                m_AModbusChannel.WriteParam(2350, Position);
+                m_AModbusChannel.WriteParam(2354, Speed);
+                m_AModbusChannel.WriteMValue(2303, true);
+            }
+            catch
+            {
+                MessageBox.Show("Position or Speed input error");
+            }
         }
 
         private void btnMoveToSlot24_Click(object sender, RoutedEventArgs e)
@@ -1719,12 +1734,19 @@ namespace PCRPrepare
             List<TextBox> lcol = GetChildObjects<TextBox>(CanvasCPosition);
             TextBox tbxPositionToMove = lcol[24];
 
-            int Position = (int)double.Parse(tbxPositionToMove.Text);
-            int Speed = (int)double.Parse(tbx_AZone_C_JOGSPEED.Text);
+            try
+            {
+                int Position = (int)double.Parse(tbxPositionToMove.Text);
+                int Speed = (int)double.Parse(tbx_AZone_C_JOGSPEED.Text);
 
-            m_AModbusChannel.WriteParam(2350, Position);
-            m_AModbusChannel.WriteParam(2354, Speed);
-            m_AModbusChannel.WriteMValue(2303, true);
+                m_AModbusChannel.WriteParam(2350, Position);
+                m_AModbusChannel.WriteParam(2354, Speed);
+                m_AModbusChannel.WriteMValue(2303, true);
+            }
+            catch
+            {
+                MessageBox.Show("Position or Speed input error");
+            }
         }
 
         private void SwithToMeasureMode(bool isMeasure)
@@ -2110,19 +2132,25 @@ namespace PCRPrepare
             //讀取檔案
             StreamReader reader = new StreamReader("MechnicalSetting\\AZoneXAxis.txt");
             string szSpot = "";
-            while (!reader.EndOfStream)
+            try
             {
-                string szLine = reader.ReadLine();
-                string[] szSplit = szLine.Split(' ');
-                if (szSplit.Length == 1)
-                { dicPositionDefaultOffset.Add(szSplit[0], ""); continue; }
-                if (int.Parse(szSplit[szSplit.Length - 1]) == 0)
+                while (!reader.EndOfStream)
                 {
-                    szSpot = szSplit[0];
+                    string szLine = reader.ReadLine();
+                    string[] szSplit = szLine.Split(' ');
+                    if (szSplit.Length == 1)
+                    { dicPositionDefaultOffset.Add(szSplit[0], ""); continue; }
+                    if (int.Parse(szSplit[szSplit.Length - 1]) == 0)
+                    {
+                        szSpot = szSplit[0];
+                    }
+                    dicPositionDefaultOffset.Add(szSplit[0], szSplit[szSplit.Length - 1]);
                 }
-                dicPositionDefaultOffset.Add(szSplit[0], szSplit[szSplit.Length - 1]);
             }
-            reader.Close();
+            finally
+            {
+                reader.Close();
+            }
             List<TextBox> lcol = GetChildObjects<TextBox>(CanvasXPosition);
             int nSpot = 0;
             for (int i = 0; i < lcol.Count; i++)
@@ -2163,19 +2191,25 @@ namespace PCRPrepare
             //讀取檔案
             StreamReader reader = new StreamReader("MechnicalSetting\\AZoneYAxis.txt");
             string szSpot = "";
-            while (!reader.EndOfStream)
+            try
             {
-                string szLine = reader.ReadLine();
-                string[] szSplit = szLine.Split(' ');
-                if (szSplit.Length == 1)
-                { dicPositionDefaultOffset.Add(szSplit[0], ""); continue; }
-                if (int.Parse(szSplit[szSplit.Length - 1]) == 0)
+                while (!reader.EndOfStream)
                 {
-                    szSpot = szSplit[0];
+                    string szLine = reader.ReadLine();
+                    string[] szSplit = szLine.Split(' ');
+                    if (szSplit.Length == 1)
+                    { dicPositionDefaultOffset.Add(szSplit[0], ""); continue; }
+                    if (int.Parse(szSplit[szSplit.Length - 1]) == 0)
+                    {
+                        szSpot = szSplit[0];
+                    }
+                    dicPositionDefaultOffset.Add(szSplit[0], szSplit[szSplit.Length - 1]);
                 }
-                dicPositionDefaultOffset.Add(szSplit[0], szSplit[szSplit.Length - 1]);
             }
-            reader.Close();
+            finally
+            {
+                reader.Close();
+            }
             List<TextBox> lcol = GetChildObjects<TextBox>(CanvasYPosition);
             int nSpot = 0;
             for (int i = 0; i < lcol.Count; i++)
