@@ -24,6 +24,8 @@ namespace SerialPortTest
             {
                 // Fixed at 115200 baud, 8 data bits, no parity and one stop bit. Any failure, such
                 // as a busy or unknown port name, returns false.
+                if (m_SerialPortList != null)
+                    m_SerialPortList.Close();
                 m_SerialPortList = new SerialPort(szComPort, (int)115200, Parity.None, (int)8, StopBits.One);
                 // The handler is attached before Open so that bytes arriving right after opening
                 // still raise it.
