@@ -324,7 +324,7 @@ namespace PCRPrepare
                 lbTubeIndex.Width=50;
                 lbTubeIndex.HorizontalContentAlignment=HorizontalAlignment.Center;
                 Canvas_FinalReport.Children.Add(lbTubeIndex);
-                Canvas.SetTop(lbTubeIndex,outputValueStartIndex+item*40);
+                Canvas.SetTop(lbTubeIndex,outputValueStartIndex+(sampleIndex2-1)*40);
                 Canvas.SetLeft(lbTubeIndex,10);
 
                 Label lbCarrierCoordValue2=new Label();
@@ -336,7 +336,7 @@ namespace PCRPrepare
                 lbCarrierCoordValue2.Width=120;
                 lbCarrierCoordValue2.HorizontalContentAlignment=HorizontalAlignment.Center;
                 Canvas_FinalReport.Children.Add(lbCarrierCoordValue2);
-                Canvas.SetTop(lbCarrierCoordValue2,outputValueStartIndex+item*40);
+                Canvas.SetTop(lbCarrierCoordValue2,outputValueStartIndex+(sampleIndex2-1)*40);
                 Canvas.SetLeft(lbCarrierCoordValue2,60);
                 Label lbReagentValue2=new Label();
                 lbReagentValue2.Content=CSVTool.GetCell(sampleName);
@@ -347,7 +347,7 @@ namespace PCRPrepare
                 lbReagentValue2.Width=400;
                 lbReagentValue2.HorizontalContentAlignment=HorizontalAlignment.Center;
                 Canvas_FinalReport.Children.Add(lbReagentValue2);
-                Canvas.SetTop(lbReagentValue2,outputValueStartIndex+item*40);
+                Canvas.SetTop(lbReagentValue2,outputValueStartIndex+(sampleIndex2-1)*40);
                 Canvas.SetLeft(lbReagentValue2,180);
                 Label lbSampleTypeValue2=new Label();
                 lbSampleTypeValue2.Content = CSVTool.GetCell(sampleType);
@@ -358,7 +358,7 @@ namespace PCRPrepare
                 lbSampleTypeValue2.Width=300;
                 lbSampleTypeValue2.HorizontalContentAlignment=HorizontalAlignment.Center;
                 Canvas_FinalReport.Children.Add(lbSampleTypeValue2);
-                Canvas.SetTop(lbSampleTypeValue2,outputValueStartIndex+item*40);
+                Canvas.SetTop(lbSampleTypeValue2,outputValueStartIndex+(sampleIndex2-1)*40);
                 Canvas.SetLeft(lbSampleTypeValue2,580);
                 Label lbAssayValue2=new Label();
                 lbAssayValue2.Content=CSVTool.GetCell(assay);
@@ -369,7 +369,7 @@ namespace PCRPrepare
                 lbAssayValue2.Width=250;
                 lbAssayValue2.HorizontalContentAlignment=HorizontalAlignment.Center;
                 Canvas_FinalReport.Children.Add(lbAssayValue2);
-                Canvas.SetTop(lbAssayValue2,outputValueStartIndex+item*40);
+                Canvas.SetTop(lbAssayValue2,outputValueStartIndex+(sampleIndex2-1)*40);
                 Canvas.SetLeft(lbAssayValue2,880);
                 Label lbResultValue2=new Label();
                 lbResultValue2.Content = CSVTool.GetCell(resultIndex);
@@ -380,7 +380,7 @@ namespace PCRPrepare
                 lbResultValue2.Width=250;
                 lbResultValue2.HorizontalContentAlignment=HorizontalAlignment.Center;
                 Canvas_FinalReport.Children.Add(lbResultValue2);
-                Canvas.SetTop(lbResultValue2,outputValueStartIndex+item*40);
+                Canvas.SetTop(lbResultValue2,outputValueStartIndex+(sampleIndex2-1)*40);
                 Canvas.SetLeft(lbResultValue2,1130);
                 //add to index
                 sampleIndex2 += 1;
