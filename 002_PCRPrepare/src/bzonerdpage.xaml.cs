@@ -1236,13 +1236,13 @@ namespace PCRPrepare
 
         private void btn_YJogP_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
-            m_BModbusChannel.WriteMValue((int)FX35ModbusCommunicateChannel.AxisM_Address.BZone_X_JOG_POSITIVE, true);
+            m_BModbusChannel.WriteMValue((int)FX35ModbusCommunicateChannel.AxisM_Address.BZone_Y_JOG_POSITIVE, true);
 
         }
 
         private void btn_YJogP_PreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
-            m_BModbusChannel.WriteMValue((int)FX35ModbusCommunicateChannel.AxisM_Address.BZone_X_JOG_POSITIVE, false);
+            m_BModbusChannel.WriteMValue((int)FX35ModbusCommunicateChannel.AxisM_Address.BZone_Y_JOG_POSITIVE, false);
         }
         private void btn_VJogN_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
@@ -1488,24 +1488,32 @@ namespace PCRPrepare
         /// <param name="e"></param>
         private void Btn_Calibrate_Click(object sender, RoutedEventArgs e)
         {
-            // Any unparsable point box throws before the conversion is computed or anything is
-            // written.
+            // Any unparsable point box shows an error before the conversion is computed or
+            // anything is written.
             double[] XcCoord1 = new double[3];
             double[] XcCoord2 = new double[3];
             double[] XcCoord3 = new double[3];
 
-            XcCoord1[0] = double.Parse(tbxP1X.Text);
-            XcCoord1[1] = double.Parse(tbxP1C.Text);
-            XcCoord1[2] = double.Parse(tbxP1Y.Text);
+            try
+            {
+                XcCoord1[0] = double.Parse(tbxP1X.Text);
+                XcCoord1[1] = double.Parse(tbxP1C.Text);
+                XcCoord1[2] = double.Parse(tbxP1Y.Text);
 
 
-            XcCoord2[0] = double.Parse(tbxP2X.Text);
-            XcCoord2[1] = double.Parse(tbxP2C.Text);
-            XcCoord2[2] = double.Parse(tbxP2Y.Text);
+                XcCoord2[0] = double.Parse(tbxP2X.Text);
+                XcCoord2[1] = double.Parse(tbxP2C.Text);
+                XcCoord2[2] = double.Parse(tbxP2Y.Text);
 
-            XcCoord3[0] = double.Parse(tbxP3X.Text);
-            XcCoord3[1] = double.Parse(tbxP3C.Text);
-            XcCoord3[2] = double.Parse(tbxP3Y.Text);
+                XcCoord3[0] = double.Parse(tbxP3X.Text);
+                XcCoord3[1] = double.Parse(tbxP3C.Text);
+                XcCoord3[2] = double.Parse(tbxP3Y.Text);
+            }
+            catch
+            {
+                System.Windows.MessageBox.Show("Position input error");
+                return;
+            }
 
             // The conversion is computed from the boxes first. The same boxes are then written
             // ×100, so the controller holds the points that LoadCalibrationSettingFromPLC will use
@@ -1717,6 +1725,10 @@ namespace PCRPrepare
         private void btnSave1500ulTubeCalibration_Click(object sender, RoutedEventArgs e)
         {
             // m_SelectTube is null until a point has been chosen in cbx_TrayPointSelect.
+            if (m_SelectTube == null)
+            {
+                return;
+            }
             m_SelectTube.SaveToFile();
         }
 
@@ -1841,9 +1853,11 @@ namespace PCRPrepare
         }
         private void btnTestDrawSampleAndSpit_Click(object sender, RoutedEventArgs e)
         {
-            // All four selections are required; otherwise nothing is built or sent.
+            // All four selections and a numeric draw volume are required; otherwise nothing is
+            // built or sent.
             if (cbx_SamplePointID.SelectedIndex == -1 || cbx_SampleTrayID.SelectedIndex == -1
-                || cbx_OutputTrayID.SelectedIndex == -1 || cbx_OutputPointID.SelectedIndex == -1)
+                || cbx_OutputTrayID.SelectedIndex == -1 || cbx_OutputPointID.SelectedIndex == -1
+                || !double.TryParse(tbxDrawVolume.Text, out _))
             {
                 return;
             }
@@ -2036,8 +2050,11 @@ namespace PCRPrepare
             YPosition = tmpKit.GetCoord(PointIndex,Tube.TubeCoord.BottomCoord);
             // The liquid height is parsed from the detect-height box, which the polling thread
             // rewrites every cycle. It is the last detection the poller displayed.
-            YHeight = double.Parse(tbxTest1500ulHeight.Text);
-            double VolumeToDraw = double.Parse(tbxTestDraw.Text);
+            if (!double.TryParse(tbxTest1500ulHeight.Text, out YHeight) || !double.TryParse(tbxTestDraw.Text, out double VolumeToDraw))
+            {
+                System.Windows.MessageBox.Show("InputError");
+                return;
+            }
             //计算抽取的体积
             //计算当前液面高度所在体积
             //加上抽取的体积，重新计算高度

@@ -70,6 +70,7 @@ namespace PLCCommunicateTool
             BZone_C_BACK_TO_ZERO = 2704,
             BZone_X_JOG_POSITIVE = 0x960,               // AxisJOG_M_Address.BZone_*_JOGP / _JOGN
             BZone_X_JOG_NEGTIVE = 0x961,
+            BZone_Y_JOG_POSITIVE = 0x9c4,
             BZone_Y_JOG_NEGTIVE = 0x9c5,
             BZone_V_JOG_POSITIVE = 0xa28,
             BZone_V_JOG_NEGTIVE = 0xa29,
