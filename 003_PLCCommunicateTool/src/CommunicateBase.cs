@@ -69,7 +69,16 @@ namespace PLCCommunicateTool
                 }
                 else if (this.ThreadingCMDList.Count == 0 && this.SingleCMDList.Count == 0 && this.SingleWriteCMDList.Count == 0)
                 {
-                    ReadDValue(1, 1);
+                    try
+                    {
+                        ReadDValue(1, 1);
+                    }
+                    catch
+                    {
+                        this.IsConnected = false;
+                        ConnectStatusChange(false);
+                        Close();
+                    }
                 }
                 else
                 {
@@ -84,14 +93,20 @@ namespace PLCCommunicateTool
                         //Read
                         for (int i = 0; i < this.SingleCMDList.Count; i++)
                         {
-                            SendReadCommand(this.SingleCMDList[i]);
-                            UpdateSingleCMDResponse(this.SingleCMDList[i]);
+                            ReadCMD singleCMD = this.SingleCMDList[i];
+                            SendReadCommand(singleCMD);
+                            UpdateSingleCMDResponse(singleCMD);
+                            if (!this.SingleCMDList.Contains(singleCMD))
+                            {
+                                i--;
+                            }
                         }
                         //Write
                         for (int i = 0; i < this.SingleWriteCMDList.Count; i++)
                         {
                             SendWriteCommand(this.SingleWriteCMDList[i]);
                             this.SingleWriteCMDList.Remove(this.SingleWriteCMDList[i]);
+                            i--;
                         }
                     }
                     catch
@@ -209,7 +224,7 @@ namespace PLCCommunicateTool
                 byte1[i] = 0;
             }
 
-            for (int i = 0; i < getByteData.Length; i++)
+            for (int i = 0; i < getByteData.Length && i < byte1.Length; i++)
             {
                 byte1[i] = getByteData[i];
             }
