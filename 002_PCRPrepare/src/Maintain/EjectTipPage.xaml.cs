@@ -153,6 +153,7 @@ namespace PCRPrepare.Maintain
 		private void Abort()
 		{
 			ProcessMonitor.isAborting = true;
+			m_isExcute = false;
 			ModbusManager.modbusChannels[0].WriteMValue(M.M55, true);
 		}
 
