@@ -69,6 +69,27 @@ namespace PCRPrepare.Tests
             }
         }
 
+        /// <summary>The V positions whose names hold a space are mapped by hand; they still move the V axis.</summary>
+        [Fact]
+        public void HandMappedVPositionsMoveTheVAxis()
+        {
+            FX35ModbusCommunicateChannel ch = ConnectPlc();
+            try
+            {
+                InitRecipeTables();
+                File.WriteAllText("VNamedPositions.rsp", StringEncrypt.aesEncryptBase64("Mov(V_Get TIP,SLOW)\nSmove(X_TIP_2,Y_0,V_Get TIP,SLOW)\n"));
+                List<int[]> rows = FunctionProcessor.ConvertListFunciotnBaseToIntArray(FunctionProcessor.GetBaseFunctionFromFile("VNamedPositions.rsp"));
+                int[] vGetTip = FunctionProcessor.ConvetIntTo2Words(FunctionProcessor.AVposition[5]);
+                Assert.Equal(new[] { (int)BasicFunction.Move, (int)AxisID.AV, vGetTip[0], vGetTip[1] }, rows[0].Take(4));
+                Assert.Equal(new[] { 63, 1 + 2 + 4 }, rows[2].Take(2));
+                Assert.Equal(vGetTip, rows[2].Skip(6).Take(2));
+            }
+            finally
+            {
+                PlcStubHost.Close(ch);
+            }
+        }
+
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
@@ -105,6 +126,8 @@ namespace PCRPrepare.Tests
                 Assert.Equal(isAbort, abortFinished);
                 Assert.Equal(!isAbort, finished);
                 Assert.True(PlcStubHost.WaitUntil(() => lastLine == block.Count || isAbort));
+                // A finished abort clears the finished bit, so no later poll reports it again as a finished run.
+                Assert.True(PlcStubHost.WaitUntil(() => !isAbort || !mem.Coil[PlcMemory.MBase + 6]));
             }
             finally
             {
