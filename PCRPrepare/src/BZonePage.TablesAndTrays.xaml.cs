@@ -376,9 +376,9 @@ namespace PCRPrepare
                 // library kit needs one.
                 if (tempKit.UseTray.Name.IndexOf("ELER") != -1)
                 {
-                    Kit TennaKit = kvp.Value;
-                    DrawSelectTray(Canvas_ELER, TennaKit);
-                    KitManager.Kits[10].UseTray = TennaKit.UseTray;
+                    Kit elerKit = kvp.Value;
+                    DrawSelectTray(Canvas_ELER, elerKit);
+                    KitManager.Kits[10].UseTray = elerKit.UseTray;
                     KitManager.Kits[10].UseTray.CenterCoord = TrayManager.GetTrayCenterPosition(10, KitManager.Kits[10].UseTray.Shape);
                     continue;
                 }

@@ -27,9 +27,9 @@ namespace PCRPrepare
             // table is used. The enum value is the table index, so enum order must match the speed
             // tables.
             int SpeedCount = 0; // [3],这是个 枚举类型， 对应IT位置的字符串，需要转换速度数字
-            VelocityV aa;
-            if (Enum.TryParse<VelocityV>(Velocity, out aa))
-              SpeedCount =(int)aa;
+            VelocityV velocityV;
+            if (Enum.TryParse<VelocityV>(Velocity, out velocityV))
+              SpeedCount =(int)velocityV;
             
                bool processflag;
            // These names contain spaces, so no enum member can match them. They map by hand to

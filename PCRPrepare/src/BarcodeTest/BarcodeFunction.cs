@@ -22,8 +22,7 @@ namespace BarcodeTest
         /// </summary>
         private static IPAddress serverIP = IPAddress.Parse("127.0.0.1");
         private static IPEndPoint serverFullAddr;
-        private static bool test = false;
-        private static Thread myThead = null;
+        private static Thread listenThread = null;
         private static Socket sock;
         private static Socket newSocket;
 
@@ -36,16 +35,16 @@ namespace BarcodeTest
         public static void Connect(string szIP)
         {
             m_szIP = szIP;
-            myThead = new Thread(new ThreadStart(BeginListen));
-            myThead.Start();
+            listenThread = new Thread(new ThreadStart(BeginListen));
+            listenThread.Start();
         }
 
         public static void Disconnect()
         {
-            if (myThead != null)
+            if (listenThread != null)
             {
-                myThead.Abort();
-                myThead = null;
+                listenThread.Abort();
+                listenThread = null;
                 if (sock != null && sock.Connected) sock.Disconnect(true);
                 sock?.Dispose();
                 if (newSocket != null && newSocket.Connected) newSocket.Disconnect(true);
