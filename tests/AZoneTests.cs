@@ -69,7 +69,8 @@ namespace PCRPrepare.Tests
             }
         }
 
-        /// <summary>The V positions whose names hold a space are mapped by hand; they still move the V axis.</summary>
+        /// <summary>The V positions whose names hold a space are mapped by hand; they still move the V axis. A tact-time
+        /// log line builds its own command, not a dark copy.</summary>
         [Fact]
         public void HandMappedVPositionsMoveTheVAxis()
         {
@@ -77,12 +78,13 @@ namespace PCRPrepare.Tests
             try
             {
                 InitRecipeTables();
-                File.WriteAllText("VNamedPositions.rsp", StringEncrypt.aesEncryptBase64("Mov(V_Get TIP,SLOW)\nSmove(X_TIP_2,Y_0,V_Get TIP,SLOW)\n"));
+                File.WriteAllText("VNamedPositions.rsp", StringEncrypt.aesEncryptBase64("Mov(V_Get TIP,SLOW)\nSmove(X_TIP_2,Y_0,V_Get TIP,SLOW)\nOPTICS_TACTTIME_LOG(ON)\n"));
                 List<int[]> rows = FunctionProcessor.ConvertListFunciotnBaseToIntArray(FunctionProcessor.GetBaseFunctionFromFile("VNamedPositions.rsp"));
                 int[] vGetTip = FunctionProcessor.ConvetIntTo2Words(FunctionProcessor.AVposition[5]);
                 Assert.Equal(new[] { (int)BasicFunction.Move, (int)AxisID.AV, vGetTip[0], vGetTip[1] }, rows[0].Take(4));
                 Assert.Equal(new[] { 63, 1 + 2 + 4 }, rows[2].Take(2));
                 Assert.Equal(vGetTip, rows[2].Skip(6).Take(2));
+                Assert.Equal(new[] { (int)BasicFunction.OPTICS_TACTTIME_LOG, 1 }, rows.Last().Take(2));
             }
             finally
             {

@@ -63,13 +63,38 @@ namespace PCRPrepare.Tests
         [InlineData("modbus")]
         [InlineData("delta")]
         [InlineData("mc")]
-        public void Connect_reports_the_connection_through_ConnectChangeCallback(string kind)
+        public void Connect_reports_the_connection_through_ConnectChangeCallback_and_Close_ends_it(string kind)
         {
             using (Link l = new Link(kind))
             {
                 Assert.True(l.Ch.IsConnected);
                 Assert.Equal(new[] { true }, l.Reports);
+                PlcServer server = kind == "mc" ? (PlcServer)PlcStubHost.Mc : PlcStubHost.EnsureStarted();
+                l.Ch.ReadDValue(l.O, 1); // answered, so the stand-in counts this client
+                int clients = server.ClientCount;
+                l.Close();
+                Assert.False(l.Ch.IsConnected);
+                Assert.True(PlcStubHost.WaitUntil(() => server.ClientCount < clients));
             }
+        }
+
+        /// <summary>MC: a refused connection was reported connected. Modbus and Delta: Close after a failed Connect threw.
+        /// Delta: ReadParamList threw while not connected.</summary>
+        [Theory]
+        [InlineData("modbus")]
+        [InlineData("delta")]
+        [InlineData("mc")]
+        public void A_refused_Connect_is_reported_and_the_channel_can_still_be_read_and_closed(string kind)
+        {
+            PlcStubHost.EnsureStarted();
+            CommunicateBase ch = kind == "modbus" ? new FX35ModbusCommunicateChannel() : kind == "delta" ? (CommunicateBase)new DELTACommunicateChannel() : new FX35CommunicateChannel();
+            List<bool> reports = new List<bool>();
+            ch.ConnectChangeCallback += reports.Add;
+            ch.Connect(127, 0, 0, 2); // this machine, where nothing listens: the stand-in listens on 127.0.0.1 alone
+            Assert.False(ch.IsConnected);
+            Assert.Equal(new[] { false }, reports);
+            Assert.Equal(new int[2], ch.ReadParamList(0, 2));
+            PlcStubHost.Close(ch);
         }
 
         /// <summary>Delta: a list write (base 4096) was not seen by a read (base 46001). MC: a negative word went out as 8 hex digits and was lost, and read back unsigned.</summary>
@@ -183,15 +208,20 @@ namespace PCRPrepare.Tests
         [InlineData("mc")]
         public void Polling_lists_raise_their_callbacks_until_Close(string kind)
         {
-            ReadCMD polled = null, single = null;
+            ReadCMD polled = null, single = null, param = null, x = null;
             // The lists are filled before Connect, as Home does: an Add while the poll thread runs can hand it a null entry.
             Action<Link> fillPollLists = l =>
             {
                 l.Mem.HR[l.D(l.O + 70)] = 42;
                 l.Mem.Coil[l.M(l.O + 71)] = true;
-                l.Ch.ThreadingCMDResponseCallback += c => polled = c;
+                l.Mem.HR[l.D(l.O + 74)] = 0xFFFB; // -5, low word first
+                l.Mem.HR[l.D(l.O + 75)] = 0xFFFF;
+                l.XTable[l.X(l.O + 6)] = true;
+                l.Ch.ThreadingCMDResponseCallback += c => { if (c.Message == "poll") polled = c; else if (c.Message == "param") param = c; else x = c; };
                 l.Ch.SingleCMDResponseCallback += c => single = c;
                 l.Ch.ThreadingCMDList.Add(new ReadCMD(CMDType.DValue, l.O + 70, 1, "poll"));
+                l.Ch.ThreadingCMDList.Add(new ReadCMD(CMDType.Param, l.O + 74, 1, "param"));
+                l.Ch.ThreadingCMDList.Add(new ReadCMD(CMDType.XValue, l.O + 6, 1, "x"));
                 l.Ch.SingleCMDList.Add(new ReadCMD(CMDType.MValue, l.O + 71, 1, "once"));
                 l.Ch.SingleWriteCMDList.Add(new WriteCMD(CMDType.DValue, l.O + 72, new[] { 9 }, "write"));
             };
@@ -201,9 +231,12 @@ namespace PCRPrepare.Tests
 
                 Assert.True(PlcStubHost.WaitUntil(() => polled != null && single != null && l.Mem.HR[l.D(o + 72)] == 9));
                 Assert.Equal(42, ((int[])polled.result)[0]);
+                Assert.True(PlcStubHost.WaitUntil(() => param != null && x != null));
+                Assert.Equal(new[] { -5 }, (int[])param.result);
+                Assert.True(((bool[])x.result)[0]);
                 Assert.True(((bool[])single.result)[0]);
                 Assert.True(PlcStubHost.WaitUntil(() => l.Ch.SingleCMDList.Count == 0 && l.Ch.SingleWriteCMDList.Count == 0));
-                Assert.Single(l.Ch.ThreadingCMDList);
+                Assert.Equal(3, l.Ch.ThreadingCMDList.Count);
 
                 l.Close();
                 l.Ch.SingleWriteCMDList.Add(new WriteCMD(CMDType.DValue, o + 73, new[] { 8 }, "after close"));

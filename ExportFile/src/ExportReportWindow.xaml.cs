@@ -130,8 +130,8 @@ namespace ExportFile
 
             // Items were added as plain strings, so this is the display text itself.
             string szStyleName = this.cbx_ExportStyle.SelectedValue.ToString();
-            // The path is resolved against the working directory, not the program folder.
-            List<string[]> stencilFile = CSVTool.GetSourceFileStringArray(Directory.GetCurrentDirectory() + "\\ReportTemp\\" + szStyleName + ".csv");
+            // The templates are built beside the program, whatever its working directory.
+            List<string[]> stencilFile = CSVTool.GetSourceFileStringArray(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ReportTemp", szStyleName + ".csv"));
             // This is the list loaded by btnSelectFile_Click. If no report was opened it is null
             // and the first GetCell throws.
             List<string[]> originFile = (List<string[]>)this.dgvReport.ItemsSource;

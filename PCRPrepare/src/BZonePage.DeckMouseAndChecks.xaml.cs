@@ -360,7 +360,7 @@ namespace PCRPrepare
                 child = v as T;
                 if (child == null)
                     child = GetVisualChild<T>(v);
-                else
+                if (child != null)
                     break;
             }
             return child;
@@ -593,8 +593,8 @@ namespace PCRPrepare
             }
 
             // This rewrites all four template boxes from total − premix before the template box
-            // below is parsed, so the value checked is the derived one. Double.Parse throws if any
-            // of the eight boxes holds text it cannot parse.
+            // below is parsed, so the value checked is the derived one: a premix above the total
+            // leaves it below 0.
             CalculateTemplateVolume();
 
             bool isValidPremix = Double.TryParse(tbxReactionA_PremixVolume.Text, out nPremixVolume);
@@ -603,7 +603,7 @@ namespace PCRPrepare
             // Constant_Dilute skips the template test and stores the parsed template as is.
             // RequireConcentrate is always stored as 0 here. Values are stored only when total and
             // premix both parse.
-            if (isValid && isValidPremix != false && ((m_PageType == ScreenManager.BPageType.Constant_Dilute) || (isValidTemplate && nTotalVolume >= (nPremixVolume + nTemplateVolume))))
+            if (isValid && isValidPremix != false && ((m_PageType == ScreenManager.BPageType.Constant_Dilute) || (isValidTemplate && nTemplateVolume >= 0 && nTotalVolume >= (nPremixVolume + nTemplateVolume))))
             {
                 BZoneFunctionProcessor.ReactionSettingList[0].TotalVolume = nTotalVolume;
                 BZoneFunctionProcessor.ReactionSettingList[0].PreMixVolume = nPremixVolume;
@@ -652,7 +652,7 @@ namespace PCRPrepare
             bool isValidPremix = Double.TryParse(tbxReactionB_PremixVolume.Text, out nPremixVolume);
             bool isValidTemplate = Double.TryParse(tbxReactionB_TemplateVolume.Text, out nTemplateVolume);
 
-            if (isValid && isValidPremix != false && ((m_PageType == ScreenManager.BPageType.Constant_Dilute) || (isValidTemplate && nTotalVolume >= (nPremixVolume + nTemplateVolume))))
+            if (isValid && isValidPremix != false && ((m_PageType == ScreenManager.BPageType.Constant_Dilute) || (isValidTemplate && nTemplateVolume >= 0 && nTotalVolume >= (nPremixVolume + nTemplateVolume))))
             {
                 BZoneFunctionProcessor.ReactionSettingList[1].TotalVolume = nTotalVolume;
                 BZoneFunctionProcessor.ReactionSettingList[1].PreMixVolume = nPremixVolume;
@@ -701,7 +701,7 @@ namespace PCRPrepare
             bool isValidPremix = Double.TryParse(tbxReactionC_PremixVolume.Text, out nPremixVolume);
             bool isValidTemplate = Double.TryParse(tbxReactionC_TemplateVolume.Text, out nTemplateVolume);
 
-            if (isValid && isValidPremix != false && ((m_PageType == ScreenManager.BPageType.Constant_Dilute) || (isValidTemplate && nTotalVolume >= (nPremixVolume + nTemplateVolume))))
+            if (isValid && isValidPremix != false && ((m_PageType == ScreenManager.BPageType.Constant_Dilute) || (isValidTemplate && nTemplateVolume >= 0 && nTotalVolume >= (nPremixVolume + nTemplateVolume))))
             {
                 BZoneFunctionProcessor.ReactionSettingList[2].TotalVolume = nTotalVolume;
                 BZoneFunctionProcessor.ReactionSettingList[2].PreMixVolume = nPremixVolume;
@@ -751,7 +751,7 @@ namespace PCRPrepare
             bool isValidPremix = Double.TryParse(tbxReactionD_PremixVolume.Text, out nPremixVolume);
             bool isValidTemplate = Double.TryParse(tbxReactionD_TemplateVolume.Text, out nTemplateVolume);
 
-            if (isValid && isValidPremix != false && ((m_PageType == ScreenManager.BPageType.Constant_Dilute) || (isValidTemplate && nTotalVolume >= (nPremixVolume + nTemplateVolume))))
+            if (isValid && isValidPremix != false && ((m_PageType == ScreenManager.BPageType.Constant_Dilute) || (isValidTemplate && nTemplateVolume >= 0 && nTotalVolume >= (nPremixVolume + nTemplateVolume))))
             {
                 BZoneFunctionProcessor.ReactionSettingList[3].TotalVolume = nTotalVolume;
                 BZoneFunctionProcessor.ReactionSettingList[3].PreMixVolume = nPremixVolume;
@@ -771,10 +771,16 @@ namespace PCRPrepare
             // Each template is rounded to one decimal. Total 25 and premix 12.5 give "12.5". Total
             // 10 and premix 3.33 give "6.7", whose sum with premix is 10.03, so the caller's total
             // ≥ premix + template test fails.
-            tbxReactionA_TemplateVolume.Text = (Double.Parse(tbxReactionA_TotalVolume.Text) - Double.Parse(tbxReactionA_PremixVolume.Text)).ToString("0.0");
-            tbxReactionB_TemplateVolume.Text = (Double.Parse(tbxReactionB_TotalVolume.Text) - Double.Parse(tbxReactionB_PremixVolume.Text)).ToString("0.0");
-            tbxReactionC_TemplateVolume.Text = (Double.Parse(tbxReactionC_TotalVolume.Text) - Double.Parse(tbxReactionC_PremixVolume.Text)).ToString("0.0");
-            tbxReactionD_TemplateVolume.Text = (Double.Parse(tbxReactionD_TotalVolume.Text) - Double.Parse(tbxReactionD_PremixVolume.Text)).ToString("0.0");
+            // A reaction whose total or premix box does not hold a number keeps its template box.
+            double nTotal, nPremix;
+            if (Double.TryParse(tbxReactionA_TotalVolume.Text, out nTotal) && Double.TryParse(tbxReactionA_PremixVolume.Text, out nPremix))
+                tbxReactionA_TemplateVolume.Text = (nTotal - nPremix).ToString("0.0");
+            if (Double.TryParse(tbxReactionB_TotalVolume.Text, out nTotal) && Double.TryParse(tbxReactionB_PremixVolume.Text, out nPremix))
+                tbxReactionB_TemplateVolume.Text = (nTotal - nPremix).ToString("0.0");
+            if (Double.TryParse(tbxReactionC_TotalVolume.Text, out nTotal) && Double.TryParse(tbxReactionC_PremixVolume.Text, out nPremix))
+                tbxReactionC_TemplateVolume.Text = (nTotal - nPremix).ToString("0.0");
+            if (Double.TryParse(tbxReactionD_TotalVolume.Text, out nTotal) && Double.TryParse(tbxReactionD_PremixVolume.Text, out nPremix))
+                tbxReactionD_TemplateVolume.Text = (nTotal - nPremix).ToString("0.0");
         }
 
         /// <summary>

@@ -892,8 +892,8 @@ namespace PCRPrepare
             if (szInputLine.IndexOf("OPTICS_TACTTIME_LOG(") != -1)
             {
                 string[] splitArgument = GetArgumentFromLine(szInputLine);
-                FunctionDarkCopy functionDarkCopy = new FunctionDarkCopy(splitArgument[0]);
-                return functionDarkCopy;
+                FunctionOpticsTactTimeLog functionOpticsTactTimeLog = new FunctionOpticsTactTimeLog(splitArgument[0]);
+                return functionOpticsTactTimeLog;
             }
             if (szInputLine.IndexOf("Cooler(") != -1)
             {

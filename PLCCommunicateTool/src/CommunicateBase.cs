@@ -142,6 +142,15 @@ namespace PLCCommunicateTool
                 case CMDType.StringR:
                     cMD.result = ReadStringFromR(cMD.nStartAddress, cMD.nReadLength);
                     break;
+                case CMDType.XValue:
+                    cMD.result = ReadXValue(cMD.nStartAddress, cMD.nReadLength);
+                    break;
+                case CMDType.YValue:
+                    cMD.result = ReadYValue(cMD.nStartAddress, cMD.nReadLength);
+                    break;
+                case CMDType.Param:
+                    cMD.result = ReadParamList(cMD.nStartAddress, cMD.nReadLength);
+                    break;
                 default:
                     break;
             }

@@ -42,7 +42,16 @@ namespace PLCCommunicateTool
     /// </summary>
     public override void Close()
     {
-      m_KeepCommunicate.Abort();
+      IsConnected = false;
+      // Under the lock, so that no send or receive is under way: the poll thread then stops outside one. Closed
+      // before the abort, which ends Close when the poll thread itself calls it.
+      lock (m_locker)
+      {
+        if (m_socket != null)
+          m_socket.Close();
+        if (m_KeepCommunicate != null)
+          m_KeepCommunicate.Abort();
+      }
     }
 
     /// <summary>
@@ -595,6 +604,11 @@ namespace PLCCommunicateTool
     {
       int[] tempDValue = ReadDValue(nDevice, nLength * 2);
       int[] retunN = new int[nLength];
+      // Not connected: zeros, as ReadParam gives 0.
+      if (tempDValue == null)
+      {
+        return retunN;
+      }
 
       for (int i = 0; i < nLength; i++)
       {

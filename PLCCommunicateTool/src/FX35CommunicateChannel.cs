@@ -66,7 +66,16 @@ namespace PLCCommunicateTool
     /// </summary>
     public override void Close()
     {
-      m_KeepCommunicate.Abort();
+      IsConnected = false;
+      // Under the lock, so that no send or receive is under way: the poll thread then stops outside one. Closed
+      // before the abort, which ends Close when the poll thread itself calls it.
+      lock (m_locker)
+      {
+        if (m_myTcpClient != null)
+          m_myTcpClient.Close();
+        if (m_KeepCommunicate != null)
+          m_KeepCommunicate.Abort();
+      }
     }
     /// <summary>
     /// 連上PLC
@@ -99,11 +108,19 @@ namespace PLCCommunicateTool
           }
           else
           {
+            // A refused connection also completes the wait: EndConnect throws for it.
+            m_myTcpClient.EndConnect(result);
             m_KeepCommunicate = new System.Threading.Thread(KeepCommunicate);
             m_KeepCommunicate.IsBackground = true;
             m_KeepCommunicate.Start();
             IsConnected = true;
           }
+        }
+        catch (System.Net.Sockets.SocketException)
+        {
+          m_myTcpClient.Close();
+          IsConnected = false;
+          ConnectStatusChange(false);
         }
         finally
         {
@@ -429,7 +446,12 @@ namespace PLCCommunicateTool
       lock (m_locker)
       try
       {
-        func_ReadBlock_Register(reg, dRelay.Length, ref dRelay, 0);
+        // A failed read (no response, or a reply that does not parse) is handled as a thrown one; not connected
+        // gives -1 and the zeros a disconnected channel reads.
+        if (func_ReadBlock_Register(reg, dRelay.Length, ref dRelay, 0) == 0)
+          m_nSuccessTimes++;
+        else if (IsConnected)
+          GetDataFailed();
       }
       catch
       {
@@ -439,8 +461,6 @@ namespace PLCCommunicateTool
       // caller waiting on m_locker in, as the first commit's m_isSendingData wait did.
       if (System.Threading.Thread.CurrentThread == m_KeepCommunicate)
         System.Threading.Thread.Sleep(10);
-
-      m_nSuccessTimes++;
     }
     //-----------------------對應MCsoftParser結束-----------------
     /// <summary>

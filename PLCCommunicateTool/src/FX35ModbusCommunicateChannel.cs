@@ -36,7 +36,16 @@ namespace PLCCommunicateTool
         public override void Close()
         {
             this.IsConnected = false;
-            m_KeepCommunicate.Abort();
+            // Under the lock, so that no send or receive is under way: the poll thread then stops
+            // outside one. The socket is closed first, since the poll thread itself calls Close when
+            // a read fails and aborting itself ends Close there.
+            lock (locker)
+            {
+                if (m_socket != null)
+                    m_socket.Close();
+                if (m_KeepCommunicate != null)
+                    m_KeepCommunicate.Abort();
+            }
             m_KeepCommunicate = null;
         }
 

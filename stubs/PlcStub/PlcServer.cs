@@ -21,6 +21,12 @@ namespace PlcStub
             m_Port = port;
         }
 
+        /// <summary>Clients connected now.</summary>
+        public int ClientCount
+        {
+            get { lock (m_clients) return m_clients.Count; }
+        }
+
         public void Start()
         {
             m_listener = new TcpListener(IPAddress.Loopback, m_Port);

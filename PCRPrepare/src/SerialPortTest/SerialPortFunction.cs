@@ -1,5 +1,6 @@
 using System;
 using System.IO.Ports;
+using System.Linq;
 
 namespace SerialPortTest
 {
@@ -71,16 +72,20 @@ namespace SerialPortTest
             m_isReceive = false;
             m_ReceivedData = null;
             SendData(Command);
-            while (m_ReceivedData == null)
+            // A reply may come in several pieces: it is whole once 20 ms pass with no new byte. With no reply at
+            // all the wait ends after one second and null is returned.
+            int nLength = -1;
+            for (int nWait = 0; m_ReceivedData == null ? nWait < 1000 : m_ReceivedData.Length != nLength; nWait += 20)
             {
-                System.Threading.Thread.Sleep(1);
+                nLength = m_ReceivedData == null ? -1 : m_ReceivedData.Length;
+                System.Threading.Thread.Sleep(20);
             }
 
             return m_ReceivedData;
         }
 
         /// <summary>
-        /// Runs on a serial-port worker thread and takes only the bytes buffered at that moment.
+        /// Runs on a serial-port worker thread and adds the bytes buffered at that moment to the reply.
         /// </summary>
         private static void PortDataReceived(object sender, SerialDataReceivedEventArgs e)
         {
@@ -92,7 +97,7 @@ namespace SerialPortTest
 
             sp.Read(Byte2, 0, n);
 
-            m_ReceivedData = Byte2;
+            m_ReceivedData = m_ReceivedData == null ? Byte2 : m_ReceivedData.Concat(Byte2).ToArray();
             m_isReceive = true;
         }
 
