@@ -118,9 +118,7 @@ namespace PLCCommunicateTool
         }
         catch (System.Net.Sockets.SocketException)
         {
-          m_myTcpClient.Close();
-          IsConnected = false;
-          ConnectStatusChange(false);
+          GetDataFailed();
         }
         finally
         {
