@@ -28,15 +28,15 @@ namespace PCRPrepare.Tests
             {
                 Delta = kind == "delta";
                 PlcStubHost.EnsureStarted().Delta = Delta;
-                switch (kind)
-                {
-                    case "modbus": var m = new FX35ModbusCommunicateChannel(); m.ConnectChangeCallback += Reports.Add; Ch = m; O = 0; break;
-                    case "delta": var d = new DELTACommunicateChannel(); d.ConnectChangeCallback += Reports.Add; Ch = d; O = 1000; break;
-                    default: var f = new FX35CommunicateChannel(); f.ConnectChangeCallback += Reports.Add; Ch = f; O = 2000; break;
-                }
+                Ch = NewChannel(kind);
+                Ch.ConnectChangeCallback += Reports.Add;
+                O = kind == "modbus" ? 0 : Delta ? 1000 : 2000;
                 fillPollLists?.Invoke(this);
                 PlcStubHost.Connect(Ch);
             }
+
+            public static CommunicateBase NewChannel(string kind) => kind == "modbus" ? new FX35ModbusCommunicateChannel()
+                : kind == "delta" ? (CommunicateBase)new DELTACommunicateChannel() : new FX35CommunicateChannel();
 
             public int D(int n) => Delta ? (n < 4096 ? 4096 : 32768) + n : n;
             public int R(int n) => PlcMemory.RBase + n;
@@ -87,7 +87,7 @@ namespace PCRPrepare.Tests
         public void A_refused_Connect_is_reported_and_the_channel_can_still_be_read_and_closed(string kind)
         {
             PlcStubHost.EnsureStarted();
-            CommunicateBase ch = kind == "modbus" ? new FX35ModbusCommunicateChannel() : kind == "delta" ? (CommunicateBase)new DELTACommunicateChannel() : new FX35CommunicateChannel();
+            CommunicateBase ch = Link.NewChannel(kind);
             List<bool> reports = new List<bool>();
             ch.ConnectChangeCallback += reports.Add;
             ch.Connect(127, 0, 0, 2); // this machine, where nothing listens: the stand-in listens on 127.0.0.1 alone
